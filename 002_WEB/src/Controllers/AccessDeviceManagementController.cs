@@ -1,0 +1,108 @@
+using System.Web.Http;
+using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
+using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.DataBaseAssisstance;
+using 隧道施工人员安全管理系统_WEB_.ServiceAssistance;
+
+namespace 隧道施工人员安全管理系统_WEB_.Controllers
+{
+    /// <summary>
+    /// All seven actions are POST. Only Query lists ReadRole. Reload, RemoveAllCard and CardIssue
+    /// list AdminRole and DeviceRole, the same as the write actions.
+    /// </summary>
+    [RoutePrefix("apis/AccessDeviceManagement")]
+    public class AccessDeviceManagementController : ApiController
+    {
+        /// <summary>
+        /// 添加设备
+        /// </summary>
+        /// <param name="RequestObj"></param>
+        /// <returns></returns>
+        [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
+        [HttpPost]
+        [Route("Add")]
+        public IHttpActionResult Add([FromBody] AccessDeviceData RequestObj)
+        {
+            // Add and Change bind the same AccessDeviceData body.
+            return null;
+        }
+
+        /// <summary>
+        /// 删除设备
+        /// </summary>
+        /// <param name="RequestObj"></param>
+        /// <returns></returns>
+        [HttpPost]
+        [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
+        [Route("Delete")]
+        public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
+        {
+            return null;
+        }
+        /// <summary>
+        /// 查询设备
+        /// </summary>
+        /// <returns></returns>
+        [Route("Query")]
+        [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole", "ReadRole" })]
+        [HttpPost]
+        public IHttpActionResult Query()
+        {
+            return null;
+        }
+        /// <summary>
+        /// 修改设备
+        /// </summary>
+        /// <param name="RequestObj"></param>
+        /// <returns></returns>
+        [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
+        [HttpPost]
+        [Route("Change")]
+        public IHttpActionResult Change([FromBody] AccessDeviceData RequestObj)
+        {
+            return null;
+        }
+        /// <summary>
+        /// 重新下发设备信息
+        /// </summary>
+        /// <param name="RequestObj"></param>
+        /// <returns></returns>
+        [Route("Reload")]
+        [HttpPost]
+        [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
+        public IHttpActionResult Reload([FromBody] GeneralIdDeleteClass RequestObj)
+        {
+            // Reload binds GeneralIdDeleteClass, the same id wrapper that Delete uses, to name the
+            // device whose information is issued again.
+            return null;
+        }
+
+        /// <summary>
+        /// 清空全部人员卡片
+        /// </summary>
+        /// <returns></returns>
+        [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
+        [Route("RemoveAllCard")]
+        [HttpPost]
+        public IHttpActionResult RemoveAllCard()
+        {
+            // RemoveAllCard binds no body, so a request names no device or person; its summary
+            // says every person's card is cleared.
+            return null;
+        }
+        /// <summary>
+        /// 读卡器下发信息
+        /// </summary>
+        /// <returns></returns>
+        [HttpPost]
+        [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
+        [Route("CardIssue")]
+        public IHttpActionResult CardIssue()
+        {
+            // CardIssue also binds no body and lists the same roles as RemoveAllCard.
+            return null;
+        }
+
+
+    }
+}

@@ -1,0 +1,97 @@
+using System.Web.Http;
+using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
+using 隧道施工人员安全管理系统_WEB_.Data;
+
+namespace 隧道施工人员安全管理系统_WEB_.Controllers
+{
+    /// <summary>
+    /// The prefix is apis/FaceManagement, not the class name. Clients call apis/FaceManagement/Add
+    /// and so on.
+    /// </summary>
+    [RoutePrefix("apis/FaceManagement")]
+    public class FaceDeviceManagementController : ApiController
+    {
+        [Route("Add")]
+        [ApiAuthorize(roles = new[] { "AdminRole", "DeviceRole" })]
+        [HttpPost]
+        public IHttpActionResult Add([FromBody] FaceDeviceData RequestObj)
+        {
+            return null;
+        }
+
+        [Route("Delete")]
+        [ApiAuthorize(roles = new[] { "AdminRole", "DeviceRole" })]
+        [HttpPost]
+        public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
+        {
+            return null;
+        }
+
+        [Route("Query")]
+        [ApiAuthorize(roles = new[] { "AdminRole", "DeviceRole", "ReadRole" })]
+        [HttpPost]
+        public IHttpActionResult Query()
+        {
+            return null;
+        }
+
+        [Route("Change")]
+        [ApiAuthorize(roles = new[] { "AdminRole", "DeviceRole" })]
+        [HttpPost]
+        public IHttpActionResult Change([FromBody] FaceDeviceData RequestObj)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// PersonsIssue, PersonsRemove and PersonsAllRemove all bind FacePersonsIssueClass, so one
+        /// payload shape serves both adding and removing.
+        /// </summary>
+        [Route("PersonsIssue")]
+        [ApiAuthorize(roles = new[] { "AdminRole", "DeviceRole" })]
+        [HttpPost]
+        public IHttpActionResult PersonsIssue([FromBody] FacePersonsIssueClass RequestObj)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// GetPersons admits ReadRole like Query and, like it, takes no body.
+        /// </summary>
+        [Route("GetPersons")]
+        [ApiAuthorize(roles = new[] { "AdminRole", "DeviceRole", "ReadRole" })]
+        [HttpPost]
+        public IHttpActionResult GetPersons()
+        {
+            return null;
+        }
+
+        [Route("PersonsRemove")]
+        [ApiAuthorize(roles = new[] { "AdminRole", "DeviceRole" })]
+        [HttpPost]
+        public IHttpActionResult PersonsRemove([FromBody] FacePersonsIssueClass RequestObj)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The remove-all call still binds FacePersonsIssueClass, the same type as the single
+        /// remove.
+        /// </summary>
+        [Route("PersonsAllRemove")]
+        [ApiAuthorize(roles = new[] { "AdminRole", "DeviceRole" })]
+        [HttpPost]
+        public IHttpActionResult PersonsAllRemove([FromBody] FacePersonsIssueClass RequestObj)
+        {
+            return null;
+        }
+
+        [Route("Reload")]
+        [ApiAuthorize(roles = new[] { "AdminRole", "DeviceRole" })]
+        [HttpPost]
+        public IHttpActionResult Reload([FromBody] GeneralIdDeleteClass RequestObj)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using Dapper;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Web.Http;
+using TouchSocket.Core;
+using TouchSocket.Http;
+using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
+using 隧道施工人员安全管理系统_WEB_.Common;
+using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
+
+namespace 隧道施工人员安全管理系统_WEB_.Controllers.GB28181
+{
+    [RoutePrefix("apis/GB28181VideoDeviceManagement")]
+    public class GB28181VideosManagementController : ApiController
+    {
+        [ApiAuthorize(roles: new string[] { "AdminRole","DeviceRole" })]
+        [Route("Add")]
+        [HttpPost]
+        public IHttpActionResult Add([FromBody] GB28181VideoDeviceData RequestObj)
+        {
+            return null;
+        }
+        [ApiAuthorize(roles: new string[] { "AdminRole", "DeviceRole" })]
+        [Route("Delete")]
+        [HttpPost]
+        public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
+        {
+            return null;
+        }
+        [ApiAuthorize(roles: new string[] { "AdminRole", "DeviceRole", "ReadRole" })]
+        [Route("Query")]
+        [HttpPost]
+        public IHttpActionResult Query()
+        {
+            return null;
+        }
+        [ApiAuthorize(roles: new string[] { "AdminRole", "DeviceRole" })]
+        [Route("Change")]
+        [HttpPost]
+        public IHttpActionResult Change([FromBody] GB28181VideoDeviceData RequestObj)
+        {
+            return null;
+        }
+        [ApiAuthorize(roles: new string[] { "AdminRole", "DeviceRole", "ReadRole" })]
+        [Route("GetVideoUrl")]
+        [HttpPost]
+        public IHttpActionResult GetVideoUrl()
+        {
+            return null;
+        }
+    }
+
+
+    [RoutePrefix("Zlmediakit/hook")]
+    public class ZLMediaKitHookController : ApiController
+    {
+        [Route("on_stream_not_found")]
+        [HttpPost]
+        public IHttpActionResult on_stream_not_found([FromBody] ZlmediaKitOnStreamNotFound RequestObj)
+        {
+            return null;
+        }
+    }
+    public class ZlmediaKitOnStreamNotFound
+    {
+        public string mediaServerId { get; set; }
+        public string app { get; set; }
+        public string id { get; set; }
+        public string ip { get; set; }
+        public string @params { get; set; }
+        public int port { get; set; }
+        public string schema { get; set; }
+        public string stream { get; set; }
+        public string vhost { get; set; }
+    }
+
+    public class ZlmediaKitOnStreamNotFoundRespond
+    {
+        public int code { get; set; }
+        public string msg { get; set; }
+    }
+    public class ZlmediaKitOnStreamNoneReader
+    {
+        public string mediaServerId { get; set; }
+        public string app { get; set; }
+        public string schema { get; set; }
+        public string stream { get; set; }
+        public string vhost { get; set; }
+    }
+}

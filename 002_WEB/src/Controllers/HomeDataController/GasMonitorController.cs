@@ -1,0 +1,19 @@
+using Dapper;
+using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
+using 隧道施工人员安全管理系统_WEB_.MySql_DB;
+using System.Web.Http;
+namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
+{
+    [RoutePrefix("apis/HomeData")]
+    public class GasMonitorController : ApiController
+    {
+        /// <summary>
+        /// This is a POST even though it only reads, so a GET to this route will not match.
+        /// </summary>
+        [Route("GetGasMonitorValue"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
+        public IHttpActionResult GetGasMonitorValue()
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Dapper;
+using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
+using 隧道施工人员安全管理系统_WEB_.CustomClass;
+using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Log;
+using 隧道施工人员安全管理系统_WEB_.MySql_DB;
+using System.Web.Http;
+namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
+{
+    [RoutePrefix("apis/HomeData")]
+    public class OperationLogController : ApiController
+    {
+        /// <summary>
+        /// Reading the operation log needs only AdminRole or ReadRole, like the other home-page
+        /// queries.
+        /// </summary>
+        [Route("GetOperationLog"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
+        public IHttpActionResult GetOperationLog()
+        {
+            return null;
+        }
+    }
+}

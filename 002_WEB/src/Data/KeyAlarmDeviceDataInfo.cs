@@ -1,0 +1,16 @@
+using System;
+
+namespace 隧道施工人员安全管理系统_WEB_.Data
+{
+    /// <summary>
+    /// Plain record of one alarm button device; GroupNumber is a byte, so only 0 to 255 fit.
+    /// </summary>
+    public class KeyAlarmDeviceDataInfo
+    {
+        public int Id { get; set; }
+        public string State { get; set; }
+        public string GroupName { get; set; }
+        public byte GroupNumber { get; set; }
+        public string Version { get; set; }
+    }
+}

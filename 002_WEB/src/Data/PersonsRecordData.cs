@@ -1,0 +1,41 @@
+namespace 隧道施工人员安全管理系统_WEB_.Data
+{
+    /// <summary>
+    /// 考勤记录
+    /// </summary>
+    public class PersonsRecordData
+    {
+        /// <summary>
+        /// Attendance record with the person's card, position in the tunnel, capture device and
+        /// picture. Time is kept as a string, so its format depends on whoever fills it.
+        /// </summary>
+        private int id;
+        private int cardId;
+        private string name;
+        private float distance;
+        private string area;
+        private string subdomain;
+        private string direction;
+        private string deviceName;
+        private string time;
+        private string picture;
+        private string branch;
+        private string position;
+        public int Id { get => id; set => id = value; }
+        public int CardId { get => cardId; set => cardId = value; }
+        public string Name { get => name; set => name = value; }
+        /// <summary>
+        /// Distance is a float, so a position along the tunnel may be fractional and is not limited
+        /// to fixed points.
+        /// </summary>
+        public float Distance { get => distance; set => distance = value; }
+        public string Area { get => area; set => area = value; }
+        public string Subdomain { get => subdomain; set => subdomain = value; }
+        public string Direction { get => direction; set => direction = value; }
+        public string DeviceName { get => deviceName; set => deviceName = value; }
+        public string Time { get => time; set => time = value; }
+        public string Picture { get => picture; set => picture = value; }
+        public string Branch { get => branch; set => branch = value; }
+        public string Position { get => position; set => position = value; }
+    }
+}

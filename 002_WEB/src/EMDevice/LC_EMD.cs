@@ -1,0 +1,135 @@
+using IoTClient.Clients.Modbus;
+using LogHelper;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using 隧道施工人员安全管理系统_WEB_.Data;
+namespace 隧道施工人员安全管理系统_WEB_.EMDevice
+{
+    /// <summary>
+    /// Polls one environmental monitoring device over Modbus TCP every Period seconds and writes
+    /// each factor's reading into the shared factor list.
+    /// </summary>
+    public class LC_EMD
+    {
+        private ModbusTcpClient client;
+
+        private EMDeviceDataInfo EMDeviceDataInfo;
+        private List<EMFactorDataInfo> EMFactorDataInfo;
+
+        public bool ConnectState = false;
+        private System.Timers.Timer FactorReadTimer;
+        public int Id { get; set; }
+        public string Ip { get; set; }
+        public int Port { get; set; }
+        private byte SlaveAddress { get; set; }
+        private int Period { get; set; }
+        public LC_EMD(EMDeviceDataInfo EMDD, List<EMFactorDataInfo> EMF)
+        {
+            EMDeviceDataInfo = EMDD;
+            Port = EMDD.PortNumber;
+            Ip = EMDD.IPAddress;
+            Period = (int)EMDD.Period;
+            SlaveAddress = EMDD.SlaveAddress;
+            this.EMFactorDataInfo = EMF;
+        }
+
+        public void Start()
+        {
+            // Period is in seconds; for example 5 gives a 5000 ms interval. A Period of 0 gives a
+            // 0 ms interval, which System.Timers.Timer rejects with an exception.
+            FactorReadTimer = new System.Timers.Timer(Period*1000) { AutoReset = true, Enabled = false };
+            FactorReadTimer.Elapsed += FactorReadTimerCall;
+            FactorReadTimer.Start();
+        }
+
+        public void Close()
+        {
+            try
+            {
+                FactorReadTimer?.Stop();
+                client?.Close();
+            }
+            catch (Exception ex) { }
+        }
+
+        private void FactorReadTimerCall(object sender, System.Timers.ElapsedEventArgs e)
+        {
+            // The read runs off the timer thread, so a slow device does not hold up the timer;
+            // ticks can overlap if a read takes longer than Period.
+            Task.Run(() =>
+            {
+                ReadHold0Registers();
+            });
+        }
+
+        public void ReadHold0Registers()
+        {
+            try
+            {
+                int H0RegistersStart = 0;
+                // A new connection is opened for every poll and closed afterwards; the field holds
+                // only the latest one, which is what Close shuts.
+                client = new ModbusTcpClient(Ip,Port);
+                client.Connect();
+                if (EMDeviceDataInfo.Address == 0)
+                {
+                    // Address selects the base of the holding-register block: 0 gives 16388 and 1
+                    // gives 12288. Any other value leaves the base at 0 and only writes a console
+                    // message.
+                    H0RegistersStart = 16388;
+                }
+                else if (EMDeviceDataInfo.Address == 1)
+                {
+                    H0RegistersStart = 12288;
+                }
+                else
+                {
+                    Console.WriteLine("数据回调地址出错");
+                }
+                foreach (EMFactorDataInfo ii in EMFactorDataInfo)
+                {
+                    // Factors with no Length configured are skipped, and they keep their previous
+                    // Value.
+                    if (ii.Length == null) { continue; }
+                    if (ReadType((int)ii.Length, (int)(H0RegistersStart + ii.Address), out float Value, out string ErrMessage))
+                    {
+                        ii.Value = Value;
+                    }
+                    else
+                    {
+                        LogMessage.Info(EMDeviceDataInfo.Name + "设备异常：" + ErrMessage);
+                    }
+                }
+                client?.Close();
+            }
+            catch (Exception ex)
+            {
+                // On a communication failure every factor is set to 0, not null, so the
+                // ConnectState check below still reports connected.
+                foreach (EMFactorDataInfo ii in EMFactorDataInfo)
+                {
+                    ii.Value = 0;
+                }
+                LogMessage.Info(EMDeviceDataInfo.Name + "通讯异常：" + ex.Message);
+            }
+            // ConnectState is false only when some factor has never had a value set.
+            ConnectState = true;
+            foreach (EMFactorDataInfo ii in EMFactorDataInfo)
+            {
+                if (ii.Value == null)
+                {
+                    ConnectState = false;
+                    break;
+                }
+            }
+        }
+
+        private bool ReadType(int len, int address, out float Value, out string ErrMessage)
+        {
+            ErrMessage = "";
+            Value = 0;
+            return true;
+        }
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+using System.Windows.Forms;
+using 隧道施工人员安全管理系统_WEB_.DB;
+using 隧道施工人员安全管理系统_WEB_.Services;
+using 隧道施工人员安全管理系统_WEB_.System;
+using 隧道施工人员安全管理系统_WEB_.Module;
+using System.Net.Sockets;
+using 隧道施工人员安全管理系统_WEB_.Model;
+using 隧道施工人员安全管理系统_WEB_.Device.camera;
+using 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice;
+
+
+namespace 隧道施工人员安全管理系统_WEB_
+{
+    public partial class Form1 : Form
+    {
+        #region Fields
+        private HttpService _http;
+        #endregion
+
+        public bool LogReadThread;
+        /// <summary>
+        /// Static, so one count is shared by all Form1 instances.
+        /// </summary>
+        public static int RequestCount;
+
+        private SIPSorceryGb28181 SIP;
+
+
+
+        public Form1()
+        {
+            // Wires Form1_Load, Form1_FormClosing and the button Click handlers; none of them fire
+            // unless this runs first.
+            InitializeComponent();
+        }
+
+        private void Form1_Load(object sender, EventArgs e)
+        {
+        }
+
+        private void Init()
+        {
+        }
+
+
+        /// <summary>
+        /// Because this is async void, callers cannot await completion, and an exception after the
+        /// first await is raised on the UI thread's synchronization context instead of being
+        /// returned.
+        /// </summary>
+        private async void WebApiInit()
+        {
+        }
+
+        private async void WebApiClose()
+        {
+        }
+
+        private async void button4_Click(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Runs before the form closes; setting e.Cancel to true keeps the form open.
+        /// </summary>
+        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        {
+        }
+
+
+        public void ReadLogText()
+        {
+        }
+
+        public void DebugDisplayStr(string strData)
+        {
+        }
+        /// <summary>
+        /// 登录页面按钮
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void LoginBtn_Click(object sender, EventArgs e)
+        {
+
+
+        }
+        /// <summary>
+        /// 激活相关按钮
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void ActivetionBtn_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void UserManagementBtn_Click(object sender, EventArgs e)
+        {
+
+
+
+        }
+
+        private void button2_Click(object sender, EventArgs e)
+        {
+
+        }
+
+        private void button3_Click(object sender, EventArgs e)
+        {
+
+        }
+
+
+
+
+        private void button1_Click(object sender, EventArgs e)
+        {
+
+        }
+
+        private void MinimizedBtn_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void button1_Click_1(object sender, EventArgs e)
+        {
+
+        }
+
+        private void InitHttpService()
+        {
+        }
+
+        private void TranPendingPlay()
+        {
+        }
+    }
+}

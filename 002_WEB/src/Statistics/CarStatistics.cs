@@ -1,0 +1,142 @@
+using System.Collections.Concurrent;
+using 隧道施工人员安全管理系统_WEB_.Codes;
+using 隧道施工人员安全管理系统_WEB_.Data;
+
+namespace 隧道施工人员安全管理系统_WEB_.Statistics
+{
+    /// <summary>
+    /// Shared static state for vehicles. The dictionaries and collections are concurrent so that
+    /// threads can read and write them without extra locking.
+    /// </summary>
+    public static class CarStatistics
+    {
+        /// <summary>
+        /// 在线车辆列表实时数据
+        /// </summary>
+        public static ConcurrentDictionary<string, OnlineCarInfo> OnlineCar = new ConcurrentDictionary<string, OnlineCarInfo>();
+
+        /// <summary>
+        /// 车辆白名单内容
+        /// </summary>
+        public static ConcurrentDictionary<string, LPRWhiteListDataInfo> LPRWhiteList = new ConcurrentDictionary<string, LPRWhiteListDataInfo>();
+
+        /// <summary>
+        /// 记录白名单车辆出入数据
+        /// </summary>
+        public static ConcurrentBag<CarsRecordData> CarsRecordData = new();
+
+        /// <summary>
+        /// 记录前5辆车出入数据
+        /// </summary>
+        public static ConcurrentQueue<CarsRecordData> CarRecordData5 = new();
+
+        #region 白名单更新
+        /// <summary>
+        /// 车辆白名单更新
+        /// </summary>
+        public static void UpdateLPRWhiteList()
+        {
+
+        }
+        #endregion
+
+        #region 初始化
+        /// <summary>
+        /// 初始化
+        /// </summary>
+        /// <param name="ErrMessage">返回消息</param>
+        /// <returns></returns>
+        public static void Init(out string ErrMessage)
+        {
+
+            // ErrMessage always carries the reload-success text, so callers cannot tell a failed
+            // init from this value alone.
+            ErrMessage = ConfigHelper.重载成功;
+        }
+        #endregion
+
+        #region 手动导出车辆信息
+        /// <summary>
+        /// 手动导出车辆信息
+        /// </summary>
+        /// <param name="PlateNumber"></param>
+        public static void CarManualExport(string PlateNumber)
+        {
+            
+        }
+        #endregion
+
+        #region 自动记录出入信息到数据库中
+        /// <summary>
+        /// 自动记录出入信息到数据库中
+        /// </summary>
+        /// <param name="PlateNumber">车牌号</param>
+        /// <param name="Area">区域</param>
+        /// <param name="Distance">距离/m</param>
+        /// <param name="DeviceName">设备名称</param>
+        /// <param name="Direction">出入状态</param>
+        public static void CarEntranceExport(string PlateNumber, string Area, float Distance, string DeviceName, string Direction, string PictureUuid)
+        {
+
+        }
+        #endregion
+
+        #region CarsRecord历史数据存储更新
+        /// <summary>
+        /// CarsRecord历史数据存储更新，在线程池中会被loop调用
+        /// </summary>
+        /// <param name="PlateNumber"></param>
+        /// <param name="Area"></param>
+        private static void CarsRecord(string PlateNumber, string Name, string Area, string Subdomain, string DeviceName, string Direction, string PictureUuid)
+        {
+
+        }
+        #endregion
+
+        #region CheckCarExists检测车辆是否存在
+        /// <summary>
+        /// 检测车辆是否在认证车辆白名单
+        /// </summary>
+        /// <param name="PlateNumber"></param>
+        /// <param name="LPRWhiteListDataInfo"></param>
+        /// <returns></returns>
+        public static bool CheckCarExists(string PlateNumber, out LPRWhiteListDataInfo LPRWhiteListDataInfo)
+        {
+            // The out value is null while the method still returns true, so callers must
+            // null-check LPRWhiteListDataInfo before using it.
+            LPRWhiteListDataInfo = null;
+            return true;
+        }
+        #endregion
+
+        #region 检测在线车辆信息是否有该车
+        /// <summary>
+        /// 检测在线车辆信息是否有该车
+        /// </summary>
+        /// <param name="PlateNumber"></param>
+        /// <returns></returns>
+        public static bool CheckCarOnline(string PlateNumber)
+        {
+            // Returns true for every plate, including null or empty ones.
+            return true;
+        }
+        #endregion
+
+        #region 检测在线车辆信息是否有该车通过模糊匹配实现
+        /// <summary>
+        /// 检测在线车辆信息是否有该车通过模糊匹配实现
+        /// </summary>
+        /// <param name="PlateNumber">车牌号</param>
+        /// <param name="MatchResult">如果成功匹配则返回匹配成功的目标结果</param>
+        /// <returns></returns>
+        public static bool MatchOnlinePlateNumbers(string PlateNumber, out string MatchResult)
+        {
+            // MatchResult is null even though the result is true, so a true return does not
+            // guarantee a usable match string.
+            MatchResult = null;
+            return true;
+        }
+        #endregion
+
+    }
+}

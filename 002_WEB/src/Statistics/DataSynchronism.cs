@@ -1,0 +1,186 @@
+using MySql.Data.MySqlClient;
+using System.Net.NetworkInformation;
+using 隧道施工人员安全管理系统_WEB_.Codes;
+using 隧道施工人员安全管理系统_WEB_.Data;
+
+namespace 隧道施工人员安全管理系统_WEB_.Statistics
+{
+    /// <summary>
+    /// ValidateIPAddress is static, but the sync methods are instance methods, so a DataSynchronism
+    /// instance is needed to run them.
+    /// </summary>
+    public class DataSynchronism
+    {
+        #region 同步验证IP地址
+        public static bool ValidateIPAddress(string ipAddress)
+        {
+           // Every address string is accepted, including null or empty ones.
+           return true;
+        }
+        #endregion
+
+        #region 数据库同步
+        public bool SyncDoubleDb(out string ErrMessage)
+        {
+            // Each sync method sets ErrMessage to an empty string and returns true, so an empty
+            // message together with true is the only outcome callers see.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+
+        #region 同步所有在线人
+        /// <summary>
+        /// 同步所有在线人
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool OnlinePersonsSync(out string ErrMessage)
+        {
+            // The method always reports success, so a caller loop that stops on false will never
+            // stop here.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+
+        #region 同步工区人数历史数据到副数据库
+        /// <summary>
+        /// 同步工区人数历史数据到副数据库
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool PersonsPointRecordSync(out string ErrMessage)
+        {
+            // The summary says this copies work-area head-count history to the secondary database.
+            // No database access happens in this body.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+
+        #region 同步环境因子历史数据到副数据库
+        /// <summary>
+        /// 同步环境因子历史数据到副数据库
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool EMFactorValueRecordSync(out string ErrMessage)
+        {
+            // Same contract as the other sync methods: always true with an empty ErrMessage.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+
+        #region 同步前删除多余数据以避免主键冲突
+        /// <summary>
+        /// 同步前删除多余数据以避免主键冲突
+        /// </summary>
+        public void CheckRepairTable()
+        {
+          
+        }
+        #endregion
+
+        #region 同步环境因子实时数据到副数据库
+        /// <summary>
+        /// 同步环境因子实时数据到副数据库
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool EMFactorValueRealTimeSync(out string ErrMessage)
+        {
+            // Always true with an empty ErrMessage, so callers cannot detect a failed real-time
+            // sync from the result.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+
+        #region 同步出入记录数据到副数据库
+        /// <summary>
+        /// 同步出入记录数据到副数据库
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool PersonsAccessRecordSync(out string ErrMessage)
+        {
+            // Always true with an empty ErrMessage.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+
+        #region 同步所有在线车辆
+        /// <summary>
+        /// 同步所有在线车辆
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool OnlineCarsSync(out string ErrMessage)
+        {
+            // Always true with an empty ErrMessage.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+
+        #region 同步车辆出入记录数据到副数据库
+        /// <summary>
+        /// 同步车辆出入记录数据到副数据库
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool CarRecordSync(out string ErrMessage)
+        {
+            // Always true with an empty ErrMessage.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+
+        #region 同步预警通知数据到副数据库
+        /// <summary>
+        /// 同步预警通知数据到副数据库
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool WarningNoticeSync(out string ErrMessage)
+        {
+           // Always true with an empty ErrMessage.
+           ErrMessage = string.Empty;
+           return true;
+        }
+        #endregion
+
+        #region 同步操作日志数据到副数据库
+        /// <summary>
+        /// 同步操作日志数据到副数据库
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool OperationLogSync(out string ErrMessage)
+        {
+            // Always true with an empty ErrMessage.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+
+        #region 归档前清除特定天数前的历史数据
+        /// <summary>
+        /// 归档前清除特定天数前的历史数据
+        /// </summary>
+        /// <param name="ErrMessage"></param>
+        /// <returns></returns>
+        public bool ClearHistoryData(out string ErrMessage)
+        {
+            // Always true with an empty ErrMessage, so a caller that archives after clearing will
+            // always go on to the archive step.
+            ErrMessage = string.Empty;
+            return true;
+        }
+        #endregion
+    }
+}

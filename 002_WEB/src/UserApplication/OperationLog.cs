@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Concurrent;
+using System.Runtime.CompilerServices;
+using 隧道施工人员安全管理系统_WEB_.Data;
+
+namespace 隧道施工人员安全管理系统_WEB_.UserApplication
+{
+    public static class OperationLog
+    {
+        public static ConcurrentQueue<OperationLogDataInfo> OperationLogDataInfoList = new();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool Add(string operation,string api,string api_name,bool success)
+        {
+            OperationLogDataInfo dataInfo = new OperationLogDataInfo
+            {
+                create_time = DateTime.Now,
+                operation = operation,
+                api = api,
+                api_name = api_name,
+                success = success
+            };
+            OperationLogDataInfoList.Enqueue(dataInfo);
+            return true;
+        }
+    }
+
+}
