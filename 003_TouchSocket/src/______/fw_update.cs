@@ -106,8 +106,8 @@ namespace 基站配置工具
                 }
                 else if(data[0] == 0x7a && data[1] == 0xA2 && data[3] == 0x01)
                 {
-                    FlashWriteSuccess = true;
                     FlashWriteRetCnt = data[2];
+                    FlashWriteSuccess = true;
                 }
                 else if (data[0] == 0x7a && data[1] == 0xA3 && data[3] == 0x01)
                 {
@@ -231,7 +231,7 @@ namespace 基站配置工具
                     this.Invoke(new Action(() => { textBox1.AppendText("更新进度：" + (((double)UpdateBytesCnt / (double)fw_update_file.Length) * 100).ToString("f1") + "%" + "\r\n"); }));
                 }
                 
-                if (UpdateBytesCnt >= fw_update_file.Length)
+                if (UpdateBytesCnt + 1024 >= fw_update_file.Length)
                 {
                     // Tells the device that all data has been sent and waits for its 0xA3
                     // acknowledgement.
