@@ -19,7 +19,22 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 
 # 2. Services the tests need
-# (002_WEB: MariaDB is started here, see below)
+# 002_WEB: MariaDB on 127.0.0.1 with lower_case_table_names=1; database and user as in
+# 002_WEB/App.config (DBCon), schema from 002_WEB/tunnel_safety.sql, made anew on every run.
+if ! mariadb-admin -uroot ping >/dev/null 2>&1; then
+  mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
+  [ -d /var/lib/mysql/mysql ] || mariadb-install-db --user=mysql >/dev/null
+  mariadbd --user=mysql --lower-case-table-names=1 --bind-address=127.0.0.1 >/tmp/mariadbd.log 2>&1 < /dev/null &
+  for i in $(seq 60); do mariadb-admin -uroot ping >/dev/null 2>&1 && break; sleep 1; done
+fi
+[ "$(mariadb -uroot -N -e 'SELECT @@lower_case_table_names')" = 1 ] || { echo "MariaDB must run with lower_case_table_names=1" >&2; exit 1; }
+mariadb -uroot <<'SQL'
+DROP DATABASE IF EXISTS tunnel_safety;
+CREATE DATABASE tunnel_safety CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;
+CREATE USER IF NOT EXISTS 'tunnel'@'127.0.0.1' IDENTIFIED BY 'tunnel123';
+GRANT ALL ON tunnel_safety.* TO 'tunnel'@'127.0.0.1';
+SQL
+mariadb -uroot tunnel_safety < 002_WEB/tunnel_safety.sql
 
 export MONO_IOMAP=all
 

@@ -37,6 +37,8 @@ namespace 隧道施工人员安全管理系统_WEB_
 
             this.LogTextBox.Name = "LogTextBox";
             this.LogTextBox.Multiline = true;
+            this.LogTextBox.ScrollBars = ScrollBars.Vertical;
+            this.LogTextBox.Dock = DockStyle.Fill;
 
             this.LoginBtn.Name = "LoginBtn";
             this.LoginBtn.Click += new EventHandler(this.LoginBtn_Click);
@@ -62,7 +64,9 @@ namespace 隧道施工人员安全管理系统_WEB_
             this.Controls.Add(this.button4);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.MinimizedBtn);
+            this.ClientSize = new System.Drawing.Size(800, 450);
             this.Name = "Form1";
+            this.Text = "隧道施工人员安全管理系统(WEB)";
             this.Load += new EventHandler(this.Form1_Load);
             this.FormClosing += new FormClosingEventHandler(this.Form1_FormClosing);
             this.ResumeLayout(false);

@@ -1,13 +1,12 @@
 using System;
 using System.Windows.Forms;
-using 隧道施工人员安全管理系统_WEB_.DB;
 using 隧道施工人员安全管理系统_WEB_.Services;
-using 隧道施工人员安全管理系统_WEB_.System;
-using 隧道施工人员安全管理系统_WEB_.Module;
 using System.Net.Sockets;
-using 隧道施工人员安全管理系统_WEB_.Model;
-using 隧道施工人员安全管理系统_WEB_.Device.camera;
 using 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice;
+using System.Configuration;
+using System.Threading;
+using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 
 namespace 隧道施工人员安全管理系统_WEB_
@@ -24,8 +23,6 @@ namespace 隧道施工人员安全管理系统_WEB_
         /// </summary>
         public static int RequestCount;
 
-        private SIPSorceryGb28181 SIP;
-
 
 
         public Form1()
@@ -37,10 +34,15 @@ namespace 隧道施工人员安全管理系统_WEB_
 
         private void Form1_Load(object sender, EventArgs e)
         {
+            Init();
         }
 
         private void Init()
         {
+            LogReadThread = true;
+            new Thread(ReadLogText) { IsBackground = true }.Start();
+            UserAuth.Init();
+            InitHttpService();
         }
 
 
@@ -51,10 +53,18 @@ namespace 隧道施工人员安全管理系统_WEB_
         /// </summary>
         private async void WebApiInit()
         {
+            int port = int.Parse(ConfigurationManager.AppSettings["HttpPort"]);
+            _http = new HttpService(port);
+            await _http.StartHttpServer();
+            LogHelper.Info($"HTTP服务已启动, 端口 {port}");
         }
 
         private async void WebApiClose()
         {
+            if (_http != null)
+            {
+                await _http.CloseHttpServer();
+            }
         }
 
         private async void button4_Click(object sender, EventArgs e)
@@ -66,15 +76,32 @@ namespace 隧道施工人员安全管理系统_WEB_
         /// </summary>
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)
         {
+            LogReadThread = false;
+            WebApiClose();
         }
 
 
         public void ReadLogText()
         {
+            string shown = null;
+            while (LogReadThread)
+            {
+                string text = string.Join(Environment.NewLine, LogHelper.LogText);
+                if (text != shown)
+                {
+                    DebugDisplayStr(text);
+                    shown = text;
+                }
+                Thread.Sleep(500);
+            }
         }
 
         public void DebugDisplayStr(string strData)
         {
+            if (LogTextBox.IsHandleCreated)
+            {
+                LogTextBox.BeginInvoke(new Action(() => LogTextBox.Text = strData));
+            }
         }
         /// <summary>
         /// 登录页面按钮
@@ -131,6 +158,7 @@ namespace 隧道施工人员安全管理系统_WEB_
 
         private void InitHttpService()
         {
+            WebApiInit();
         }
 
         private void TranPendingPlay()

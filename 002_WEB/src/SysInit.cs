@@ -1,9 +1,6 @@
 using System;
 using System.Management;
 using System.Windows.Forms;
-using 隧道施工人员安全管理系统_WEB_.Core;
-using 隧道施工人员安全管理系统_WEB_.Model;
-using 隧道施工人员安全管理系统_WEB_.Start;
 using System.Threading;
 using 隧道施工人员安全管理系统_WEB_.Device;
 using log4net;
@@ -12,15 +9,7 @@ using log4net.Core;
 using 隧道施工人员安全管理系统_WEB_.Services;
 using System.Net.Sockets;
 using System.Timers;
-using static 隧道施工人员安全管理系统_WEB_.Model.DataDefinition;
 
-using AlertManager = 隧道施工人员安全管理系统_WEB_.Services.AlertManager;
-using PersonEmergencyAlert = 隧道施工人员安全管理系统_WEB_.Model.PersonEmergencyAlert;
-using PersonAlert = 隧道施工人员安全管理系统_WEB_.Model.PersonAlert;
-using PersonStatusChangedEventArgs = 隧道施工人员安全管理系统_WEB_.Model.PersonStatusChangedEventArgs;
-using 隧道施工人员安全管理系统_WEB_.Model.LED;
-using 隧道施工人员安全管理系统_WEB_.Model.Http;
-using 隧道施工人员安全管理系统_WEB_.Model.Event;
 using Microsoft.Win32;
 
 

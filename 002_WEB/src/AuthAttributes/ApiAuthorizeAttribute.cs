@@ -1,14 +1,22 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Controllers;
+using 隧道施工人员安全管理系统_WEB_.Controllers;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.AuthAttributes
 {
     public static class UserAuth
     {
         public static List<User> UserList = new List<User>();
+
+        /// <summary>
+        /// 登录发出的 Token 及其权限信息
+        /// </summary>
+        public static ConcurrentDictionary<string, AuthInfo> TokenList = new ConcurrentDictionary<string, AuthInfo>();
 
         public static bool Init()
         {
@@ -28,7 +36,11 @@ namespace 隧道施工人员安全管理系统_WEB_.AuthAttributes
         }
         public static bool GetUserList(out string ErrMessage)
         {
-            ErrMessage = string.Empty;
+            if (!new UserRolesModel().UserRolesQuery(out List<User> list, out ErrMessage))
+            {
+                return false;
+            }
+            UserList = list;
             return true;
         }
     }
@@ -55,11 +67,38 @@ namespace 隧道施工人员安全管理系统_WEB_.AuthAttributes
     public class ApiAuthorizeAttribute : AuthorizeAttribute
     {
         private string[] _roles;
+
+        public ApiAuthorizeAttribute()
+        {
+        }
+
+        public ApiAuthorizeAttribute(string[] roles)
+        {
+            _roles = roles;
+        }
+
+        /// <summary>
+        /// Token 取自请求头 Authorization ("Bearer xxx" 或直接 "xxx")；
+        /// 用户须仍在用户表中，且拥有本接口所列角色之一
+        /// </summary>
         protected override bool IsAuthorized(HttpActionContext actionContext)
         {
-            return true;
+            var authorization = actionContext.Request.Headers.Authorization;
+            string token = authorization?.Parameter ?? authorization?.Scheme;
+            if (token == null || !UserAuth.TokenList.TryGetValue(token, out AuthInfo info) || info.ExpiryDateTime < DateTime.Now)
+            {
+                return false;
+            }
+            User user = UserAuth.UserList.Find(u => u.UserName == info.UserName);
+            if (user == null)
+            {
+                return false;
+            }
+            return _roles == null || _roles.Length == 0
+                || Array.Exists(_roles, role => typeof(User).GetProperty(role)?.GetValue(user) is bool granted && granted);
         }
         public string[] roles { get { return _roles; } set { _roles = value; } }
+        public new string[] Roles { get { return _roles; } set { _roles = value; } }
         protected override void HandleUnauthorizedRequest(HttpActionContext actionContext)
         {
             //如果未授权

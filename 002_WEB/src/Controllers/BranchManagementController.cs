@@ -1,8 +1,8 @@
+using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
-using 隧道施工人员安全管理系统_WEB_.DataBaseAssisstance;
-using 隧道施工人员安全管理系统_WEB_.ServiceAssistance;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -25,7 +25,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
 
             // Add and Change bind the same BranchData body.
-            return null;
+            bool ok = new BranchModel().BranchAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 删除部门
@@ -38,7 +39,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
             // Delete keys on an id alone, through GeneralIdDeleteClass.
-            return null;
+            bool ok = new BranchModel().BranchRemove(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -50,7 +52,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Query()
         {
-            return null;
+            bool ok = new BranchModel().BranchQuery(out List<BranchDataInfo> BranchDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = BranchDataInfo });
         }
 
         /// <summary>
@@ -63,7 +66,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Change([FromBody] BranchData RequestObj)
         {
-            return null;
+            bool ok = new BranchModel().BranchChange(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
     }
 }

@@ -1,6 +1,5 @@
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
-using 隧道施工人员安全管理系统_WEB_.Database.Tabels;
 using log4net;
 using Newtonsoft.Json;
 using System.Web;

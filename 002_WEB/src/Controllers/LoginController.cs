@@ -1,7 +1,6 @@
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
-using 隧道施工人员安全管理系统_WEB_.ConfigInit;
-using 隧道施工人员安全管理系统_WEB_.RedisModel;
 using System;
+using System.Linq;
 using System.Web.Http;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
@@ -15,7 +14,20 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Login"), HttpPost]
         public IHttpActionResult Login([FromBody] LoginRequest loginRequest)
         {
-            return null;
+            User user = UserAuth.UserList.Find(u => u.UserName == loginRequest.UserName);
+            if (user == null || user.PassWord != loginRequest.Password)
+            {
+                return Json(new TokenInfo { Ret = 1, Message = "用户名或密码错误" });
+            }
+            string token = Guid.NewGuid().ToString("N");
+            UserAuth.TokenList[token] = new AuthInfo
+            {
+                UserName = user.UserName,
+                Roles = typeof(User).GetProperties().Where(p => p.PropertyType == typeof(bool) && (bool)p.GetValue(user)).Select(p => p.Name).ToList(),
+                IsAdmin = user.AdminRole,
+                ExpiryDateTime = DateTime.Now.AddHours(24)
+            };
+            return Json(new TokenInfo { Ret = 0, Token = token, Message = "登录成功" });
         }
     }
     /// <summary>

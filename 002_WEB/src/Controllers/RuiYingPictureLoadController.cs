@@ -1,8 +1,6 @@
 using 隧道施工人员安全管理系统_WEB_.Data;
-using 隧道施工人员安全管理系统_WEB_.ITest;
 using System.Net.Http;
 using System.Web.Http;
-using 隧道施工人员安全管理系统_WEB_.Log;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {

@@ -1,6 +1,5 @@
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
-using 隧道施工人员安全管理系统_WEB_.DataBaseAssisstance;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {

@@ -1,7 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
-using 隧道施工人员安全管理系统_WEB_.DataBaseAssisstance;
-using 隧道施工人员安全管理系统_WEB_.ServiceAssistance;
+using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -21,7 +24,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Query()
         {
-            return null;
+            bool ok = new UserRolesModel().UserRolesQuery(out List<User> UserList, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = UserList });
         }
 
         /// <summary>
@@ -34,7 +38,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Delete()
         {
             // Delete binds no body, while Change and Add both bind UserApi.
-            return null;
+            string UserName = Request.GetQueryNameValuePairs().FirstOrDefault(p => p.Key == "UserName").Value;
+            bool ok = new UserRolesModel().UserRolesRemove(UserName, out string ErrMessage);
+            UserAuth.GetUserList(out _);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -48,7 +55,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Change([FromBody]  UserApi RequestObj)
         {
             // Change and Add share the UserApi body, so both routes accept the same request shape.
-            return null;
+            bool ok = new UserRolesModel().UserRolesChange(RequestObj.Data, out string ErrMessage);
+            UserAuth.GetUserList(out _);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 添加权限
@@ -60,7 +69,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Add")]
         public IHttpActionResult Add([FromBody] UserApi RequestObj)
         {
-            return null;
+            bool ok = new UserRolesModel().UserRolesAdd(RequestObj.Data, out string ErrMessage);
+            UserAuth.GetUserList(out _);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
     }
 }

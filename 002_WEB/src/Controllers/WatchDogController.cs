@@ -1,7 +1,6 @@
 using log4net;
 using System.Net.Http;
 using System.Web.Http;
-using 隧道施工人员安全管理系统_WEB_.MyJson;
 
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers

@@ -9,6 +9,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
     {
         public int RequestId { get; set; }
         public List<int> IdList { get; set; }
+        public int Id { get; set; }
+        /// <summary>
+        /// 删除部门时为 "0"：先检查部门下是否还有人员
+        /// </summary>
+        public string Input { get; set; }
+        /// <summary>
+        /// 删除部门时接收其人员的部门名称
+        /// </summary>
+        public string Description { get; set; }
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using 隧道施工人员安全管理系统_WEB_.DatabaseManager.ORM.Info;
 
 namespace 隧道施工人员安全管理系统_WEB_.Data
 {

@@ -22,7 +22,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             // No in-memory copy is kept for branches; only the table is written.
             MySqlCommand command = new MySqlCommand("INSERT INTO `branch`(`Id`, `Name`) VALUES (@Id,@Name);");
             command.Parameters.Add("@Id", MySqlDbType.Int32).Value = UniqueGenerator.GenerateUniqueIntId();
-            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Name == null ? "" : RequestObj.Name;
+            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Data.Name == null ? "" : RequestObj.Data.Name;
             if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
                             command.Parameters.ToArray()) <= 0)
             {
@@ -151,15 +151,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         {
             ErrMessage = "";
             MySqlCommand command = new MySqlCommand("SELECT `Name` FROM `branch` WHERE `Id` =@Id;");
-            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Id;
+            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Data.Id;
             // The old name must be read before the UPDATE, because members are found by it
             // afterwards.
             string OldName = SQLHelper.ExecuteScalar(SystemConfig.Instance().DBCon, command.CommandText, command.Parameters.ToArray()).ToString();
 
             command = new MySqlCommand("UPDATE `branch` SET `Name` = @Name WHERE `Id` = @Id;");
-            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Id;
+            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Data.Id;
             // A null name is stored as "", and members are renamed to "" as well.
-            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Name == null ? "" : RequestObj.Name;
+            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Data.Name == null ? "" : RequestObj.Data.Name;
 
             if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
                             command.Parameters.ToArray()) <= 0)
@@ -172,7 +172,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             // so a failure between them leaves members under the old name.
             command = new MySqlCommand("UPDATE `work` SET `Branch` = @Name WHERE `Branch` = @OldName;");
             command.Parameters.Add("@OldName", MySqlDbType.VarString).Value = OldName;
-            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Name == null ? "" : RequestObj.Name;
+            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Data.Name == null ? "" : RequestObj.Data.Name;
             SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText, command.Parameters.ToArray());
 
 
@@ -180,7 +180,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
 
             command = new MySqlCommand("UPDATE `Personnel` SET `Branch` = @Name WHERE `Branch` =@OldName;");
             command.Parameters.Add("@OldName", MySqlDbType.VarString).Value = OldName;
-            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Name == null ? "" : RequestObj.Name;
+            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Data.Name == null ? "" : RequestObj.Data.Name;
             SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText, command.Parameters.ToArray());
             return true;
         }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using MySql.Data.MySqlClient;
 using Dapper;
-using static 隧道施工人员安全管理系统_WEB_.Data.Constants;
 using System.Data.SqlTypes;
 
 namespace 隧道施工人员安全管理系统_WEB_.Models

@@ -1,12 +1,9 @@
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
-using 隧道施工人员安全管理系统_WEB_.APIModel;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.PlatformApi;
-using 隧道施工人员安全管理系统_WEB_.PlatformApi.HttpModel;
 using 隧道施工人员安全管理系统_WEB_.Services;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
-using 隧道施工人员安全管理系统_WEB_.Util;
 
 namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
 {

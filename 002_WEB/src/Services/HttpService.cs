@@ -1,16 +1,11 @@
-using obsaro;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Net.Http;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using System.Web.Http;
-using System.Web.Http.Cors;
 using System.Web.Http.SelfHost;
 using System.Web.SessionState;
-using TouchSocket.Core;
-using TouchSocket.Http;
-using TouchSocket.Sockets;
 using 隧道施工人员安全管理系统_WEB_.PlatformApi;
 
 namespace 隧道施工人员安全管理系统_WEB_.Services
@@ -24,15 +19,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Services
         {
             Port = port;
 
-            var config = new HttpSelfHostConfiguration($"http://*:{Port}");
+            var config = new HttpSelfHostConfiguration($"http://0.0.0.0:{Port}");
 
             config.MaxConcurrentRequests = 3000; // 最大请求数量
             config.MaxBufferSize = 10 * 1024 * 1024; // 最大请求正文的大小
-            config.ReceiveTimeout = TimeSpan.FromMinutes(1); // 最大接收时长
-            config.SendTimeout = TimeSpan.FromMinutes(1);
             config.MaxReceivedMessageSize = 10 * 1024 * 1024;
             config.TransferMode = TransferMode.Buffered;
 
+            config.MapHttpAttributeRoutes();
             config.Routes.MapHttpRoute("API", "api/{controller}/{action}/{id}", new { id = RouteParameter.Optional });
 
             CorsHandle.EnableCors(config, "*", "*", "*", "*");

@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using 隧道施工人员安全管理系统_WEB_.Codes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 
 namespace 隧道施工人员安全管理系统_WEB_.Statistics

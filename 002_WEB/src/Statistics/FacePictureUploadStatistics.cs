@@ -1,4 +1,3 @@
-using 隧道施工人员安全管理系统_WEB_.Codes;
 
 namespace 隧道施工人员安全管理系统_WEB_.Statistics
 {

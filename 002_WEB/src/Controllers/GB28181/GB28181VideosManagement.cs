@@ -3,10 +3,7 @@ using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Web.Http;
-using TouchSocket.Core;
-using TouchSocket.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
-using 隧道施工人员安全管理系统_WEB_.Common;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
 

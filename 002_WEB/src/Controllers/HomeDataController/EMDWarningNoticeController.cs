@@ -1,8 +1,5 @@
 using System.Net.Http;
 using System.Web.Http;
-using TouchSocket.Core;
-using TouchSocket.Http;
-using 隧道施工人员安全管理系统_WEB_.Common;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
 using MySql.Data.MySqlClient;

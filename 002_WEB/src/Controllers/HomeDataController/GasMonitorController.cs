@@ -1,6 +1,5 @@
 using Dapper;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
-using 隧道施工人员安全管理系统_WEB_.MySql_DB;
 using System.Web.Http;
 namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
 {

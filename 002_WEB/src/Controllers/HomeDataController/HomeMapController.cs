@@ -1,10 +1,6 @@
 using Dapper;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
-using 隧道施工人员安全管理系统_WEB_.BLL;
 using 隧道施工人员安全管理系统_WEB_.Data;
-using 隧道施工人员安全管理系统_WEB_.Log;
-using 隧道施工人员安全管理系统_WEB_.MySql_DB;
-using 隧道施工人员安全管理系统_WEB_.RedisModel;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web.Http;

@@ -3,11 +3,7 @@ using System.Web.Http;
 using Dapper;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
-using TouchSocket.Core;
-using TouchSocket.Http;
-using TouchSocket.Sockets;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
-using 隧道施工人员安全管理系统_WEB_.Common;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
 

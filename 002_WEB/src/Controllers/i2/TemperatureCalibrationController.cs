@@ -1,6 +1,4 @@
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
-using 隧道施工人员安全管理系统_WEB_.EFContext.BuMenContext;
-using 隧道施工人员安全管理系统_WEB_.MyHelpTools;
 using System.Web;
 using System.Web.Http;
 
