@@ -21,6 +21,9 @@ fi
 # 2. Services the tests need
 # 002_WEB: MariaDB on 127.0.0.1 with lower_case_table_names=1; database and user as in
 # 002_WEB/App.config (DBCon), schema from 002_WEB/tunnel_safety.sql, made anew on every run.
+if mariadb-admin -uroot ping >/dev/null 2>&1 && [ "$(mariadb -uroot -N -e 'SELECT @@lower_case_table_names')" != 1 ]; then
+  mariadb-admin -uroot shutdown   # started without lower_case_table_names=1 (e.g. by the package): restart below
+fi
 if ! mariadb-admin -uroot ping >/dev/null 2>&1; then
   mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
   [ -d /var/lib/mysql/mysql ] || mariadb-install-db --user=mysql >/dev/null
