@@ -35,6 +35,7 @@ namespace Web.Tests
             Http = new HttpService(Port);
             Http.StartHttpServer().Wait();
             Client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{Port}/") };
+            Client.DefaultRequestHeaders.ExpectContinue = false;
             AdminToken = (string)Login("admin", "admin123")["Token"];
         }
 
