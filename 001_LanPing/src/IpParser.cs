@@ -48,8 +48,9 @@ namespace LanPing
                     continue;
                 }
                 // The dash test runs before the slash test, so a token with both is handled as a
-                // range. A dash at index 0 is not a range, and the token goes to AddOne.
-                if (raw.IndexOfAny(Dashes) > 0)  // 区间, 带横线
+                // range. A dash at index 0 is not a range, and a host name with a dash (my-pc) is
+                // not either: both go to AddOne.
+                if (raw.IndexOfAny(Dashes) > 0 && !IsHostName(raw))  // 区间, 带横线
                 {
                     AddRange(result, seen, raw);
                 }

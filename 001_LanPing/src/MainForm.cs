@@ -130,16 +130,15 @@ namespace LanPing
             // ------ 网络模块回调：完成事件 ------
             _engine.Completed += OnEngineCompleted;
 
-            // ------ 定时器：界面刷新（500ms）与速率采样（1s）------
+            // ------ 定时器：界面刷新（500ms）；速率只由引擎自己的定时器采样 ------
             _uiTimer = new Timer();
-            // These are Windows Forms timers, so RefreshDisplay and SampleRates run on the UI
-            // thread between other UI events. The table is therefore updated on the UI thread.
+            // These are Windows Forms timers, so RefreshDisplay runs on the UI thread between
+            // other UI events. The table is therefore updated on the UI thread.
             _uiTimer.Interval = 500;
             _uiTimer.Tick += delegate { RefreshDisplay(); };
 
             _sampleTimer = new Timer();
             _sampleTimer.Interval = 1000;
-            _sampleTimer.Tick += delegate { _engine.SampleRates(); };
 
             ShowLocalHint();
             SetRunningState(false);
@@ -1170,6 +1169,7 @@ namespace LanPing
                 return;
             }
 
+            _stopping = false;
             SetRunningState(true);
             _uiTimer.Start();
             _sampleTimer.Start();
@@ -1188,24 +1188,23 @@ namespace LanPing
 
         private void StopTest()
         {
-            // _stopping is true only while this method runs. OnEngineCompleted's queued callback
-            // checks it, and OnStopClick still lets a stop through while it is set.
+            // _stopping stays true until the next start. OnEngineCompleted's queued callback runs
+            // after this method returns and checks it, and OnStopClick still lets a stop through
+            // while it is set.
             _stopping = true;
             _btnStop.Enabled = false;
             _lblSummary.Text = "正在停止…";
-            // The order matters: stop the engine, stop both timers, take one last rate sample,
-            // then read Targets. That way the final refresh shows the finished numbers and no tick
-            // runs between them.
+            // The order matters: stop the engine, stop both timers, then read Targets. That way
+            // the final refresh shows the finished numbers, with the rates of the last engine
+            // tick, and no tick runs between them.
             _engine.Stop(true);
             _uiTimer.Stop();
             _sampleTimer.Stop();
-            _engine.SampleRates();
             // RefreshDisplay pulls Targets only while the engine is running, so the final list has
             // to be copied here before the refresh.
             _current = _engine.Targets;
             RefreshDisplay();
             SetRunningState(false);
-            _stopping = false;
             long sent, recv, lost, errors;
             double rate, elapsed;
             _engine.GetTotals(out sent, out recv, out lost, out errors, out rate, out elapsed);
@@ -1234,7 +1233,6 @@ namespace LanPing
                     if (_stopping) { return; }
                     _uiTimer.Stop();
                     _sampleTimer.Stop();
-                    _engine.SampleRates();
                     _current = _engine.Targets;
                     RefreshDisplay();
                     SetRunningState(false);

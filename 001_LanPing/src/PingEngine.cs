@@ -475,9 +475,9 @@ namespace LanPing
                 foreach (Thread t in _threads)
                 {
                     if (t == null) continue;
-                    // The wait allows one in-flight send to reach its timeout, plus a sleep slice.
-                    // With a 1000 ms timeout each thread gets up to 3000 ms.
-                    try { t.Join(Math.Max(3000, _timeoutMs + 2000)); }
+                    // The wait lets the in-flight probe finish (a TCP probe can take 16 × 250 ms),
+                    // so no worker outlives the stop and Completed has fired when this returns.
+                    try { t.Join(); }
                     catch (Exception) { }
                 }
                 _threads = null;
