@@ -55,20 +55,24 @@ namespace LanPing.Tests
                 Click(f, "OnCopyClick");
                 Assert.Contains("127.0.0.1\t正常\t", Clipboard.GetText());
 
-                // The save dialog gets a path in a fresh folder; the "open folder?" box is closed.
+                // The save dialog opens on the desktop folder, here a fresh one, and is accepted
+                // with the offered file name; the "open folder?" box is closed.
                 string dir = Path.Combine(Path.GetTempPath(), "lanping-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(dir);
-                string csv = Path.Combine(dir, "r.csv");
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", dir);
+                int ticks = 0;
                 var answer = new System.Windows.Forms.Timer { Interval = 200 };
-                answer.Tick += delegate { AnswerDialogs(f, csv); };
+                answer.Tick += delegate { AnswerDialogs(f, ++ticks > 25); };
                 answer.Start();
                 Click(f, "OnExportClick");
                 answer.Stop();
-                string text = File.ReadAllText(csv);
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", null);
+                string[] saved = Directory.GetFiles(dir, "*.csv");
+                string text = saved.Length == 1 ? File.ReadAllText(saved[0]) : "";
                 Directory.Delete(dir, true);
                 Assert.Contains("总发送,", text);
                 Assert.Contains("\n127.0.0.1,正常,", text);
-                Assert.Equal("结果已保存到：" + csv, Summary(f));
+                Assert.Equal("结果已保存到：" + saved[0], Summary(f));
 
                 Click(f, "OnClearClick");
                 Assert.Equal(0, Field<DataTable>(f, "_table").Rows.Count);
@@ -76,32 +80,17 @@ namespace LanPing.Tests
             }
         }
 
-        static void AnswerDialogs(MainForm main, string path)
+        // Answers the topmost dialog: the save dialog is accepted, any other box is closed.
+        static void AnswerDialogs(MainForm main, bool giveUp)
         {
+            Form top = null;
             foreach (Form open in Application.OpenForms)
-            {
-                if (open == main) continue;
-                if (open.GetType().Name == "DialogForm")
-                {
-                    foreach (Control c in All(open))
-                        if (c is ComboBox && c.Text.EndsWith(".csv")) c.Text = path;
-                    ((Button)open.AcceptButton).PerformClick();
-                }
-                else
-                {
-                    open.Close();
-                }
-                return;
-            }
-        }
-
-        static System.Collections.Generic.IEnumerable<Control> All(Control root)
-        {
-            foreach (Control c in root.Controls)
-            {
-                yield return c;
-                foreach (Control d in All(c)) yield return d;
-            }
+                if (open != main) top = open;
+            if (top == null) return;
+            if (top.GetType().Name == "DialogForm" && !giveUp)
+                top.BeginInvoke((MethodInvoker)((Button)top.AcceptButton).PerformClick);
+            else
+                top.Close();
         }
 
         [Fact]

@@ -76,11 +76,11 @@ namespace LanPing.Tests
             try
             {
                 string output;
-                Assert.Equal(0, Run(false, "-arpcheck 127.0.0.1 127.0.0.2 -x 127.0.0.3", out output));
+                Assert.Equal(0, Run(false, "-arpcheck 127.0.0.1 127.77.0.2 -x 127.0.0.3", out output));
                 string text = Read("LanPingTool.arpcheck.txt");
                 Assert.Contains("127.0.0.1  ARP -> 未查到", text);
                 Assert.Contains("127.0.0.1  TCP -> 在线, ", text);
-                Assert.Contains("127.0.0.2  TCP -> 无开放端口", text);
+                Assert.Contains("127.77.0.2  TCP -> 无开放端口", text);
                 Assert.DoesNotContain("127.0.0.3", text);
             }
             finally { listener.Stop(); }
