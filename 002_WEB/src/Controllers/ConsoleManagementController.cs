@@ -1,5 +1,6 @@
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 using log4net;
 using Newtonsoft.Json;
 using System.Web;
@@ -21,7 +22,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
     [Route("GetOnNotice")]
     public IHttpActionResult GetOnNotice([FromBody] GeneralParameterlessRequest RequestObj)
     {
-      return null;
+      return Json(new ResponsesData { RequestId = RequestObj?.RequestId ?? 0, Code = 0, Message = "", Data = ConsoleStatistics.GetNoticeSuccessDevice() });
     }
 
     /// <summary>
@@ -32,7 +33,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
     [Route("SetNotice")]
     public IHttpActionResult SetNotice([FromBody] NoticeInfoData RequestObj)
     {
-      return null;
+      if (RequestObj == null || !ConsoleStatistics.SetNotice(RequestObj.SelectDevice, (byte)RequestObj.SelectType, (byte)RequestObj.SelectMode, RequestObj.SelectTime))
+      {
+        return Json(new ResponsesData { RequestId = RequestObj?.RequestId ?? 0, Code = 1, Message = "未选择设备" });
+      }
+      return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = 0, Message = "" });
     }
 
 
@@ -41,7 +46,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
     [Route("ClearNotice")]
     public IHttpActionResult ClearNotice([FromBody] GeneralIdDeleteClass RequestObj)
     {
-      return null;
+      if (RequestObj == null || !ConsoleStatistics.ClearNotice(RequestObj.IdList))
+      {
+        return Json(new ResponsesData { RequestId = RequestObj?.RequestId ?? 0, Code = 1, Message = "未选择设备" });
+      }
+      return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = 0, Message = "" });
     }
 
     [ApiAuthorize(roles = new string[] { "AdminRole" })]
@@ -49,7 +58,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
     [Route("SetKeyAlarm")]
     public IHttpActionResult SetKeyAlarm([FromBody] KeyAlarmInfoData RequestObj)
     {
-      return null;
+      if (RequestObj?.SelectGroup == null || RequestObj.SelectGroup.Count == 0)
+      {
+        return Json(new ResponsesData { RequestId = RequestObj?.RequestId ?? 0, Code = 1, Message = "未选择分组" });
+      }
+      KeyAlarmStatistics.SetKeyAlarm(RequestObj.SelectGroup, RequestObj.AlarmCount, RequestObj.AlarmText);
+      return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = 0, Message = "", Data = KeyAlarmStatistics.KeyAlarmControlData[KeyAlarmStatistics.SequenceId] });
     }
 
     /// <summary>
@@ -60,7 +74,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
     [HttpPost]
     public IHttpActionResult StopKeyAlarm([FromBody] KeyAlarmInfoData RequestObj)
     {
-      return null;
+      if (RequestObj?.SelectGroup == null || RequestObj.SelectGroup.Count == 0)
+      {
+        return Json(new ResponsesData { RequestId = RequestObj?.RequestId ?? 0, Code = 1, Message = "未选择分组" });
+      }
+      KeyAlarmStatistics.StopKeyAlarm(RequestObj.SelectGroup);
+      return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = 0, Message = "", Data = KeyAlarmStatistics.StopKeyAlarmControlData[KeyAlarmStatistics.SequenceId] });
     }
   }
 }

@@ -1,5 +1,9 @@
+using System.Linq;
+using System.Net.Http;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
+using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -18,7 +22,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("GetMachineCode")]
         public IHttpActionResult GetMachineCode()
         {
-            return null;
+            return Json(new ResponsesData { Code = 0, Message = "", Data = MachineCode.GetMachineCodeString() });
         }
 
         /// <summary>
@@ -29,7 +33,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Activetion")]
         public IHttpActionResult Activetion()
         {
-            return null;
+            var query = Request.GetQueryNameValuePairs();
+            string machine_code = query.FirstOrDefault(q => q.Key == "machine_code").Value ?? "";
+            string cdk = query.FirstOrDefault(q => q.Key == "cdk").Value ?? "";
+            bool ok = SystemActivetion.CDKActivetion(machine_code, cdk, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage });
         }
     }
 }

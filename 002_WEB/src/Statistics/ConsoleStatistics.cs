@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Management;
 using System.Timers;
 using 隧道施工人员安全管理系统_WEB_.Data;
@@ -6,8 +7,8 @@ using 隧道施工人员安全管理系统_WEB_.Data;
 namespace 隧道施工人员安全管理系统_WEB_.Statistics
 {
     /// <summary>
-    /// Notice state is static and shared. NoticeDeviceList is a plain List, so concurrent changes
-    /// from the timer and API threads are not synchronised by the list itself.
+    /// Notice state is static and shared. NoticeDeviceList is replaced, never changed in place,
+    /// so the timer and API threads each see a whole list.
     /// </summary>
     public static class ConsoleStatistics
     {
@@ -25,6 +26,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// 记录循环器
         /// </summary>
         static System.Timers.Timer NoticeTimer = new System.Timers.Timer(5000);     
+
+        static ConsoleStatistics()
+        {
+            NoticeTimer.Elapsed += NoticeTimerCall;
+        }
 
         /// <summary>
         /// 通知类型参数
@@ -46,8 +52,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static bool SetNotice(List<int> id,byte type,byte mode,int time)
         {
-            // Always returns true, whatever ids, type, mode or time are given, including an empty
-            // id list.
+            if (id == null || id.Count == 0)
+            {
+                return false;
+            }
+            NoticeType = type;
+            NoticeMode = mode;
+            NoticeTime = time;
+            NoticeDeviceList = new List<int>(id);
+            NoticeTimer.Start();
             return true;
         }
 
@@ -57,7 +70,16 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <param name="id">设备id</param>
         public static bool ClearNotice(List<int> id)
         {
-            // Always returns true, including for an empty or null id list.
+            if (id == null)
+            {
+                return false;
+            }
+            NoticeDeviceList = NoticeDeviceList.Where(d => !id.Contains(d)).ToList();
+            if (NoticeDeviceList.Count == 0)
+            {
+                NoticeTimer.Stop();
+                NoticeTime = 0;
+            }
             return true;
         }
 
@@ -66,7 +88,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// </summary>
         private static void NoticeTimerCall(object sender, ElapsedEventArgs e)
         {
-
+            NoticeTime -= (int)(NoticeTimer.Interval / 1000);
+            if (NoticeTime <= 0)
+            {
+                NoticeTimer.Stop();
+                NoticeTime = 0;
+                NoticeDeviceList = new List<int>();
+            }
         }
 
         #region 大屏获取通知成功设备的数据
@@ -76,8 +104,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static GetOnNoticeInfoData GetNoticeSuccessDevice()
         {
-            // Callers receive null here and must handle it before reading the data.
-            return null;
+            return new GetOnNoticeInfoData
+            {
+                SuccessDeviceList = new List<int>(NoticeDeviceList),
+                ErrorDeviceList = new List<int>()
+            };
         }
         #endregion
     }

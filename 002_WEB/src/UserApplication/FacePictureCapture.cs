@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Runtime.CompilerServices;
 
 namespace 隧道施工人员安全管理系统_WEB_.UserApplication
@@ -15,8 +17,39 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
         public static bool Save(string base64Str, out string uuid, out string ErrMessage)
         {
             uuid = string.Empty;
+            byte[] bytes;
+            try
+            {
+                bytes = Convert.FromBase64String(base64Str ?? string.Empty);
+            }
+            catch (FormatException)
+            {
+                ErrMessage = "图片不是有效的base64";
+                return false;
+            }
+            if (bytes.Length == 0)
+            {
+                ErrMessage = "图片为空";
+                return false;
+            }
+            Directory.CreateDirectory(Folder);
+            uuid = Guid.NewGuid().ToString("N");
+            File.WriteAllBytes(GetPath(uuid), bytes);
             ErrMessage = string.Empty;
             return true;
+        }
+
+        /// <summary>
+        /// 抓拍图片文件夹
+        /// </summary>
+        public const string Folder = "FacePictureCapture";
+
+        /// <summary>
+        /// 图片标识对应的文件
+        /// </summary>
+        public static string GetPath(string uuid)
+        {
+            return $"{Folder}/{uuid}.jpg";
         }
 
         /// <summary>
