@@ -38,3 +38,11 @@ CREATE TABLE IF NOT EXISTS `Personnel` (
   `PositionCategory` INT NOT NULL DEFAULT 0,
   `Branch` VARCHAR(64) NOT NULL DEFAULT ''
 ) DEFAULT CHARSET=utf8mb4;
+
+-- settings document: the WebConfig JSON text and the user who saved it (ConfigSettingModel; one row)
+CREATE TABLE IF NOT EXISTS `configsetting` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `ConfigText` LONGTEXT NOT NULL,
+  `UserName` VARCHAR(64) NOT NULL DEFAULT '',
+  `UpdateTime` DATETIME NOT NULL
+) DEFAULT CHARSET=utf8mb4;
