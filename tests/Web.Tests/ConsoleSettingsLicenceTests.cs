@@ -47,11 +47,11 @@ namespace Web.Tests
             Assert.Equal(0, (int)web.Post("apis/ConsoleManagement/ClearNotice", new { RequestId = 4, IdList = new[] { 3 } }).Body["Code"]);
             Assert.Equal(new[] { 5 }, Devices(web.Post("apis/ConsoleManagement/GetOnNotice", new { RequestId = 5 }).Body));
 
-            // A 5 s notice ends at the first tick of the 5 s timer.
-            web.Post("apis/ConsoleManagement/SetNotice", new { RequestId = 6, SelectDevice = new[] { 7 }, SelectType = 1, SelectMode = 1, SelectTime = 5 });
+            // A 10 s notice ends at the second tick of the 5 s timer.
+            web.Post("apis/ConsoleManagement/SetNotice", new { RequestId = 6, SelectDevice = new[] { 7 }, SelectType = 1, SelectMode = 1, SelectTime = 10 });
             Assert.Equal(new[] { 7 }, Devices(web.Post("apis/ConsoleManagement/GetOnNotice", new { RequestId = 7 }).Body));
             int[] left = null;
-            for (int i = 0; i < 30 && left?.Length != 0; i++)
+            for (int i = 0; i < 60 && left?.Length != 0; i++)
             {
                 Thread.Sleep(500);
                 left = Devices(web.Post("apis/ConsoleManagement/GetOnNotice", new { RequestId = 8 }).Body);
@@ -151,6 +151,7 @@ namespace Web.Tests
             Assert.Equal(2, (long)list["Data"][0]["Size"]);
 
             Assert.Equal(1, (int)Send(HttpMethod.Get, "FileService/GetFileList?Group=nogroup")["Code"]);
+            Assert.Equal(1, (int)Send(HttpMethod.Get, "FileService/GetFileList?Group=..")["Code"]);
         }
 
         [Fact]

@@ -26,7 +26,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
             string group = Path.GetFileName(FileService?.Group ?? "");
             string folder = Path.Combine(ConfigurationManager.AppSettings["FileServicePath"] ?? "", group);
-            if (group == "" || !Directory.Exists(folder))
+            if (group.Trim('.') == "" || !Directory.Exists(folder))
             {
                 return Content<object>(HttpStatusCode.OK, new ResponsesData { RequestId = FileService?.RequestId ?? 0, Code = 1, Message = "分组不存在" });
             }

@@ -60,6 +60,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             NoticeMode = mode;
             NoticeTime = time;
             NoticeDeviceList = new List<int>(id);
+            // Restarted, so the new notice's time counts from now.
+            NoticeTimer.Stop();
             NoticeTimer.Start();
             return true;
         }
