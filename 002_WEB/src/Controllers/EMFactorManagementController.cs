@@ -1,6 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -16,7 +20,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Add([FromBody] EMFactorData RequestObj)
         {
-            return null;
+            bool Result = new EMFactorModel().EMFactorAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("Delete")]
@@ -24,7 +29,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = new EMFactorModel().EMFactorRemove(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -35,7 +41,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Query()
         {
-            return null;
+            // The device Ip comes from the query string (?Ip=...), since Query binds no body.
+            string Ip = Request.GetQueryNameValuePairs().FirstOrDefault(e => e.Key == "Ip").Value;
+            bool Result = new EMFactorModel().EMFactorQuery(Ip, out List<EMFactorDataInfo> EMFactorDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = 0, Code = Result ? 0 : 1, Message = ErrMessage, Data = EMFactorDataInfo });
         }
 
         [Route("Change")]
@@ -43,7 +52,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Change([FromBody] EMFactorData RequestObj)
         {
-            return null;
+            bool Result = new EMFactorModel().EMDeviceChange(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
     }
 }

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -16,7 +18,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Add([FromBody] FaceDeviceData RequestObj)
         {
-            return null;
+            bool Result = new FaceDeviceModel().FaceDeviceAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("Delete")]
@@ -24,7 +27,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = new FaceDeviceModel().FaceDeviceRemove(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("Query")]
@@ -32,7 +36,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Query()
         {
-            return null;
+            bool Result = new FaceDeviceModel().FaceDeviceQuery(out List<FaceDeviceDataInfo> FaceDeviceDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = 0, Code = Result ? 0 : 1, Message = ErrMessage, Data = FaceDeviceDataInfo });
         }
 
         [Route("Change")]
@@ -40,7 +45,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Change([FromBody] FaceDeviceData RequestObj)
         {
-            return null;
+            bool Result = new FaceDeviceModel().FaceDeviceChange(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>

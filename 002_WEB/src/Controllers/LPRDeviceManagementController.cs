@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -16,7 +19,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Add([FromBody] LPRDeviceData RequestObj)
         {
-            return null;
+            bool Result = new LPRDeviceModel().LPRDeviceAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("Delete")]
@@ -24,7 +28,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = new LPRDeviceModel().LPRDeviceRemove(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -35,7 +40,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Query()
         {
-            return null;
+            bool Result = new LPRDeviceModel().LPRDeviceQuery(out List<LPRDeviceDataInfo> LPRDeviceDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = 0, Code = Result ? 0 : 1, Message = ErrMessage, Data = LPRDeviceDataInfo });
         }
 
         [Route("Change")]
@@ -43,7 +49,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Change([FromBody] LPRDeviceData RequestObj)
         {
-            return null;
+            bool Result = new LPRDeviceModel().LPRDeviceChange(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -54,7 +61,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Reload([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            // Cars have no device connection of their own; reloading re-reads the car statistics.
+            CarStatistics.Init(out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = 0, Message = ErrMessage });
         }
     }
 }

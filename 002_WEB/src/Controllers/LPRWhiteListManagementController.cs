@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -19,7 +22,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Add([FromBody] LPRWhiteListData RequestObj)
         {
-            return null;
+            bool Result = new LPRWhiteListModel().LPRWhiteListAdd(RequestObj, out string ErrMessage);
+            if (Result)
+            {
+                CarStatistics.UpdateLPRWhiteList();
+            }
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("Delete")]
@@ -27,7 +35,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = new LPRWhiteListModel().LPRWhiteListRemove(RequestObj, out string ErrMessage);
+            if (Result)
+            {
+                CarStatistics.UpdateLPRWhiteList();
+            }
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("Query")]
@@ -35,7 +48,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Query()
         {
-            return null;
+            bool Result = new LPRWhiteListModel().LPRWhiteListQuery(out List<LPRWhiteListDataInfo> LPRWhiteListDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = 0, Code = Result ? 0 : 1, Message = ErrMessage, Data = LPRWhiteListDataInfo });
         }
 
         [Route("Change")]
@@ -43,7 +57,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Change([FromBody] LPRWhiteListData RequestObj)
         {
-            return null;
+            bool Result = new LPRWhiteListModel().LPRWhiteListChange(RequestObj, out string ErrMessage);
+            if (Result)
+            {
+                CarStatistics.UpdateLPRWhiteList();
+            }
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
     }
 }

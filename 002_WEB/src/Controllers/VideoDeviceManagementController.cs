@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
@@ -22,10 +24,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
         public IHttpActionResult Add([FromBody] VideoDeviceData RequestObj)
         {
-
-
             // Add binds VideoDeviceData. Delete keys on an id alone, through GeneralIdDeleteClass.
-            return null;
+            bool Result = new VideoDeviceModel().VideoDeviceAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 删除视频设备
@@ -37,7 +38,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Delete")]
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = new VideoDeviceModel().VideoDeviceRemove(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -49,7 +51,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Query")]
         public IHttpActionResult Query()
         {
-            return null;
+            bool Result = new VideoDeviceModel().VideoDeviceQuery(out List<VideoDeviceDataInfo> VideoDeviceDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = 0, Code = Result ? 0 : 1, Message = ErrMessage, Data = VideoDeviceDataInfo });
         }
 
         /// <summary>

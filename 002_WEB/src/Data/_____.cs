@@ -1,4 +1,9 @@
+<<<<<<< HEAD
 using System;
+=======
+﻿using System;
+using 隧道施工人员安全管理系统_WEB_.DatabaseManager.ORM.Info;
+>>>>>>> 233bbec (002_WEB: registries of environment monitors, factors, face devices, plate cameras, plate white list, video devices)
 
 namespace 隧道施工人员安全管理系统_WEB_.Data
 {
@@ -863,6 +868,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
                 timeSync = value;
             }
         }
+        /// <summary>
+        /// 设备序列号
+        /// </summary>
+        public string SerialNo { get; set; }
+        /// <summary>
+        /// 设备类型
+        /// </summary>
+        public string Type { get; set; }
     }
     #endregion
     #region 远程访问响应信息类--人脸设备--下发人员

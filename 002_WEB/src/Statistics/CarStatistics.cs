@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using 隧道施工人员安全管理系统_WEB_.Codes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.Statistics
 {
@@ -36,7 +37,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// </summary>
         public static void UpdateLPRWhiteList()
         {
-
+            if (!new LPRWhiteListModel().LPRWhiteListQuery(out var List, out _))
+            {
+                return;
+            }
+            LPRWhiteList.Clear();
+            foreach (LPRWhiteListDataInfo ii in List)
+            {
+                LPRWhiteList[ii.PlateNumber] = ii;
+            }
         }
         #endregion
 
@@ -48,6 +57,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static void Init(out string ErrMessage)
         {
+            UpdateLPRWhiteList();
 
             // ErrMessage always carries the reload-success text, so callers cannot tell a failed
             // init from this value alone.
