@@ -1,0 +1,10 @@
+namespace 隧道施工人员安全管理系统_WEB_.Codes
+{
+    /// <summary>
+    /// Fixed reply texts, written from their callers (CarStatistics.Init).
+    /// </summary>
+    public static class ConfigHelper
+    {
+        public const string 重载成功 = "重载成功";
+    }
+}
