@@ -1,9 +1,4 @@
-<<<<<<< HEAD
 using System;
-=======
-﻿using System;
-using 隧道施工人员安全管理系统_WEB_.DatabaseManager.ORM.Info;
->>>>>>> 233bbec (002_WEB: registries of environment monitors, factors, face devices, plate cameras, plate white list, video devices)
 
 namespace 隧道施工人员安全管理系统_WEB_.Data
 {
