@@ -1,6 +1,11 @@
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -22,7 +27,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Add([FromBody] SafeDistanceSectionData RequestObj)
         {
             // Add and Change bind the same SafeDistanceSectionData body, so both accept one shape.
-            return null;
+            bool ok = new SafeDistanceSectionModel().SafeDistanceSectionAdd(RequestObj, out string ErrMessage);
+            if (ok)
+                SafeDistanceStatistics.Init();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 删除安全距离
@@ -35,7 +43,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
             // Delete keys on an id alone, through GeneralIdDeleteClass.
-            return null;
+            bool ok = new SafeDistanceSectionModel().SafeDistanceSectionRemove(RequestObj, out string ErrMessage);
+            if (ok)
+                SafeDistanceStatistics.Init();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 查询所有的距离
@@ -46,7 +57,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole", "ReadRole" })]
         public IHttpActionResult Query()
         {
-            return null;
+            int.TryParse(Request.GetQueryNameValuePairs().FirstOrDefault(p => p.Key == "BaseId").Value, out int BaseId);
+            bool ok = new SafeDistanceSectionModel().SafeDistanceSectionQuery(BaseId, out List<SafeDistanceSectionDataInfo> list, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = list });
         }
         /// <summary>
         /// 修改安全距离
@@ -58,9 +71,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Change")]
         public IHttpActionResult Change([FromBody] SafeDistanceSectionData RequestObj)
         {
-
-
-            return null;
+            bool ok = new SafeDistanceSectionModel().SafeDistanceChange(RequestObj, out string ErrMessage);
+            if (ok)
+                SafeDistanceStatistics.Init();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -73,7 +87,17 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult GetSafeDistance()
         {
             // GetSafeDistance binds no body parameter and lists the same roles as Query.
-            return null;
+            // Each current section as one item: Area is its start-end range, Base its distance,
+            // Anchor1 its warning distance.
+            List<GeneralSafaDistanceData> list = SafeDistanceStatistics.SafeDistanceSectionList.Select(s => new GeneralSafaDistanceData
+            {
+                Id = s.Id,
+                Name = s.SectionName,
+                Area = $"{s.SectionStartLocation}-{s.SectionEndLocation}",
+                Base = s.SectionDistance,
+                Anchor1 = s.SectionWarnDistance,
+            }).ToList();
+            return Json(new ResponsesData { Code = 0, Message = "", Data = list });
         }
 
 

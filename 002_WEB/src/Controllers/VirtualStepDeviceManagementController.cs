@@ -1,6 +1,9 @@
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using System.Collections.Generic;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -23,7 +26,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
             // Add and Change bind the same VirtualStepDeviceData body, so both routes accept one
             // shape.
-            return null;
+            bool ok = new VirtualStepDeviceModel().VirtualStepDeviceAdd(RequestObj, out string ErrMessage);
+            if (ok)
+                SafeDistanceStatistics.Init();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 删除虚拟挡位设备
@@ -36,7 +42,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
             // Delete keys on an id alone, through GeneralIdDeleteClass.
-            return null;
+            bool ok = new VirtualStepDeviceModel().VirtualStepDeviceRemove(RequestObj, out string ErrMessage);
+            if (ok)
+                SafeDistanceStatistics.Init();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 查询
@@ -48,7 +57,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Query()
         {
             // Query binds no body.
-            return null;
+            bool ok = new VirtualStepDeviceModel().VirtualStepDeviceQuery(out List<VirtualStepDeviceDataInfo> list, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = list });
         }
         /// <summary>
         /// 修改
@@ -60,7 +70,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Change([FromBody] VirtualStepDeviceData RequestObj)
         {
-            return null;
+            bool ok = new VirtualStepDeviceModel().VirtualStepDeviceChange(RequestObj, out string ErrMessage);
+            if (ok)
+                SafeDistanceStatistics.Init();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
 
         }
