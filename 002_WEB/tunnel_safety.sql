@@ -119,3 +119,86 @@ CREATE TABLE IF NOT EXISTS `videodevice` (
   `RtspUrl` VARCHAR(512) NOT NULL DEFAULT '',
   `VideoUrl` VARCHAR(512) NOT NULL DEFAULT ''
 ) DEFAULT CHARSET=utf8mb4;
+
+-- Positioning devices, step devices, virtual step devices, positions (job titles), safe-distance sections
+CREATE TABLE IF NOT EXISTS `pointingdevice` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `CDkey` VARCHAR(255) NOT NULL DEFAULT '',
+  `State` VARCHAR(64) NOT NULL DEFAULT '',
+  `Name` VARCHAR(255) NOT NULL DEFAULT '',
+  `Version` VARCHAR(64) NOT NULL DEFAULT '',
+  `Area` VARCHAR(255) NOT NULL DEFAULT '',
+  `AppendArea` VARCHAR(255) NOT NULL DEFAULT '',
+  `Ip` VARCHAR(64) NOT NULL DEFAULT '',
+  `Port` INT NOT NULL DEFAULT 0,
+  `Location` FLOAT NOT NULL DEFAULT 0,
+  `CoordinateX` FLOAT NOT NULL DEFAULT 0,
+  `CoordinateY` FLOAT NOT NULL DEFAULT 0,
+  `CoordinateZ` FLOAT NOT NULL DEFAULT 0,
+  `Subdomain` VARCHAR(255) NOT NULL DEFAULT '',
+  `Entrance` TINYINT(1) NOT NULL DEFAULT 0,
+  `Export` TINYINT(1) NOT NULL DEFAULT 0,
+  `RanDomDis` INT NOT NULL DEFAULT 0,
+  `RefAnchor` INT NOT NULL DEFAULT 0,
+  `RefAnchorLocation` FLOAT NOT NULL DEFAULT 0,
+  `TunnelLengthAnchor` INT NOT NULL DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `stepdevice` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `CDkey` VARCHAR(255) NOT NULL DEFAULT '',
+  `Name` VARCHAR(255) NOT NULL DEFAULT '',
+  `State` VARCHAR(64) NOT NULL DEFAULT '',
+  `Area` VARCHAR(255) NOT NULL DEFAULT '',
+  `Location` FLOAT NOT NULL DEFAULT 0,
+  `Ip` VARCHAR(64) NOT NULL DEFAULT '',
+  `Port` INT NOT NULL DEFAULT 0,
+  `Version` VARCHAR(64) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;
+
+-- Read by SafeDistanceStatistics.Init (ExeDapper.SubnauticSearch, by column name)
+CREATE TABLE IF NOT EXISTS `virtualstepdevice` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `Name` VARCHAR(255) NOT NULL DEFAULT '',
+  `State` VARCHAR(64) NOT NULL DEFAULT '',
+  `Area` VARCHAR(255) NOT NULL DEFAULT '',
+  `Location` FLOAT NOT NULL DEFAULT 0,
+  `CoordinateX` FLOAT NOT NULL DEFAULT 0,
+  `CoordinateY` FLOAT NOT NULL DEFAULT 0,
+  `CoordinateZ` FLOAT NOT NULL DEFAULT 0,
+  `Subdomain` VARCHAR(255) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `position` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `Name` VARCHAR(255) NOT NULL DEFAULT '',
+  `SuperiorBranch` VARCHAR(255) NOT NULL DEFAULT '',
+  `TimeOut` INT NOT NULL DEFAULT 0,
+  `Icon` MEDIUMTEXT NOT NULL
+) DEFAULT CHARSET=utf8mb4;
+
+-- Read by SafeDistanceStatistics.Init (ExeDapper.SubnauticSearch, by column name)
+CREATE TABLE IF NOT EXISTS `safedistancesection` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `BaseId` INT NOT NULL DEFAULT 0,
+  `SectionStartCardId` INT NOT NULL DEFAULT 0,
+  `SectionEndCardId` INT NOT NULL DEFAULT 0,
+  `SectionStartLocation` FLOAT NOT NULL DEFAULT 0,
+  `SectionEndLocation` FLOAT NOT NULL DEFAULT 0,
+  `SectionWarnDistance` FLOAT NOT NULL DEFAULT 0,
+  `SectionName` VARCHAR(255) NOT NULL DEFAULT '',
+  `SectionEndName` VARCHAR(255) NOT NULL DEFAULT '',
+  `SectionDistance` FLOAT NOT NULL DEFAULT 0,
+  `SurroundingRock` VARCHAR(255) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;
+
+-- ExeDapper.SAFETY_WARNING_LEVEL_TABLE, used by SafeDistanceStatistics.Update
+CREATE TABLE IF NOT EXISTS `safetywarninglevel` (
+  `id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `Area` VARCHAR(255) NOT NULL DEFAULT '',
+  `MinDistance` FLOAT NOT NULL DEFAULT 0,
+  `MaxDistance` FLOAT NOT NULL DEFAULT 0,
+  `AlarmDistance` FLOAT NOT NULL DEFAULT 0,
+  `State` VARCHAR(64) NOT NULL DEFAULT '',
+  `SubtunnelName` VARCHAR(255) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;

@@ -6,6 +6,7 @@ using 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice;
 using System.Configuration;
 using System.Threading;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 
@@ -42,6 +43,7 @@ namespace 隧道施工人员安全管理系统_WEB_
             LogReadThread = true;
             new Thread(ReadLogText) { IsBackground = true }.Start();
             UserAuth.Init();
+            SafeDistanceStatistics.Init();
             InitHttpService();
         }
 
