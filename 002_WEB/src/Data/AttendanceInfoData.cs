@@ -31,6 +31,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
     /// </summary>
     public class PersonEnterCountInfo
     {
+        public int CardId { get; set; }
+
         public int Count { get; set; }
 
         public DateTime Time { get; set; }

@@ -27,5 +27,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public string Area { get => area; set => area = value; }
         public string Picture { get => picture; set => picture = value; }
         public bool Warning { get => warning; set => warning = value; }
+        /// <summary>
+        /// Cached small picture of a pass (PersonsStatistics): its size, picture id and base64.
+        /// </summary>
+        public string Size { get; set; }
+        public string Uuid { get; set; }
+        public string _16x20Base64 { get; set; }
     }
 }

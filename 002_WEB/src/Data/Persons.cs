@@ -30,5 +30,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public string Picture { get; set; }
         public bool SignIn { get; set; }
         public string Message { get; set; }
+        /// <summary>
+        /// Members PersonsStatistics reads: contact (ContactWay), subdomain, duty state
+        /// ("在岗", "下岗"), class type and emergency time.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public string Phone => ContactWay;
+        public string Subdomain { get; set; }
+        public string State { get; set; }
+        public int StaffClassType { get; set; }
+        public int EmergencyTime { get; set; }
     }
 }

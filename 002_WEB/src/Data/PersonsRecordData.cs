@@ -1,3 +1,5 @@
+using System;
+
 namespace 隧道施工人员安全管理系统_WEB_.Data
 {
     /// <summary>
@@ -7,7 +9,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
     {
         /// <summary>
         /// Attendance record with the person's card, position in the tunnel, capture device and
-        /// picture. Time is kept as a string, so its format depends on whoever fills it.
+        /// picture. Time is the moment of the pass (PersonsStatistics.PersonsRecord).
         /// </summary>
         private int id;
         private int cardId;
@@ -17,7 +19,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         private string subdomain;
         private string direction;
         private string deviceName;
-        private string time;
+        private DateTime time;
         private string picture;
         private string branch;
         private string position;
@@ -33,7 +35,19 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public string Subdomain { get => subdomain; set => subdomain = value; }
         public string Direction { get => direction; set => direction = value; }
         public string DeviceName { get => deviceName; set => deviceName = value; }
-        public string Time { get => time; set => time = value; }
+        public DateTime Time { get => time; set => time = value; }
+        /// <summary>
+        /// Members PersonsStatistics sets on a pass: safe-distance device area, record type,
+        /// distances, photo and the card's connect time.
+        /// </summary>
+        public string Subtunnel { get; set; }
+        public int Type { get; set; }
+        public float AlarmDistance { get; set; }
+        public float MinDistance { get; set; }
+        public string PicturesBase64 { get; set; }
+        public FaceRecordPictrueApiData StrangerFaceRecordPictrueApiData { get; set; }
+        public FaceRecordPictrueApiData FaceRecordPictrueApiData { get; set; }
+        public DateTime ConnectTime { get; set; }
         public string Picture { get => picture; set => picture = value; }
         public string Branch { get => branch; set => branch = value; }
         public string Position { get => position; set => position = value; }

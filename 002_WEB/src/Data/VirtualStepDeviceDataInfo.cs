@@ -15,6 +15,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public float CoordinateY { get; set; }
         public float CoordinateZ { get; set; }
         public string Subdomain { get; set; }
+        /// <summary>
+        /// Members PersonsStatistics reads: start distance of the area, its minimum, safe-distance
+        /// area and alarm distance.
+        /// </summary>
+        public float Distance { get; set; }
+        public float MinDistance { get; set; }
+        public string Subtunnel { get; set; }
+        public float AlarmDistance { get; set; }
 
     }
 }

@@ -11,5 +11,15 @@ namespace 隧道施工人员安全管理系统_WEB_.DataProcessing
         {
             LogHelper.Info(message);
         }
+
+        public static void Debug(string message)
+        {
+            LogHelper.Info(message);
+        }
+
+        public static void Error(object message)
+        {
+            LogHelper.Error(message.ToString());
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Configuration;
 using MySql.Data.MySqlClient;
 using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 
@@ -29,5 +30,22 @@ namespace 隧道施工人员安全管理系统_WEB_.DataProcessing
                 }
             }
         }
+
+        /// <summary>
+        /// 人员最短再入间隔（秒），0 不限（设置 PersonsEnterIntervalTime）
+        /// </summary>
+        public static int PersonsEnterIntervalTime = int.Parse(ConfigurationManager.AppSettings["PersonsEnterIntervalTime"] ?? "0");
+        /// <summary>
+        /// 是否启用单日入次数限制（设置 PersonsEnterCountRule）
+        /// </summary>
+        public static bool 是否启用总人数限制规则 = ConfigurationManager.AppSettings["PersonsEnterCountRule"] == "true";
+        /// <summary>
+        /// 单日最高入出次数（设置 PersonsDayMaxCount）
+        /// </summary>
+        public static int 单日最高总人数 = int.Parse(ConfigurationManager.AppSettings["PersonsDayMaxCount"] ?? "0");
+        /// <summary>
+        /// 是否启用单日出次数限制（设置 PersonsExportCountRule）
+        /// </summary>
+        public static bool 是否启用人员出限制规则 = ConfigurationManager.AppSettings["PersonsExportCountRule"] == "true";
     }
 }

@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.DataProcessing;
-using 隧道施工人员安全管理系统_WEB_.Services.CarService;
 
 namespace 隧道施工人员安全管理系统_WEB_.Statistics
 {
@@ -517,9 +516,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                     }
                 }
             }
-            // An unseen card gets a blank entry. For a known card, Position is reset to the mapped
-            // Distance.
-            OnlinePeopleInfo OnlinePeopleInfo = OnlinePeople.AddOrUpdate(CardId, new OnlinePeopleInfo { }, (key, oldValue) =>
+            // An unseen card gets an entry for the person. For a known card, Position is reset to
+            // the mapped Distance.
+            OnlinePeopleInfo OnlinePeopleInfo = OnlinePeople.AddOrUpdate(CardId, new OnlinePeopleInfo { CardId = CardId, Name = persons_item.Name, Branch = persons_item.Branch, Area = Area, Subdomain = persons_item.Subdomain, DeviceName = DeviceName, EnterTime = DateTime.Now }, (key, oldValue) =>
             {
                 oldValue.Change = Distance - (float)oldValue.Position;
                 oldValue.Position = Distance;
@@ -647,13 +646,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             PersonsRecordData new_b = new PersonsRecordData
             {
                 CardId = CardId,
-                People_Name = Name,
-                Locate = Distance,
+                Name = Name,
+                Distance = Distance,
                 Area = Area,
                 Subdomain = Subdomain,
-                SubtunnelName = DeviceName,
-                Entranceguarddirection = Direction,
-                PicturesUuid = PictureUuid,
+                DeviceName = DeviceName,
+                Direction = Direction,
+                Picture = PictureUuid,
                 Time = Time
             };
             PersonsRecordData.Add(new_b);
@@ -877,13 +876,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         public static void PersonExport(int CardId, float Distance, string Area, string DeviceName, string PictureUuid, bool Export, bool Rule, string ExportType = "定位")
         {
             // Export true writes "OUT" and sets Entrance false. An unseen card is registered as
-            // online with a blank entry. The distance is recorded relative to LocationDeviation.
+            // online with an entry for the person. The distance is recorded relative to LocationDeviation.
             if (!PersonsList.TryGetValue(CardId, out PersonsInfo persons_item))
             {
                 mylog.Info($"人员出入,人员不存在 卡片编号：{CardId} 区域:{Area} 设备名:{DeviceName} 卡片距离:{Distance}");
                 return;
             }
-            var OP = OnlinePeople.AddOrUpdate(CardId, new OnlinePeopleInfo(), (key, oldValue) =>
+            var OP = OnlinePeople.AddOrUpdate(CardId, new OnlinePeopleInfo { CardId = CardId, Name = persons_item.Name, Branch = persons_item.Branch, Area = Area, Subdomain = persons_item.Subdomain, DeviceName = DeviceName, EnterTime = DateTime.Now }, (key, oldValue) =>
             {
                 oldValue.Change = Distance - (float)oldValue.Position;
                 oldValue.Position = Distance;
