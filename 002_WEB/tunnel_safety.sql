@@ -118,6 +118,46 @@ CREATE TABLE IF NOT EXISTS `videodevice` (
   `Platform` VARCHAR(64) NOT NULL DEFAULT '',
   `RtspUrl` VARCHAR(512) NOT NULL DEFAULT '',
   `VideoUrl` VARCHAR(512) NOT NULL DEFAULT ''
+-- persons and cars on site (PersonsStatistics, CarStatistics, SysInit.HistorySync; ExeDapper)
+-- person access records (WorkerALLInfo: the record's JSON), read as the view PersonsAccessRecord
+CREATE TABLE IF NOT EXISTS `personsaccessrecords` (
+  `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `WorkerALLInfo` TEXT,
+  `CameraType` VARCHAR(64) NOT NULL DEFAULT '',
+  `CameraID` VARCHAR(64) NOT NULL DEFAULT '',
+  `SnapTime` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `GateNo` VARCHAR(64) NOT NULL DEFAULT '',
+  `Direction` VARCHAR(16) NOT NULL DEFAULT '',
+  `State` VARCHAR(64) NOT NULL DEFAULT '',
+  `Flag` INT NULL DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+CREATE OR REPLACE VIEW `PersonsAccessRecord` AS SELECT * FROM `personsaccessrecords`;
+
+-- car access records (CarAccessRecordBasic: the record's JSON)
+CREATE TABLE IF NOT EXISTS `CarsAccessRecord` (
+  `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `CarAccessRecordBasic` TEXT,
+  `CameraType` VARCHAR(64) NOT NULL DEFAULT '',
+  `CameraID` VARCHAR(64) NOT NULL DEFAULT '',
+  `SnapTime` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `GateNo` VARCHAR(64) NOT NULL DEFAULT '',
+  `CarOutput` VARCHAR(16) NOT NULL DEFAULT '',
+  `Flag` INT NULL DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+-- online persons saved for the next start (Info: the OnlinePeopleInfo JSON)
+CREATE TABLE IF NOT EXISTS `onlinepersons` (
+  `CardId` INT NOT NULL PRIMARY KEY,
+  `Info` LONGTEXT NOT NULL
+) DEFAULT CHARSET=utf8mb4;
+
+-- day counts of entrances (IN) and exits (OUT) per card
+CREATE TABLE IF NOT EXISTS `personentercount` (
+  `CardId` INT NOT NULL,
+  `Direction` VARCHAR(8) NOT NULL,
+  `Count` INT NOT NULL DEFAULT 0,
+  `Time` DATETIME NOT NULL,
+  PRIMARY KEY (`CardId`, `Direction`)
 ) DEFAULT CHARSET=utf8mb4;
 
 -- Positioning devices, step devices, virtual step devices, positions (job titles), safe-distance sections

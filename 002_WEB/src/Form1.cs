@@ -44,6 +44,10 @@ namespace 隧道施工人员安全管理系统_WEB_
             new Thread(ReadLogText) { IsBackground = true }.Start();
             UserAuth.Init();
             SafeDistanceStatistics.Init();
+            PersonsStatistics.Init(out string PersonsInitMessage);
+            LogHelper.Info(PersonsInitMessage);
+            CarStatistics.Init(out _);
+            new SysInit().ConfigInit();
             InitHttpService();
         }
 

@@ -9,6 +9,9 @@ using log4net.Core;
 using 隧道施工人员安全管理系统_WEB_.Services;
 using System.Net.Sockets;
 using System.Timers;
+using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.DataProcessing;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 using Microsoft.Win32;
 
@@ -32,6 +35,14 @@ namespace 隧道施工人员安全管理系统_WEB_
 
         public void ConfigInit()
         {
+            // access records, online persons and day counts go to the database every 5 s
+            HistoryDataSaveTimer = new System.Timers.Timer(5000);
+            HistoryDataSaveTimer.Elapsed += HistoryDataSaveCall;
+            HistoryDataSaveTimer.Start();
+            // stay times and class time-outs of the online persons every minute
+            PersonsTimeOutExitTimer = new System.Timers.Timer(60000);
+            PersonsTimeOutExitTimer.Elapsed += PersonsTimeOutCall;
+            PersonsTimeOutExitTimer.Start();
         }
 
         /// <summary>
@@ -41,6 +52,7 @@ namespace 隧道施工人员安全管理系统_WEB_
         private void HistoryDataSaveCall(Object source, ElapsedEventArgs e)
 
         {
+            HistorySync();
         }
 
         private void LedDataSaveCall(Object source, ElapsedEventArgs e)
@@ -56,7 +68,8 @@ namespace 隧道施工人员安全管理系统_WEB_
 
         private void PersonsTimeOutCall(Object source, ElapsedEventArgs e)
         {
-
+            PersonsStatistics.UpdateOnlinePersonsStayTime();
+            PersonsStatistics.PersonsTimeOutExit();
         }
 
 
@@ -70,7 +83,22 @@ namespace 隧道施工人员安全管理系统_WEB_
         /// </summary>
         public void HistorySync()
         {
-
+            // Person access records (the last 15 stay in PersonsRecordData15) and car access
+            // records go to their tables; then the online list and the day counts are saved.
+            while (PersonsStatistics.PersonsRecordData.TryTake(out PersonsRecordData record))
+            {
+                ExeDapper.AddPersonsAccessRecord(record);
+                PersonsStatistics.PersonsRecordData15.Enqueue(record);
+                while (PersonsStatistics.PersonsRecordData15.Count > 15 && PersonsStatistics.PersonsRecordData15.TryDequeue(out _))
+                {
+                }
+            }
+            while (CarStatistics.CarsRecordData.TryTake(out CarsRecordData car))
+            {
+                ExeDapper.AddCarsAccessRecord(car);
+            }
+            ExeDapper.SaveOnlinePersons(PersonsStatistics.OnlinePeople.Values);
+            ExeDapper.SavePersonEnterCount(PersonsStatistics.PersonEnterCountData.Values, PersonsStatistics.PersonExportCountData.Values);
         }
     }
 

@@ -160,7 +160,7 @@ namespace 隧道施工人员安全管理系统_WEB_.DataProcessing
         }
 
         /// <summary>
-        /// 写入一条人员出入记录（PersonsAccessRecord 表，WorkerALLInfo 为记录的 JSON）
+        /// 写入一条人员出入记录（personsaccessrecords 表，视图 PersonsAccessRecord，WorkerALLInfo 为记录的 JSON）
         /// </summary>
         public static bool AddPersonsAccessRecord(PersonsRecordData data)
         {
@@ -168,11 +168,10 @@ namespace 隧道施工人员安全管理系统_WEB_.DataProcessing
             {
                 using (MySqlConnection conn = new MySqlConnection(SystemConfig.Instance().DBCon))
                 {
-                    conn.Execute("INSERT INTO `PersonsAccessRecord`(`Id`, `WorkerALLInfo`, `CameraType`, `CameraID`, `SnapTime`, `GateNo`, `Direction`, `State`, `Flag`) " +
-                        "VALUES (@Id, @WorkerALLInfo, @CameraType, @CameraID, @SnapTime, @GateNo, @Direction, @State, 0);",
+                    conn.Execute("INSERT INTO `personsaccessrecords`(`WorkerALLInfo`, `CameraType`, `CameraID`, `SnapTime`, `GateNo`, `Direction`, `State`, `Flag`) " +
+                        "VALUES (@WorkerALLInfo, @CameraType, @CameraID, @SnapTime, @GateNo, @Direction, @State, 0);",
                         new
                         {
-                            Id = UniqueGenerator.GenerateUniqueIntId(),
                             WorkerALLInfo = JsonConvert.SerializeObject(data),
                             CameraType = data.Area,
                             CameraID = data.Picture,
@@ -187,6 +186,36 @@ namespace 隧道施工人员安全管理系统_WEB_.DataProcessing
             catch (Exception ex)
             {
                 LogHelper.Error("ExeDapper.AddPersonsAccessRecord", ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 写入一条车辆出入记录（CarsAccessRecord 表，CarAccessRecordBasic 为记录的 JSON）
+        /// </summary>
+        public static bool AddCarsAccessRecord(CarsRecordData data)
+        {
+            try
+            {
+                using (MySqlConnection conn = new MySqlConnection(SystemConfig.Instance().DBCon))
+                {
+                    conn.Execute("INSERT INTO `CarsAccessRecord`(`CarAccessRecordBasic`, `CameraType`, `CameraID`, `SnapTime`, `GateNo`, `CarOutput`, `Flag`) " +
+                        "VALUES (@CarAccessRecordBasic, @CameraType, @CameraID, @SnapTime, @GateNo, @CarOutput, 0);",
+                        new
+                        {
+                            CarAccessRecordBasic = JsonConvert.SerializeObject(data),
+                            data.CameraType,
+                            data.CameraID,
+                            data.SnapTime,
+                            data.GateNo,
+                            CarOutput = data.Output
+                        });
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("ExeDapper.AddCarsAccessRecord", ex);
                 return false;
             }
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using 隧道施工人员安全管理系统_WEB_.Codes;
 using 隧道施工人员安全管理系统_WEB_.Data;
@@ -72,7 +73,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <param name="PlateNumber"></param>
         public static void CarManualExport(string PlateNumber)
         {
-            
+            if (OnlineCar.TryRemove(PlateNumber, out OnlineCarInfo car))
+            {
+                CarsRecord(PlateNumber, car.Name, car.Area, "", car.DeviceName, "OUT", "");
+            }
         }
         #endregion
 
@@ -87,7 +91,28 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <param name="Direction">出入状态</param>
         public static void CarEntranceExport(string PlateNumber, string Area, float Distance, string DeviceName, string Direction, string PictureUuid)
         {
-
+            // Only white-listed plates are recorded. "IN" puts the car on the online list, any
+            // other direction takes it off.
+            if (!CheckCarExists(PlateNumber, out LPRWhiteListDataInfo info))
+            {
+                return;
+            }
+            if (Direction == "IN")
+            {
+                OnlineCar[PlateNumber] = new OnlineCarInfo
+                {
+                    PlateNumber = PlateNumber,
+                    Name = info.Name,
+                    Area = Area,
+                    DeviceName = DeviceName,
+                    Updatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
+                };
+            }
+            else
+            {
+                OnlineCar.TryRemove(PlateNumber, out _);
+            }
+            CarsRecord(PlateNumber, info.Name, Area, "", DeviceName, Direction, PictureUuid);
         }
         #endregion
 
@@ -99,7 +124,22 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <param name="Area"></param>
         private static void CarsRecord(string PlateNumber, string Name, string Area, string Subdomain, string DeviceName, string Direction, string PictureUuid)
         {
-
+            // CarsRecordData is written to the database by SysInit.HistorySync; the last 5 stay
+            // in CarRecordData5.
+            CarsRecordData record = new CarsRecordData
+            {
+                PlateNumber = PlateNumber,
+                CameraType = Area,
+                CameraID = PictureUuid,
+                SnapTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                GateNo = DeviceName,
+                Output = Direction
+            };
+            CarsRecordData.Add(record);
+            CarRecordData5.Enqueue(record);
+            while (CarRecordData5.Count > 5 && CarRecordData5.TryDequeue(out _))
+            {
+            }
         }
         #endregion
 
@@ -112,10 +152,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static bool CheckCarExists(string PlateNumber, out LPRWhiteListDataInfo LPRWhiteListDataInfo)
         {
-            // The out value is null while the method still returns true, so callers must
-            // null-check LPRWhiteListDataInfo before using it.
             LPRWhiteListDataInfo = null;
-            return true;
+            return PlateNumber != null && LPRWhiteList.TryGetValue(PlateNumber, out LPRWhiteListDataInfo);
         }
         #endregion
 
@@ -127,8 +165,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static bool CheckCarOnline(string PlateNumber)
         {
-            // Returns true for every plate, including null or empty ones.
-            return true;
+            return PlateNumber != null && OnlineCar.ContainsKey(PlateNumber);
         }
         #endregion
 

@@ -490,6 +490,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 return;
             }
             Distance = MaxAreaLocation(Area, Distance);
+            // The position before this pass, for the equal-distance check below.
+            float? LastPosition = OnlinePeople.TryGetValue(CardId, out var last) ? last.Position : null;
             // Setting Position first for a known card keeps the cast to float in the AddOrUpdate
             // below from meeting a null Position.
             if (OnlinePeople.ContainsKey(CardId))
@@ -525,7 +527,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 return oldValue;
             });
             mylog.Debug($"{persons_item.Name} 卡号:{CardId} {OnlinePeopleInfo.Change} = {Distance} - {OnlinePeopleInfo.Position}");
-            if (Distance == OnlinePeopleInfo.Position)//直接距离相等
+            if (Distance == LastPosition)//直接距离相等
             {
                 return;
             }
@@ -884,7 +886,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             }
             var OP = OnlinePeople.AddOrUpdate(CardId, new OnlinePeopleInfo { CardId = CardId, Name = persons_item.Name, Branch = persons_item.Branch, Area = Area, Subdomain = persons_item.Subdomain, DeviceName = DeviceName, EnterTime = DateTime.Now }, (key, oldValue) =>
             {
-                oldValue.Change = Distance - (float)oldValue.Position;
+                oldValue.Change = Distance - (oldValue.Position ?? Distance);
                 oldValue.Position = Distance;
                 return oldValue;
             });

@@ -1,6 +1,10 @@
 using Dapper;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
+using Newtonsoft.Json;
+using System;
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web.Http;
@@ -27,7 +31,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("QueryOnlinePersons"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryOnlinePersons()
         {
-            return null;
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = JsonConvert.SerializeObject(PersonsStatistics.QueryPersonsList()) });
         }
         /// <summary>
         /// Manual entry and exit for persons and cars need AdminRole or PersonsRole. ReadRole
@@ -36,17 +40,51 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("ManualExport"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "PersonsRole" })]
         public IHttpActionResult ManualExport()
         {
-            return null;
+            int CardId = Request.QueryInt("CardId");
+            if (!PersonsStatistics.CheckPersonExists(CardId, out _))
+            {
+                return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERROTHER, Msg = "人员不存在" });
+            }
+            if (PersonsStatistics.CheckPersonExportCount(CardId))
+            {
+                return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERROTHER, Msg = "超过单日最高出次数" });
+            }
+            float.TryParse(Request.QueryValue("Distance"), out float Distance);
+            PersonsStatistics.PersonExport(CardId, Distance, Request.QueryValue("Area"), Request.QueryValue("DeviceName"), string.Empty, true, false, "手动");
+            PersonsStatistics.PersonExportCountData.AddOrUpdate(CardId, new PersonEnterCountInfo { CardId = CardId, Time = DateTime.Now, Count = 1 }, (key, oldValue) => { oldValue.Count++; return oldValue; });
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = "" });
         }
         [Route("CarManualExport"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "PersonsRole" })]
         public IHttpActionResult CarManualExport()
         {
-            return null;
+            string PlateNumber = Request.QueryValue("PlateNumber");
+            if (!CarStatistics.CheckCarOnline(PlateNumber))
+            {
+                return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERROTHER, Msg = "车辆不在洞内" });
+            }
+            CarStatistics.CarManualExport(PlateNumber);
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = "" });
         }
         [Route("ManualEntrancePerson"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "PersonsRole" })]
         public IHttpActionResult ManualEntrancePerson()
         {
-            return null;
+            int CardId = Request.QueryInt("CardId");
+            if (!PersonsStatistics.CheckPersonExists(CardId, out _))
+            {
+                return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERROTHER, Msg = "人员不存在" });
+            }
+            if (PersonsStatistics.CheckPersonEnterCount(CardId))
+            {
+                return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERROTHER, Msg = "超过单日最高入次数" });
+            }
+            if (!PersonsStatistics.CheckMinEntranceTime(CardId))
+            {
+                return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERROTHER, Msg = "未到最短再入时间" });
+            }
+            float.TryParse(Request.QueryValue("Distance"), out float Distance);
+            PersonsStatistics.PersonEntranceManual(CardId, Request.QueryValue("Area"), Request.QueryValue("DeviceName"), Distance);
+            PersonsStatistics.PersonEnterCountData.AddOrUpdate(CardId, new PersonEnterCountInfo { CardId = CardId, Time = DateTime.Now, Count = 1 }, (key, oldValue) => { oldValue.Count++; return oldValue; });
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = "" });
         }
         /// <summary>
         /// Clients call the URL spelled in the route, "ManualEntrancCar", not the method name.
@@ -56,7 +94,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         //手动车辆进洞
         public IHttpActionResult ManualEntranceCar()
         {
-            return null;
+            string PlateNumber = Request.QueryValue("PlateNumber");
+            if (!CarStatistics.CheckCarExists(PlateNumber, out _))
+            {
+                return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERROTHER, Msg = "车辆不在白名单" });
+            }
+            float.TryParse(Request.QueryValue("Distance"), out float Distance);
+            CarStatistics.CarEntranceExport(PlateNumber, Request.QueryValue("Area"), Distance, Request.QueryValue("DeviceName"), "IN", string.Empty);
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = "" });
         }
 
         [Route("QueryPointBase"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
@@ -88,7 +133,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("QueryOnlineCars"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryOnlineCars()
         {
-            return null;
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = JsonConvert.SerializeObject(CarStatistics.OnlineCar.Values.ToList()) });
         }
     }
 }

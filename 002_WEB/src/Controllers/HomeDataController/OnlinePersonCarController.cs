@@ -1,6 +1,8 @@
 using Dapper;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
+using System.Linq;
 using System.Web.Http;
 namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
 {
@@ -10,15 +12,25 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("QueryOnlinePersonsCarCount"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryOnlinePersonsCarCount()
         {
-            return null;
+            return Json(new OnlinePersonCarDataList
+            {
+                AllPersonsCount = PersonsStatistics.AllPersonsCount,
+                SignInPersonsCount = PersonsStatistics.SignInPersonsCount,
+                UnSignInPersonsCount = PersonsStatistics.UnSignInPersonsCount,
+                OnlinePersonsCount = GetOnlinePersonsCount(),
+                OnlineCarCount = GetOnlineCar()
+            });
         }
         private int GetOnlineCar()
         {
-            return 0;
+            return CarStatistics.OnlineCar.Count;
         }
+        /// <summary>
+        /// Online persons who are inside (last pass an entrance).
+        /// </summary>
         private int GetOnlinePersonsCount()
         {
-            return 0;
+            return PersonsStatistics.OnlinePeople.Values.Count(e => e.Entrance);
         }
     }
 
