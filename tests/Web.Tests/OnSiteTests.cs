@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using 隧道施工人员安全管理系统_WEB_;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
+
+namespace Web.Tests
+{
+    /// <summary>
+    /// Persons and cars on site (issue 10): manual entrance and exit, online lists, counts, the
+    /// access records that SysInit.HistorySync writes, and the start-up load.
+    /// </summary>
+    [Collection("Web")]
+    public class OnSiteTests
+    {
+        private readonly WebFixture web;
+        private static readonly Random random = new Random();
+
+        public OnSiteTests(WebFixture web)
+        {
+            this.web = web;
+        }
+
+        /// <summary>A person of the Personnel table, loaded into the persons list as at start-up.</summary>
+        private static int AddPerson(string name, string branch)
+        {
+            int card = random.Next(100000, 999999);
+            SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, "INSERT INTO `Personnel`(`Name`, `CardId`, `Branch`, `Position`) VALUES (@Name, @CardId, @Branch, '工人');",
+                new MySqlParameter("@Name", name), new MySqlParameter("@CardId", card), new MySqlParameter("@Branch", branch));
+            PersonsStatistics.UpdatePersonsList(out _);
+            return card;
+        }
+
+        /// <summary>HomeData action with query-string arguments; returns the ApiErrorClass reply.</summary>
+        private JObject Home(string action)
+        {
+            return web.Post("apis/HomeData/" + action).Body;
+        }
+
+        private static string[] Directions(int card)
+        {
+            DataTableOf("SELECT `Direction` FROM `PersonsAccessRecord` WHERE JSON_EXTRACT(`WorkerALLInfo`, '$.CardId') = @CardId ORDER BY `SnapTime`, `Id`;", card, out var rows);
+            return rows;
+        }
+
+        private static void DataTableOf(string sql, int card, out string[] rows)
+        {
+            SQLHelper.ExecuteDataTable(SystemConfig.Instance().DBCon, sql, out var table, new MySqlParameter("@CardId", card));
+            rows = table.Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToArray();
+        }
+
+        [Fact]
+        public void PersonsEnterAndExitChangeOnlineListCountsAndRecords()
+        {
+            string run = Guid.NewGuid().ToString("N").Substring(0, 6);
+            int a = AddPerson("甲" + run, "班" + run);
+            int b = AddPerson("乙" + run, "班" + run);
+
+            Assert.Equal(0, (int)Home($"ManualEntrancePerson?CardId={a}&Area=A1&DeviceName=门1&Distance=10")["ErrCode"]);
+            Assert.Equal(0, (int)Home($"ManualEntrancePerson?CardId={b}&Area=A1&DeviceName=门1&Distance=12")["ErrCode"]);
+            // unknown card, and a re-entry inside PersonsEnterIntervalTime (60 s), are refused
+            Assert.Equal("人员不存在", (string)Home("ManualEntrancePerson?CardId=1&Area=A1&DeviceName=门1&Distance=10")["Msg"]);
+            Assert.Equal("未到最短再入时间", (string)Home($"ManualEntrancePerson?CardId={a}&Area=A1&DeviceName=门1&Distance=30")["Msg"]);
+            Assert.Equal(0, (int)Home($"ManualExport?CardId={b}&Area=A1&DeviceName=门2&Distance=20")["ErrCode"]);
+
+            var online = JArray.Parse((string)Home("QueryOnlinePersons")["Msg"]);
+            Assert.True((bool)online.Single(p => (int)p["CardId"] == a)["Entrance"]);
+            Assert.False((bool)online.Single(p => (int)p["CardId"] == b)["Entrance"]);
+            Assert.Equal("甲" + run, (string)online.Single(p => (int)p["CardId"] == a)["Name"]);
+
+            var counts = web.Post("apis/HomeData/QueryOnlinePersonsCarCount").Body;
+            Assert.Equal(online.Count(p => (bool)p["Entrance"]), (int)counts["OnlinePersonsCount"]);
+            Assert.Equal(PersonsStatistics.PersonsList.Count, (int)counts["AllPersonsCount"]);
+
+            // the history save writes one access record per accepted pass
+            new SysInit().HistorySync();
+            Assert.Equal(new[] { "IN" }, Directions(a));
+            Assert.Equal(new[] { "IN", "OUT" }, Directions(b));
+        }
+
+        [Fact]
+        public void StartUpLoadsOnlinePersonsAndDayCountsSavedBefore()
+        {
+            string run = Guid.NewGuid().ToString("N").Substring(0, 6);
+            int a = AddPerson("丙" + run, "班" + run);
+            PersonsStatistics.PersonEntranceManual(a, "A2", "门3", 5);
+            PersonsStatistics.PersonEnterCountData[a] = new 隧道施工人员安全管理系统_WEB_.Data.PersonEnterCountInfo { CardId = a, Count = 3, Time = DateTime.Now };
+            new SysInit().HistorySync();
+
+            PersonsStatistics.OnlinePeople.Clear();
+            PersonsStatistics.PersonEnterCountData.Clear();
+            Assert.True(PersonsStatistics.Init(out _));
+            Assert.True(PersonsStatistics.OnlinePeople[a].Entrance);
+            Assert.Equal("A2", PersonsStatistics.OnlinePeople[a].Area);
+            Assert.Equal(3, PersonsStatistics.PersonEnterCountData[a].Count);
+        }
+    }
+}
