@@ -118,6 +118,8 @@ CREATE TABLE IF NOT EXISTS `videodevice` (
   `Platform` VARCHAR(64) NOT NULL DEFAULT '',
   `RtspUrl` VARCHAR(512) NOT NULL DEFAULT '',
   `VideoUrl` VARCHAR(512) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;
+
 -- persons and cars on site (PersonsStatistics, CarStatistics, SysInit.HistorySync; ExeDapper)
 -- person access records (WorkerALLInfo: the record's JSON), read as the view PersonsAccessRecord
 CREATE TABLE IF NOT EXISTS `personsaccessrecords` (

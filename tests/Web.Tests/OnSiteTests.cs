@@ -82,6 +82,26 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void OnlyWhiteListedCarsEnterAndManualExitTakesThemOff()
+        {
+            string plate = "渝A" + random.Next(10000, 99999);
+            Assert.Equal(0, (int)web.Post("apis/LPRWhiteManagement/Add", new { RequestId = 1, Data = new { PlateNumber = plate, Name = "运渣车" } }).Body["Code"]);
+
+            Assert.Equal(0, (int)Home($"ManualEntrancCar?PlateNumber={Uri.EscapeDataString(plate)}&Area=A1&DeviceName=车道1&Distance=0")["ErrCode"]);
+            Assert.Equal("车辆不在白名单", (string)Home("ManualEntrancCar?PlateNumber=X0000&Area=A1&DeviceName=车道1&Distance=0")["Msg"]);
+            var cars = JArray.Parse((string)Home("QueryOnlineCars")["Msg"]);
+            Assert.Equal("运渣车", (string)cars.Single(c => (string)c["PlateNumber"] == plate)["Name"]);
+
+            Assert.Equal(0, (int)Home($"CarManualExport?PlateNumber={Uri.EscapeDataString(plate)}")["ErrCode"]);
+            Assert.False(CarStatistics.CheckCarOnline(plate));
+
+            new SysInit().HistorySync();
+            SQLHelper.ExecuteDataTable(SystemConfig.Instance().DBCon, "SELECT `CarOutput` FROM `CarsAccessRecord` WHERE JSON_EXTRACT(`CarAccessRecordBasic`, '$.PlateNumber') = @Plate ORDER BY `SnapTime`, `Id`;",
+                out var table, new MySqlParameter("@Plate", plate));
+            Assert.Equal(new[] { "IN", "OUT" }, table.Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
+        }
+
+        [Fact]
         public void StartUpLoadsOnlinePersonsAndDayCountsSavedBefore()
         {
             string run = Guid.NewGuid().ToString("N").Substring(0, 6);
