@@ -9,6 +9,8 @@ using log4net.Core;
 using 隧道施工人员安全管理系统_WEB_.Services;
 using System.Net.Sockets;
 using System.Timers;
+using System.Collections.Generic;
+using System.Linq;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.DataProcessing;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
@@ -85,7 +87,12 @@ namespace 隧道施工人员安全管理系统_WEB_
         {
             // Person access records (the last 15 stay in PersonsRecordData15) and car access
             // records go to their tables; then the online list and the day counts are saved.
+            List<PersonsRecordData> records = new List<PersonsRecordData>();
             while (PersonsStatistics.PersonsRecordData.TryTake(out PersonsRecordData record))
+            {
+                records.Add(record);
+            }
+            foreach (PersonsRecordData record in records.OrderBy(e => e.Time))
             {
                 ExeDapper.AddPersonsAccessRecord(record);
                 PersonsStatistics.PersonsRecordData15.Enqueue(record);
@@ -93,7 +100,12 @@ namespace 隧道施工人员安全管理系统_WEB_
                 {
                 }
             }
+            List<CarsRecordData> cars = new List<CarsRecordData>();
             while (CarStatistics.CarsRecordData.TryTake(out CarsRecordData car))
+            {
+                cars.Add(car);
+            }
+            foreach (CarsRecordData car in cars.OrderBy(e => e.SnapTime))
             {
                 ExeDapper.AddCarsAccessRecord(car);
             }

@@ -131,7 +131,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 PlateNumber = PlateNumber,
                 CameraType = Area,
                 CameraID = PictureUuid,
-                SnapTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                SnapTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"),
                 GateNo = DeviceName,
                 Output = Direction
             };
