@@ -74,6 +74,8 @@ namespace Web.Tests
             var counts = web.Post("apis/HomeData/QueryOnlinePersonsCarCount").Body;
             Assert.Equal(online.Count(p => (bool)p["Entrance"]), (int)counts["OnlinePersonsCount"]);
             Assert.Equal(PersonsStatistics.PersonsList.Count, (int)counts["AllPersonsCount"]);
+            var states = web.Post("apis/PersonsManagement/GetPersonsCarCount", new { RequestId = 2 }).Body;
+            Assert.Equal(online.Count, (int)states["Data"]["AllCount"]);
 
             // the history save writes one access record per accepted pass
             new SysInit().HistorySync();
@@ -94,6 +96,8 @@ namespace Web.Tests
 
             Assert.Equal(0, (int)Home($"CarManualExport?PlateNumber={Uri.EscapeDataString(plate)}")["ErrCode"]);
             Assert.False(CarStatistics.CheckCarOnline(plate));
+            var recent = JArray.Parse((string)Home("QueryCarsThe5Record")["Msg"]);
+            Assert.Equal(new[] { "IN", "OUT" }, recent.Where(c => (string)c["PlateNumber"] == plate).Select(c => (string)c["Output"]));
 
             new SysInit().HistorySync();
             SQLHelper.ExecuteDataTable(SystemConfig.Instance().DBCon, "SELECT `CarOutput` FROM `CarsAccessRecord` WHERE JSON_EXTRACT(`CarAccessRecordBasic`, '$.PlateNumber') = @Plate ORDER BY `SnapTime`, `Id`;",

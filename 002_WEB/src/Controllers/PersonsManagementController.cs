@@ -83,7 +83,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult GetPersonsCarCount([FromBody] GeneralParameterlessRequest RequestObj)
         {
-            return null;
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = 0, Message = "", Data = Statistics.PersonsStatistics.GetPersonCarCount() });
         }
 
         [Route("PersonsSyncDb")]

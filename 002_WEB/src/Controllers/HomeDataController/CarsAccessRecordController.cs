@@ -18,7 +18,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("QueryCarsThe5Record"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryCarsThe5Record()
         {
-            return null;
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = Newtonsoft.Json.JsonConvert.SerializeObject(Statistics.CarStatistics.CarRecordData5.ToArray()) });
         }
 
         /// <summary>
