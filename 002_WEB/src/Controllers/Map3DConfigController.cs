@@ -1,8 +1,8 @@
+using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
-using 隧道施工人员安全管理系统_WEB_.DataBaseAssisstance;
-using 隧道施工人员安全管理系统_WEB_.ServiceAssistance;
+using 隧道施工人员安全管理系统_WEB_.Models;
 using Map3DConfig = 隧道施工人员安全管理系统_WEB_.Data.Map3DConfig;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
@@ -26,7 +26,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
             // RequestObj is Data.Map3DConfig, the type pinned by the using alias at the top of
             // this file.
-            return null;
+            bool ok = new Map3DConfigModel().Map3DConfigAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 删除
@@ -38,8 +39,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Delete")]
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
-
-            return null;
+            bool ok = new Map3DConfigModel().Map3DConfigRemove(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 查询
@@ -51,7 +52,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Query()
         {
             // Query is the only action here that lists ReadRole.
-            return null;
+            bool ok = new Map3DConfigModel().Map3DConfigQuery(out List<Map3DConfigInfo> Map3DConfigInfo, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = Map3DConfigInfo });
         }
 
     }

@@ -1,6 +1,12 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -23,8 +29,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
 
             // Add binds no body, unlike AddArea and AddSubdomain, which take AreaData and
-            // SubdomainData.
-            return null;
+            // SubdomainData: the raw body is the map configuration JSON.
+            string Data = Request.Content.ReadAsStringAsync().Result;
+            bool ok = new MapAreaModel().MapAreaAdd(Data, out string ErrMessage);
+            Reload();
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 查询所有区域
@@ -37,7 +46,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
             // The method is named Query, but its route is QueryArea, so there is no Query path
             // under this prefix.
-            return null;
+            bool ok = new MapAreaModel().AreaQuery(out List<AreaDataInfo> AreaDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = AreaDataInfo });
         }
 
         #region 区域业务
@@ -52,7 +62,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult AddArea([FromBody] AreaData RequestObj)
         {
             // AddArea and ChangeArea share the AreaData body.
-            return null;
+            bool ok = new MapAreaModel().AddArea(RequestObj, out string ErrMessage);
+            Reload();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 修改区域
@@ -64,7 +76,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("ChangeArea")]
         public IHttpActionResult ChangeArea([FromBody] AreaData RequestObj)
         {
-            return null;
+            bool ok = new MapAreaModel().ChangeArea(RequestObj, out string ErrMessage);
+            Reload();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 删除区域
@@ -77,7 +91,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult RemoveArea([FromBody] GeneralIdDeleteClass RequestObj)
         {
             // RemoveArea keys on an id alone, through GeneralIdDeleteClass.
-            return null;
+            bool ok = new MapAreaModel().RemoveArea(RequestObj, out string ErrMessage);
+            Reload();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         #endregion
         #region 子域的各种基本操作，业务操作交给setting控制器
@@ -92,7 +108,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult AddSubdomain([FromBody] SubdomainData RequestObj)
         {
-            return null;
+            bool ok = new MapAreaModel().AddSubdomain(RequestObj, out string ErrMessage);
+            Reload();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 修改防疫子区域
@@ -105,7 +123,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult ChangeSubdomain([FromBody] SubdomainData RequestObj)
         {
             // AddSubdomain and ChangeSubdomain share the SubdomainData body.
-            return null;
+            bool ok = new MapAreaModel().ChangeSubdomain(RequestObj, out string ErrMessage);
+            Reload();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 查询防疫子区域
@@ -116,7 +136,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QuerySubdomain()
         {
-            return null;
+            string SuperiorArea = Request.GetQueryNameValuePairs().FirstOrDefault(p => p.Key == "SuperiorArea").Value;
+            bool ok = new MapAreaModel().QuerySubdomain(out List<SubdomainDataInfo> SubdomainDataInfo, SuperiorArea, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = SubdomainDataInfo });
         }
         /// <summary>
         /// 删除防疫子区域
@@ -129,8 +151,19 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult RemoveSubdomain([FromBody] GeneralIdDeleteClass RequestObj)
         {
             // RemoveSubdomain, like RemoveArea, takes only an id through GeneralIdDeleteClass.
-            return null;
+            bool ok = new MapAreaModel().RemoveSubdomain(RequestObj, out string ErrMessage);
+            Reload();
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         #endregion
+
+        /// <summary>
+        /// 区域和子域改动后刷新内存中的子域和地图配置
+        /// </summary>
+        private static void Reload()
+        {
+            LocationQuery.Init();
+            AreaSubdomainStatistics.Init();
+        }
     }
 }

@@ -13,6 +13,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         /// </summary>
         public List<MapAreaData> track;
         public List<MapImg> map_img;
+        /// <summary>
+        /// 样条查询表 (csv 文件路径)
+        /// </summary>
+        public string QueryTable;
+        /// <summary>
+        /// 样条表每段的米数; 为 1 时整米都不查表
+        /// </summary>
+        public int SplineProportion = 1;
 
     }
     /// <summary>

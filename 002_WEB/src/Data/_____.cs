@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace 隧道施工人员安全管理系统_WEB_.Data
 {
@@ -176,6 +178,46 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
                 maxCars = value;
             }
         }
+
+        /// <summary>
+        /// 子域名称 (LocationQuery、AreaSubdomainStatistics 的叫法, 即 Name)
+        /// </summary>
+        [JsonIgnore]
+        public string subdomain { get => name; set => name = value; }
+        /// <summary>
+        /// 起点里程 (即 Start)
+        /// </summary>
+        [JsonIgnore]
+        public float startMileageNumber { get => start; set => start = value; }
+        /// <summary>
+        /// 终点里程 (即 End)
+        /// </summary>
+        [JsonIgnore]
+        public float endMileageNumber { get => end; set => end = value; }
+        /// <summary>
+        /// 子域在地图上的宽度
+        /// </summary>
+        public float width { get; set; }
+        /// <summary>
+        /// 起点左边差值
+        /// </summary>
+        public float startMileageX { get; set; }
+        /// <summary>
+        /// 终点右边差值
+        /// </summary>
+        public float endMileageX { get; set; }
+        /// <summary>
+        /// 子域在地图上的点位
+        /// </summary>
+        public List<MapPoint> mapPoint { get; set; }
+        /// <summary>
+        /// 当前人员数量
+        /// </summary>
+        public int PersonsCount { get; set; }
+        /// <summary>
+        /// 当前车辆数量
+        /// </summary>
+        public int CarCount { get; set; }
     }
     #endregion
     #region 远程访问响应信息类--远程设置定位设备-响应

@@ -1,7 +1,9 @@
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
 using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.Statistics
@@ -23,6 +25,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Init()
         {
+            new MapAreaModel().QuerySubdomain(out List<SubdomainDataInfo> Subdomains, null, out _);
+            SubdomainDataInfo.Clear();
+            foreach (SubdomainDataInfo item in Subdomains)
+            {
+                SubdomainDataInfo[item.Id] = item;
+            }
             return true;
         }
         #endregion

@@ -3,7 +3,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.UserApplication
 {
@@ -30,7 +32,12 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Init()
         {
-
+            MapAreaModel model = new MapAreaModel();
+            MapAreaConfigData = model.MapAreaQuery(out string Data, out _) ? JsonConvert.DeserializeObject<MapAreaConfigData>(Data) : new();
+            model.QuerySubdomain(out List<SubdomainDataInfo> Subdomains, null, out _);
+            SubdomainList = Subdomains;
+            // A new configuration may name another spline table.
+            DistanceCoordinate.Clear();
         }
 
         /// <summary>
@@ -155,7 +162,7 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<float> QueryAreaDistance(string AreaName)
         {
-            return null;
+            return MapAreaConfigData.track?.FirstOrDefault(e => e.Area == AreaName)?.Distance;
         }
 
     }

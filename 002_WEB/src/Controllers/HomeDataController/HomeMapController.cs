@@ -5,8 +5,10 @@ using 隧道施工人员安全管理系统_WEB_.Statistics;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using 隧道施工人员安全管理系统_WEB_.Models;
 using System.Web.Http;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
@@ -25,7 +27,28 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("GetMapBase64"), HttpGet]
         public HttpResponseMessage GetMapBase64()
         {
-            return null;
+            // The stored map configuration's first picture; a data URL prefix names its type.
+            if (!new MapAreaModel().MapAreaQuery(out string Data, out _))
+            {
+                return new HttpResponseMessage(HttpStatusCode.NotFound);
+            }
+            string base64 = JsonConvert.DeserializeObject<MapAreaConfigData>(Data).map_img?.FirstOrDefault()?.base64_str;
+            if (string.IsNullOrEmpty(base64))
+            {
+                return new HttpResponseMessage(HttpStatusCode.NotFound);
+            }
+            string type = "image/png";
+            if (base64.StartsWith("data:") && base64.Contains(","))
+            {
+                type = base64.Substring(5, base64.IndexOf(',') - 5).Replace(";base64", "");
+                base64 = base64.Substring(base64.IndexOf(',') + 1);
+            }
+            HttpResponseMessage result = new HttpResponseMessage(HttpStatusCode.OK)
+            {
+                Content = new ByteArrayContent(Convert.FromBase64String(base64))
+            };
+            result.Content.Headers.ContentType = new MediaTypeHeaderValue(type);
+            return result;
         }
         //首页查询在线数量
         [Route("QueryOnlinePersons"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
