@@ -244,3 +244,41 @@ CREATE TABLE IF NOT EXISTS `safetywarninglevel` (
   `State` VARCHAR(64) NOT NULL DEFAULT '',
   `SubtunnelName` VARCHAR(255) NOT NULL DEFAULT ''
 ) DEFAULT CHARSET=utf8mb4;
+
+-- Map configuration, areas, subdomains, 3D map configuration (MapAreaModel, Map3DConfigModel)
+CREATE TABLE IF NOT EXISTS `mapareaconfig` (
+  `Id` int NOT NULL,
+  `Data` longtext NOT NULL COMMENT '地图配置 JSON (MapAreaConfigData)',
+  PRIMARY KEY (`Id`)
+) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `area` (
+  `Id` int NOT NULL,
+  `Name` varchar(100) NOT NULL,
+  `Length` float NOT NULL DEFAULT 0,
+  `Location` int NOT NULL DEFAULT 0,
+  `VirtualTrolley` tinyint(1) NOT NULL DEFAULT 0,
+  `YangongLocation` float NOT NULL DEFAULT 0,
+  `ErchenLocation` float NOT NULL DEFAULT 0,
+  `FangshuiLocation` float NOT NULL DEFAULT 0,
+  `KaiwaLocation` float NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `subdomain` (
+  `Id` int NOT NULL,
+  `Name` varchar(100) NOT NULL,
+  `SuperiorArea` varchar(100) NOT NULL COMMENT '上级区域名称',
+  `Start` float NOT NULL DEFAULT 0,
+  `End` float NOT NULL DEFAULT 0,
+  `MaxPersons` int NOT NULL DEFAULT 0,
+  `MaxCars` int NOT NULL DEFAULT 0,
+  `width` float NOT NULL DEFAULT 0,
+  `startMileageX` float NOT NULL DEFAULT 0,
+  `endMileageX` float NOT NULL DEFAULT 0,
+  `mapPoint` longtext NULL COMMENT 'List<MapPoint> JSON',
+  PRIMARY KEY (`Id`)
+) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `map3dconfig` (
+  `Id` int NOT NULL,
+  `Config` longtext NOT NULL,
+  PRIMARY KEY (`Id`)
+) DEFAULT CHARSET=utf8mb4;

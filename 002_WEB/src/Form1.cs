@@ -48,6 +48,8 @@ namespace 隧道施工人员安全管理系统_WEB_
             LogHelper.Info(PersonsInitMessage);
             CarStatistics.Init(out _);
             new SysInit().ConfigInit();
+            LocationQuery.Init();
+            AreaSubdomainStatistics.Init();
             InitHttpService();
         }
 
