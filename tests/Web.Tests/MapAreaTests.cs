@@ -108,6 +108,21 @@ namespace Web.Tests
             Post("RemoveArea", new { RequestId = 1, Id = (int)Area("空洞")["Id"] });
         }
 
+        [Theory]
+        [InlineData("PointingDeviceManagement", "QueryPointBase")]
+        [InlineData("VirtualStepDeviceManagement", "QueryVirtualStepDevice")]
+        [InlineData("EMDeviceManagement", "QueryGasBase")]
+        [InlineData("FaceManagement", "QueryFaceBase")]
+        [InlineData("StepDeviceManagement", "QueryStepBase")]
+        public void HomeMapLayersListTheirRegistries(string registry, string layer)
+        {
+            string name = "map" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Assert.Equal(0, (int)web.Post($"apis/{registry}/Add", new { RequestId = 1, Data = new { Name = name, SerialNo = name } }).Body["Code"]);
+            JObject reply = web.Post("apis/HomeData/" + layer).Body;
+            Assert.Equal(0, (int)reply["ErrCode"]);
+            Assert.Contains(JArray.Parse((string)reply["Msg"]), d => (string)d["Name"] == name);
+        }
+
         [Fact]
         public void Map3DConfigurationsAreAddedQueriedAndDeleted()
         {

@@ -4,6 +4,7 @@ using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -130,28 +131,33 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("QueryPointBase"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryPointBase()
         {
-            return null;
+            bool ok = new PointDeviceModel().PointDeviceQuery(out List<PointingDeviceDataInfo> list, out string ErrMessage);
+            return Json(HomeDataExtralClass.QueryReply(ok, list, ErrMessage));
         }
         [Route("QueryVirtualStepDevice"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryVirtualStepDevice()
         {
-            return null;
+            bool ok = new VirtualStepDeviceModel().VirtualStepDeviceQuery(out List<VirtualStepDeviceDataInfo> list, out string ErrMessage);
+            return Json(HomeDataExtralClass.QueryReply(ok, list, ErrMessage));
         }
 
         [Route("QueryGasBase"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryGasBase()
         {
-            return null;
+            bool ok = new EMDeviceModel().EMDeviceQuery(out List<EMDeviceDataInfo> list, out string ErrMessage);
+            return Json(HomeDataExtralClass.QueryReply(ok, list, ErrMessage));
         }
         [Route("QueryFaceBase"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryFaceBase()
         {
-            return null;
+            bool ok = new FaceDeviceModel().FaceDeviceQuery(out List<FaceDeviceDataInfo> list, out string ErrMessage);
+            return Json(HomeDataExtralClass.QueryReply(ok, list, ErrMessage));
         }
         [Route("QueryStepBase"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryStepBase()
         {
-            return null;
+            bool ok = new StepDeviceModel().StepDeviceQuery(out List<StepDeviceDataInfo> list, out string ErrMessage);
+            return Json(HomeDataExtralClass.QueryReply(ok, list, ErrMessage));
         }
         [Route("QueryOnlineCars"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult QueryOnlineCars()
