@@ -282,3 +282,6 @@ CREATE TABLE IF NOT EXISTS `map3dconfig` (
   `Config` longtext NOT NULL,
   PRIMARY KEY (`Id`)
 ) DEFAULT CHARSET=utf8mb4;
+
+-- subdomain of a person (PersonsStatistics reads PersonsInfo.Subdomain into the online list and records)
+ALTER TABLE `Personnel` ADD COLUMN IF NOT EXISTS `Subdomain` VARCHAR(255) NOT NULL DEFAULT '';

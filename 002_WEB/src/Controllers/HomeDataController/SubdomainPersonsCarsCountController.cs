@@ -6,6 +6,8 @@ using Newtonsoft.Json.Linq;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
+using System.Linq;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
 {
@@ -17,14 +19,24 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [HttpPost]
         public IHttpActionResult QuerySubdomainPersonsCarsCount()
         {
-            return null;
+            AreaSubdomainStatistics.GetSubdomainPersonsCarCount(out string[] SubdomainList, out int[] PersonsCount, out int[] CarsCount, out int[] PersonsMax, out int[] CarMax);
+            return Json(new SubdomainPersonsCarsCountData { SubdomainList = SubdomainList, PersonsCountList = PersonsCount, CarsCountList = CarsCount, MaxPersons = PersonsMax, MaxCars = CarMax });
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole" })]
         [HttpPost]
         [Route("QueryAreaPersonsCarsCount")]
         public IHttpActionResult QueryAreaPersonsCarsCount()
         {
-            return null;
+            // online persons per subdomain of each area (the subdomains' SuperiorArea)
+            var Subdomains = AreaSubdomainStatistics.SubdomainDataInfo.Values.OrderBy(e => e.Id).ToList();
+            return Json(new SubdomainPersonsCarsCountData
+            {
+                SubdomainList = Subdomains.Select(e => e.subdomain).ToArray(),
+                PersonsCountList = Subdomains.Select(e => PersonsStatistics.GetAreaSubdomainPersonsCount(e.SuperiorArea, e.subdomain)).ToArray(),
+                CarsCountList = Subdomains.Select(e => e.CarCount).ToArray(),
+                MaxPersons = Subdomains.Select(e => e.MaxPersons).ToArray(),
+                MaxCars = Subdomains.Select(e => e.MaxCars).ToArray()
+            });
         }
     }
     public class SubdomainPersonsCarsCountData
