@@ -1,7 +1,18 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Web.Http;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Device.IdReader;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -17,7 +28,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Add([FromBody] PersonsData RequestObj)
         {
-            return null;
+            bool Result = new PersonsModel().PersonsAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("Delete")]
@@ -25,7 +37,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = new PersonsModel().PersonsRemove(RequestObj, out List<PersonsInfo> PersonsInfo, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage, Data = PersonsInfo });
         }
 
         [Route("Query")]
@@ -33,7 +46,19 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Query()
         {
-            return null;
+            // Filters come from the query string: CardId, Name or Branch, Position, and Exists
+            // (true when absent, so a bare query lists the enabled persons).
+            var Query = Request.GetQueryNameValuePairs().ToLookup(e => e.Key, e => e.Value);
+            int.TryParse(Query["CardId"].FirstOrDefault(), out int CardId);
+            bool Exists = !bool.TryParse(Query["Exists"].FirstOrDefault(), out bool Value) || Value;
+            string Branch = Query["Branch"].FirstOrDefault();
+            string Position = Query["Position"].FirstOrDefault();
+            List<PersonsInfo> PersonsInfo;
+            string ErrMessage;
+            bool Result = string.IsNullOrEmpty(Branch) && string.IsNullOrEmpty(Position)
+                ? new PersonsModel().PersonsQuery(CardId, Query["Name"].FirstOrDefault(), Exists, out PersonsInfo, out ErrMessage)
+                : new PersonsModel().PersonsQuery(Branch, Position, Exists, out PersonsInfo, out ErrMessage);
+            return Json(new ResponsesData { Code = Result ? 0 : 1, Message = ErrMessage, Data = PersonsInfo });
         }
 
         [Route("Change")]
@@ -41,7 +66,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Change([FromBody] PersonsData RequestObj)
         {
-            return null;
+            bool Result = new PersonsModel().PersonsChange(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -52,7 +78,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Disable([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = new PersonsModel().PersonsDisable(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("Enable")]
@@ -60,7 +87,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Enable([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = new PersonsModel().PersonsEnable(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -71,7 +99,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult CheckPersons([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = new PersonsModel().PersonsUnusualCheck(out List<PersonsInfo> UnusualPersons, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage, Data = UnusualPersons });
         }
 
         /// <summary>
@@ -91,7 +120,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult PersonsSyncDb([FromBody] GeneralParameterlessRequest RequestObj)
         {
-            return null;
+            bool Result = new DataSynchronism().SyncDoubleDb(out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("IdCardReaderGet")]
@@ -99,7 +129,20 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult IdCardReaderGet([FromBody] GeneralParameterlessRequest RequestObj)
         {
-            return null;
+            IdCardReaderData IdCardReaderData = null;
+            string ErrMessage;
+            bool Result;
+            try
+            {
+                Result = new HuaXuReader().ReadIdCard(out IdCardReaderData, out ErrMessage);
+            }
+            catch (Exception ex)
+            {
+                // Without the reader's DLLs (any system but Windows) the first call throws.
+                Result = false;
+                ErrMessage = ex.Message;
+            }
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage, Data = IdCardReaderData });
         }
 
         /// <summary>
@@ -112,11 +155,24 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
             try
             {
-                return null;
+                // One sheet whose first row names the columns of a person record.
+                IWorkbook workbook = new XSSFWorkbook();
+                IRow row = workbook.CreateSheet("人员").CreateRow(0);
+                string[] Titles = { "姓名", "性别", "年龄", "卡号", "工号", "部门", "职务", "身份证号", "联系方式", "备注" };
+                for (int i = 0; i < Titles.Length; i++)
+                {
+                    row.CreateCell(i).SetCellValue(Titles[i]);
+                }
+                MemoryStream stream = new MemoryStream();
+                workbook.Write(stream);
+                var response = new HttpResponseMessage(HttpStatusCode.OK) { Content = new ByteArrayContent(stream.ToArray()) };
+                response.Content.Headers.ContentType = new MediaTypeHeaderValue("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
+                response.Content.Headers.ContentDisposition = new ContentDispositionHeaderValue("attachment") { FileName = "PersonTemplate.xlsx" };
+                return response;
             }
             catch (Exception ex)
             {
-                return null;
+                return new HttpResponseMessage(HttpStatusCode.InternalServerError) { Content = new StringContent(ex.Message) };
             }
         }
     }

@@ -1,55 +1,116 @@
 using log4net;
+using MySql.Data.MySqlClient;
 using System.Collections.Generic;
+using System.Data;
 using System.Net.Http;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Config;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 
 namespace 隧道施工人员安全管理系统_WEB_.Models
 {
     /// <summary>
-    /// Remote data sync operations; every method returns true, and each ErrMessage is set to an
-    /// empty string.
+    /// Remote data sync operations. The persons methods copy the local `branch`, `position` and
+    /// `Personnel` tables to the database at RemoteDBCon; the other methods still return true with
+    /// an empty ErrMessage.
     /// </summary>
     public class DataSyncModel
     {
+        /// <summary>
+        /// Connection string of the second database.
+        /// </summary>
+        public string RemoteDBCon { get; set; }
+
         public bool SyncRemoteDbBranch(out string ErrMessage)
         {
-            ErrMessage = "";
-            return true;
+            return CopyTableToRemote("branch", out ErrMessage);
         }
 
         public bool SyncRemoteDbPosition(out string ErrMessage)
         {
-            ErrMessage = "";
-            return true;
+            return CopyTableToRemote("position", out ErrMessage);
         }
 
         /// <summary>
-        /// StartIndex and Count are not read; the result is always an empty list.
+        /// Reads Count local persons from StartIndex on, in Id order.
         /// </summary>
         public bool QueryPersonsLimit(int StartIndex, int Count, out List<隧道施工人员安全管理系统_WEB_.Data.PersonsInfo> PersonsInfo, out string ErrMessage)
         {
-            PersonsInfo = new List<隧道施工人员安全管理系统_WEB_.Data.PersonsInfo>();
-            ErrMessage = "";
-            return true;
+            MySqlCommand command = new MySqlCommand($"SELECT {PersonsModel.Columns} FROM `Personnel` ORDER BY `Id` LIMIT @StartIndex, @Count;");
+            command.Parameters.Add("@StartIndex", MySqlDbType.Int32).Value = StartIndex;
+            command.Parameters.Add("@Count", MySqlDbType.Int32).Value = Count;
+            return PersonsModel.Select(command, out PersonsInfo, out ErrMessage);
         }
 
-        /// <summary>
-        /// Reports success whether or not any rows exist, so a clear then insert sequence always
-        /// proceeds.
-        /// </summary>
         public bool ClearRemoteDbPersons(out string ErrMessage)
         {
             ErrMessage = "";
+            if (SQLHelper.ExecuteNonQuery(RemoteDBCon, "DELETE FROM `Personnel`;") < 0)
+            {
+                ErrMessage = "同步数据库错误!";
+                return false;
+            }
             return true;
         }
 
         /// <summary>
-        /// Returns true for a null or empty list as well as a populated one.
+        /// Inserts the persons into the remote `Personnel` table with their own Ids.
         /// </summary>
         public bool InsertRemotePersons(List<隧道施工人员安全管理系统_WEB_.Data.PersonsInfo> PersonsInfo, out string ErrMessage)
         {
             ErrMessage = "";
+            foreach (var item in PersonsInfo)
+            {
+                MySqlCommand command = new MySqlCommand($"INSERT INTO `Personnel`({PersonsModel.Columns}) VALUES (@Id, @Name, @Sex, @Age, @CardId, @Wno, @Branch, @Position, @IdCard, @ContactWay, @Exists, @Picture, @SignIn, @Message);");
+                command.Parameters.Add("@Id", MySqlDbType.Int32).Value = item.Id;
+                PersonsModel.AddParameters(command, item);
+                command.Parameters.Add("@Exists", MySqlDbType.Int32).Value = item.Exists ? 1 : 0;
+                command.Parameters.Add("@SignIn", MySqlDbType.Int32).Value = item.SignIn ? 1 : 0;
+                if (SQLHelper.ExecuteNonQuery(RemoteDBCon, command.CommandText, command.Parameters.ToArray()) <= 0)
+                {
+                    ErrMessage = "同步数据库错误!";
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Replaces the rows of a remote table with the rows of the local table of the same name.
+        /// </summary>
+        private bool CopyTableToRemote(string Table, out string ErrMessage)
+        {
+            ErrMessage = "";
+            DataTable Result;
+            if (!SQLHelper.ExecuteDataTable(SystemConfig.Instance().DBCon, $"SELECT * FROM `{Table}`;", out Result))
+            {
+                ErrMessage = "数据库错误!";
+                return false;
+            }
+            if (SQLHelper.ExecuteNonQuery(RemoteDBCon, $"DELETE FROM `{Table}`;") < 0)
+            {
+                ErrMessage = "同步数据库错误!";
+                return false;
+            }
+            List<string> Names = new List<string>();
+            foreach (DataColumn column in Result.Columns)
+            {
+                Names.Add(column.ColumnName);
+            }
+            string Sql = $"INSERT INTO `{Table}`(`{string.Join("`, `", Names)}`) VALUES (@{string.Join(", @", Names)});";
+            foreach (DataRow row in Result.Rows)
+            {
+                MySqlCommand command = new MySqlCommand(Sql);
+                foreach (string Name in Names)
+                {
+                    command.Parameters.AddWithValue("@" + Name, row[Name]);
+                }
+                if (SQLHelper.ExecuteNonQuery(RemoteDBCon, command.CommandText, command.Parameters.ToArray()) <= 0)
+                {
+                    ErrMessage = "同步数据库错误!";
+                    return false;
+                }
+            }
             return true;
         }
 

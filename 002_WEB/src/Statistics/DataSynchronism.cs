@@ -1,6 +1,12 @@
 using MySql.Data.MySqlClient;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Net;
 using System.Net.NetworkInformation;
+using 隧道施工人员安全管理系统_WEB_.Config;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 
 namespace 隧道施工人员安全管理系统_WEB_.Statistics
 {
@@ -10,20 +16,64 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
     /// </summary>
     public class DataSynchronism
     {
+        /// <summary>
+        /// 人员数据表同步设置, read from App.config (PersonsSyncDbSwitch, PersonsSyncDbIp)
+        /// </summary>
+        public static PersonsSyncDb PersonsSyncDb = new PersonsSyncDb
+        {
+            Switch = ConfigurationManager.AppSettings["PersonsSyncDbSwitch"] == "true",
+            Ip = ConfigurationManager.AppSettings["PersonsSyncDbIp"]
+        };
+
         #region 同步验证IP地址
         public static bool ValidateIPAddress(string ipAddress)
         {
-           // Every address string is accepted, including null or empty ones.
-           return true;
+           return IPAddress.TryParse(ipAddress, out _);
         }
         #endregion
 
         #region 数据库同步
+        /// <summary>
+        /// Copies the persons tables (branch, position, Personnel) to the database of the same
+        /// name and user on the server at PersonsSyncDb.Ip.
+        /// </summary>
         public bool SyncDoubleDb(out string ErrMessage)
         {
-            // Each sync method sets ErrMessage to an empty string and returns true, so an empty
-            // message together with true is the only outcome callers see.
-            ErrMessage = string.Empty;
+            if (!PersonsSyncDb.Switch)
+            {
+                ErrMessage = "人员数据同步未启用";
+                return false;
+            }
+            if (!ValidateIPAddress(PersonsSyncDb.Ip))
+            {
+                ErrMessage = $"同步数据库地址无效:{PersonsSyncDb.Ip}";
+                return false;
+            }
+            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder(SystemConfig.Instance().DBCon);
+            builder.Server = PersonsSyncDb.Ip;
+            DataSyncModel model = new DataSyncModel { RemoteDBCon = builder.ConnectionString };
+            if (!model.SyncRemoteDbBranch(out ErrMessage) || !model.SyncRemoteDbPosition(out ErrMessage) || !model.ClearRemoteDbPersons(out ErrMessage))
+            {
+                return false;
+            }
+            int StartIndex = 0;
+            while (true)
+            {
+                if (!model.QueryPersonsLimit(StartIndex, 100, out List<PersonsInfo> PersonsInfo, out ErrMessage))
+                {
+                    return false;
+                }
+                if (PersonsInfo.Count == 0)
+                {
+                    break;
+                }
+                if (!model.InsertRemotePersons(PersonsInfo, out ErrMessage))
+                {
+                    return false;
+                }
+                StartIndex += PersonsInfo.Count;
+            }
+            ErrMessage = $"已同步人员 {StartIndex}";
             return true;
         }
         #endregion
