@@ -285,3 +285,15 @@ CREATE TABLE IF NOT EXISTS `map3dconfig` (
 
 -- subdomain of a person (PersonsStatistics reads PersonsInfo.Subdomain into the online list and records)
 ALTER TABLE `Personnel` ADD COLUMN IF NOT EXISTS `Subdomain` VARCHAR(255) NOT NULL DEFAULT '';
+
+-- personnel registry (PersonsModel, DataSyncModel): the record's own columns beside those above
+ALTER TABLE `Personnel`
+  ADD COLUMN IF NOT EXISTS `Id` INT NOT NULL DEFAULT 0 FIRST,
+  ADD COLUMN IF NOT EXISTS `Age` INT NOT NULL DEFAULT 0,
+  ADD COLUMN IF NOT EXISTS `Wno` VARCHAR(64) NOT NULL DEFAULT '',
+  ADD COLUMN IF NOT EXISTS `IdCard` VARCHAR(32) NOT NULL DEFAULT '',
+  ADD COLUMN IF NOT EXISTS `ContactWay` VARCHAR(64) NOT NULL DEFAULT '',
+  ADD COLUMN IF NOT EXISTS `Exists` TINYINT(1) NOT NULL DEFAULT 1,
+  ADD COLUMN IF NOT EXISTS `Picture` MEDIUMTEXT,
+  ADD COLUMN IF NOT EXISTS `SignIn` TINYINT(1) NOT NULL DEFAULT 0,
+  ADD COLUMN IF NOT EXISTS `Message` VARCHAR(255) NOT NULL DEFAULT '';

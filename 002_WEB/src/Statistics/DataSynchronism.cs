@@ -1,6 +1,5 @@
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Net;
 using System.Net.NetworkInformation;
 using 隧道施工人员安全管理系统_WEB_.Config;
@@ -16,15 +15,6 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
     /// </summary>
     public class DataSynchronism
     {
-        /// <summary>
-        /// 人员数据表同步设置, read from App.config (PersonsSyncDbSwitch, PersonsSyncDbIp)
-        /// </summary>
-        public static PersonsSyncDb PersonsSyncDb = new PersonsSyncDb
-        {
-            Switch = ConfigurationManager.AppSettings["PersonsSyncDbSwitch"] == "true",
-            Ip = ConfigurationManager.AppSettings["PersonsSyncDbIp"]
-        };
-
         #region 同步验证IP地址
         public static bool ValidateIPAddress(string ipAddress)
         {
@@ -35,10 +25,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         #region 数据库同步
         /// <summary>
         /// Copies the persons tables (branch, position, Personnel) to the database of the same
-        /// name and user on the server at PersonsSyncDb.Ip.
+        /// name and user on the server at PersonsSyncDb.Ip of the settings document.
         /// </summary>
         public bool SyncDoubleDb(out string ErrMessage)
         {
+            if (!new ConfigSettingModel().GetConfigSetting(out WebConfig WebConfig, out ErrMessage))
+            {
+                return false;
+            }
+            PersonsSyncDb PersonsSyncDb = WebConfig.PersonsSyncDb;
             if (!PersonsSyncDb.Switch)
             {
                 ErrMessage = "人员数据同步未启用";

@@ -1,0 +1,129 @@
+using System;
+using System.Linq;
+using System.Net;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json.Linq;
+using NPOI.XSSF.UserModel;
+using Xunit;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
+
+namespace Web.Tests
+{
+    /// <summary>
+    /// apis/PersonsManagement: the registry, disable/enable/check, template, ID-card reader, sync.
+    /// </summary>
+    [Collection("Web")]
+    public class PersonsTests
+    {
+        private readonly WebFixture web;
+
+        public PersonsTests(WebFixture web)
+        {
+            this.web = web;
+            Scalar(SystemConfig.Instance().DBCon, "DELETE FROM `Personnel` WHERE `CardId` BETWEEN 910000 AND 939999");
+        }
+
+        private JObject Person(int CardId, string Name, string Branch, string Position = "", int Id = 0)
+        {
+            return JObject.FromObject(new { Id, Name, Sex = "男", Age = 30, CardId, Wno = "W" + CardId, Branch, Position, IdCard = "", ContactWay = "", Picture = "", Message = "" });
+        }
+
+        private JArray Query(string query)
+        {
+            var (status, body) = web.Post("apis/PersonsManagement/Query?" + query);
+            Assert.Equal(0, (int)body["Code"]);
+            return (JArray)body["Data"];
+        }
+
+        [Fact]
+        public void AddQueryChangeDeleteAndDuplicateCardRefused()
+        {
+            Assert.Equal(0, (int)web.Post("apis/PersonsManagement/Add", new { RequestId = 1, Data = Person(910001, "张三", "隧道一队") }).Body["Code"]);
+            Assert.Equal(0, (int)web.Post("apis/PersonsManagement/Add", new { RequestId = 2, Data = Person(910002, "李四", "隧道一队") }).Body["Code"]);
+            var dup = web.Post("apis/PersonsManagement/Add", new { RequestId = 3, Data = Person(910001, "王五", "隧道一队") }).Body;
+            Assert.Equal(1, (int)dup["Code"]);
+            Assert.Equal("卡号已存在", (string)dup["Message"]);
+
+            var byCard = Query("CardId=910001");
+            Assert.Equal("张三", (string)byCard.Single()["Name"]);
+            Assert.True((bool)byCard[0]["Exists"]);
+            Assert.Equal(2, Query("Branch=隧道一队").Count(e => (int)e["CardId"] >= 910001 && (int)e["CardId"] <= 910002));
+            int id = (int)byCard[0]["Id"];
+
+            Assert.Equal(0, (int)web.Post("apis/PersonsManagement/Change", new { RequestId = 4, Data = Person(910003, "张三丰", "隧道二队", Id: id) }).Body["Code"]);
+            Assert.Empty(Query("CardId=910001"));
+            Assert.Equal("张三丰", (string)Query("CardId=910003").Single()["Name"]);
+            Assert.Equal(1, (int)web.Post("apis/PersonsManagement/Change", new { RequestId = 5, Data = Person(910002, "张三丰", "隧道二队", Id: id) }).Body["Code"]);
+
+            var removed = web.Post("apis/PersonsManagement/Delete", new { RequestId = 6, Id = id }).Body;
+            Assert.Equal(0, (int)removed["Code"]);
+            Assert.Equal(910003, (int)removed["Data"][0]["CardId"]);
+            Assert.Empty(Query("CardId=910003"));
+            Assert.Equal(1, (int)web.Post("apis/PersonsManagement/Delete", new { RequestId = 7, Id = id }).Body["Code"]);
+        }
+
+        [Fact]
+        public void DisableEnableAndCheckUnusualPersons()
+        {
+            web.Post("apis/BranchManagement/Add", new { RequestId = 1, Data = new { Name = "盘点班" } });
+            web.Post("apis/PositionManagement/Add", new { RequestId = 1, Data = new { Name = "盘点工" } });
+            web.Post("apis/PersonsManagement/Add", new { RequestId = 1, Data = Person(920001, "赵六", "盘点班", "盘点工") });
+            web.Post("apis/PersonsManagement/Add", new { RequestId = 1, Data = Person(920002, "钱七", "已撤销班", "盘点工") });
+            int id = (int)Query("CardId=920001").Single()["Id"];
+
+            Assert.Equal(0, (int)web.Post("apis/PersonsManagement/Disable", new { RequestId = 1, Id = id }).Body["Code"]);
+            Assert.Empty(Query("CardId=920001"));
+            Assert.False((bool)Query("CardId=920001&Exists=false").Single()["Exists"]);
+            Assert.Equal(0, (int)web.Post("apis/PersonsManagement/Enable", new { RequestId = 1, Id = id }).Body["Code"]);
+            Assert.Single(Query("CardId=920001"));
+            var unknown = web.Post("apis/PersonsManagement/Enable", new { RequestId = 1, Id = -1 }).Body;
+            Assert.Equal(1, (int)unknown["Code"]);
+            Assert.Equal("人员不存在", (string)unknown["Message"]);
+
+            var cards = ((JArray)web.Post("apis/PersonsManagement/CheckPersons", new { RequestId = 1 }).Body["Data"]).Select(e => (int)e["CardId"]).ToList();
+            Assert.Contains(920002, cards);
+            Assert.DoesNotContain(920001, cards);
+        }
+
+        [Fact]
+        public void TemplateIsSpreadsheetWithPersonColumns()
+        {
+            var response = web.Client.GetAsync("apis/PersonsManagement/DownloadPersonTemplateFile").Result;
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var sheet = new XSSFWorkbook(response.Content.ReadAsStreamAsync().Result).GetSheetAt(0);
+            Assert.Equal("姓名", sheet.GetRow(0).GetCell(0).StringCellValue);
+            Assert.Equal("卡号", sheet.GetRow(0).GetCell(3).StringCellValue);
+        }
+
+        [Fact]
+        public void IdCardReaderAnswersTheReadersError()
+        {
+            var body = web.Post("apis/PersonsManagement/IdCardReaderGet", new { RequestId = 8 }).Body;
+            Assert.Equal(1, (int)body["Code"]);
+            Assert.Contains("sdtapi", (string)body["Message"]);
+        }
+
+        [Fact]
+        public void SyncIsRefusedWhenOffOrWithoutValidAddress()
+        {
+            web.Post("apis/ConfigSetting/ConfigData", new { RequestId = 1, Data = new { PersonsSyncDb = new { Switch = true, Ip = "no-address" } } });
+            var bad = web.Post("apis/PersonsManagement/PersonsSyncDb", new { RequestId = 9 }).Body;
+            Assert.Equal(1, (int)bad["Code"]);
+            Assert.StartsWith("同步数据库地址无效", (string)bad["Message"]);
+
+            Assert.Equal(0, (int)web.Post("apis/ConfigSetting/ConfigData", new { RequestId = 1, Data = new { PersonsSyncDb = new { Switch = false, Ip = "127.0.0.2" } } }).Body["Code"]);
+            var off = web.Post("apis/PersonsManagement/PersonsSyncDb", new { RequestId = 9 }).Body;
+            Assert.Equal(1, (int)off["Code"]);
+            Assert.Equal("人员数据同步未启用", (string)off["Message"]);
+        }
+
+        private static object Scalar(string con, string sql)
+        {
+            using (var connection = new MySqlConnection(con))
+            {
+                connection.Open();
+                return new MySqlCommand(sql, connection).ExecuteScalar();
+            }
+        }
+    }
+}
