@@ -1,11 +1,15 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using NPOI.XSSF.UserModel;
 using Xunit;
 using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace Web.Tests
 {
@@ -44,6 +48,7 @@ namespace Web.Tests
             Assert.Equal(1, (int)dup["Code"]);
             Assert.Equal("卡号已存在", (string)dup["Message"]);
 
+            Assert.True(PersonsStatistics.PersonsList.ContainsKey(910002));
             var byCard = Query("CardId=910001");
             Assert.Equal("张三", (string)byCard.Single()["Name"]);
             Assert.True((bool)byCard[0]["Exists"]);
@@ -59,6 +64,7 @@ namespace Web.Tests
             Assert.Equal(0, (int)removed["Code"]);
             Assert.Equal(910003, (int)removed["Data"][0]["CardId"]);
             Assert.Empty(Query("CardId=910003"));
+            Assert.False(PersonsStatistics.PersonsList.ContainsKey(910003));
             Assert.Equal(1, (int)web.Post("apis/PersonsManagement/Delete", new { RequestId = 7, Id = id }).Body["Code"]);
         }
 
@@ -117,12 +123,75 @@ namespace Web.Tests
             Assert.Equal("人员数据同步未启用", (string)off["Message"]);
         }
 
+        [Fact]
+        public void SyncCopiesPersonsTablesToSecondDatabase()
+        {
+            web.Post("apis/PersonsManagement/Add", new { RequestId = 1, Data = Person(930001, "孙八", "同步班") });
+            using (var second = new SecondMariaDb("127.0.0.2"))
+            {
+                web.Post("apis/ConfigSetting/ConfigData", new { RequestId = 1, Data = new { PersonsSyncDb = new { Switch = true, Ip = "127.0.0.2" } } });
+                var body = web.Post("apis/PersonsManagement/PersonsSyncDb", new { RequestId = 10 }).Body;
+                web.Post("apis/ConfigSetting/ConfigData", new { RequestId = 1, Data = new { PersonsSyncDb = new { Switch = false } } });
+                Assert.Equal(0, (int)body["Code"]);
+                Assert.Equal("孙八", second.Scalar("SELECT Name FROM Personnel WHERE CardId = 930001"));
+                Assert.Equal(Scalar(SystemConfig.Instance().DBCon, "SELECT COUNT(*) FROM `Personnel`").ToString(), second.Scalar("SELECT COUNT(*) FROM Personnel"));
+                Assert.Equal(Scalar(SystemConfig.Instance().DBCon, "SELECT COUNT(*) FROM `branch`").ToString(), second.Scalar("SELECT COUNT(*) FROM branch"));
+            }
+        }
+
         private static object Scalar(string con, string sql)
         {
             using (var connection = new MySqlConnection(con))
             {
                 connection.Open();
                 return new MySqlCommand(sql, connection).ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// A second MariaDB server on another loopback address with the port, database and user of
+        /// DBCon, made from the schema file; reached through the mariadb client.
+        /// </summary>
+        private sealed class SecondMariaDb : IDisposable
+        {
+            private readonly string dir = Path.Combine(Path.GetTempPath(), "web-syncdb-" + Process.GetCurrentProcess().Id);
+            private readonly MySqlConnectionStringBuilder db;
+            private readonly Process server;
+
+            public SecondMariaDb(string ip)
+            {
+                db = new MySqlConnectionStringBuilder(SystemConfig.Instance().DBCon) { Server = ip };
+                Run("mariadb-install-db", $"--no-defaults --datadir={dir}/data --user=root --skip-test-db");
+                server = Process.Start(new ProcessStartInfo("mariadbd", $"--no-defaults --datadir={dir}/data --user=root --bind-address={ip} --port={db.Port} --socket={dir}/s.sock --pid-file={dir}/p.pid --lower-case-table-names=1 --skip-log-bin --log-error={dir}/err.log") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+                string schema = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../002_WEB/tunnel_safety.sql");
+                for (int i = 0; Run("mariadb", $"-S {dir}/s.sock -uroot -e \"CREATE USER '{db.UserID}'@'localhost' IDENTIFIED BY '{db.Password}'; GRANT ALL ON *.* TO '{db.UserID}'@'localhost'; CREATE DATABASE {db.Database} CHARACTER SET utf8mb4; USE {db.Database}; SOURCE {schema};\"") == null; i++)
+                {
+                    if (i == 60)
+                    {
+                        Dispose();
+                        throw new Exception("second MariaDB did not start");
+                    }
+                    Thread.Sleep(500);
+                }
+            }
+
+            public string Scalar(string sql) => Run("mariadb", $"-S {dir}/s.sock -uroot -N -e \"{sql}\" {db.Database}").Trim();
+
+            private static string Run(string file, string args)
+            {
+                using (var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+                {
+                    string output = p.StandardOutput.ReadToEnd();
+                    p.WaitForExit();
+                    return p.ExitCode == 0 ? output : null;
+                }
+            }
+
+            public void Dispose()
+            {
+                server.Kill();
+                server.WaitForExit();
+                Directory.Delete(dir, true);
             }
         }
     }

@@ -29,6 +29,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Add([FromBody] PersonsData RequestObj)
         {
             bool Result = new PersonsModel().PersonsAdd(RequestObj, out string ErrMessage);
+            if (Result)
+            {
+                PersonsStatistics.UpdatePersonsList(out _);
+            }
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
@@ -38,6 +42,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
             bool Result = new PersonsModel().PersonsRemove(RequestObj, out List<PersonsInfo> PersonsInfo, out string ErrMessage);
+            if (Result)
+            {
+                foreach (PersonsInfo item in PersonsInfo)
+                {
+                    PersonsStatistics.PersonsList.TryRemove(item.CardId, out _);
+                }
+            }
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage, Data = PersonsInfo });
         }
 
@@ -67,6 +78,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Change([FromBody] PersonsData RequestObj)
         {
             bool Result = new PersonsModel().PersonsChange(RequestObj, out string ErrMessage);
+            if (Result)
+            {
+                PersonsStatistics.UpdatePersonsList(out _);
+            }
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
@@ -79,6 +94,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Disable([FromBody] GeneralIdDeleteClass RequestObj)
         {
             bool Result = new PersonsModel().PersonsDisable(RequestObj, out string ErrMessage);
+            if (Result)
+            {
+                PersonsStatistics.UpdatePersonsList(out _);
+            }
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
@@ -88,6 +107,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Enable([FromBody] GeneralIdDeleteClass RequestObj)
         {
             bool Result = new PersonsModel().PersonsEnable(RequestObj, out string ErrMessage);
+            if (Result)
+            {
+                PersonsStatistics.UpdatePersonsList(out _);
+            }
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
