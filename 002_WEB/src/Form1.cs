@@ -7,6 +7,7 @@ using System.Configuration;
 using System.Threading;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
+using 隧道施工人员安全管理系统_WEB_.Device.EMDevice;
 using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 
@@ -50,6 +51,7 @@ namespace 隧道施工人员安全管理系统_WEB_
             new SysInit().ConfigInit();
             LocationQuery.Init();
             AreaSubdomainStatistics.Init();
+            EMDeviceInit.Init();
             InitHttpService();
         }
 
@@ -86,6 +88,7 @@ namespace 隧道施工人员安全管理系统_WEB_
         {
             LogReadThread = false;
             WebApiClose();
+            EMDeviceInit.Close();
         }
 
 

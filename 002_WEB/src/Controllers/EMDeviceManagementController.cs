@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
+using 隧道施工人员安全管理系统_WEB_.Codes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Device.EMDevice;
 using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
@@ -61,7 +63,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Reload([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = EMDeviceInit.ReloadDevice();
+            return Json(new ResponsesData { RequestId = RequestObj?.RequestId ?? 0, Code = Result ? 0 : 1, Message = Result ? ConfigHelper.重载成功 : "设备重载失败" });
         }
     }
 }

@@ -1,9 +1,10 @@
 using IoTClient.Clients.Modbus;
-using LogHelper;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 namespace 隧道施工人员安全管理系统_WEB_.EMDevice
 {
     /// <summary>
@@ -95,6 +96,7 @@ namespace 隧道施工人员安全管理系统_WEB_.EMDevice
                     if (ReadType((int)ii.Length, (int)(H0RegistersStart + ii.Address), out float Value, out string ErrMessage))
                     {
                         ii.Value = Value;
+                        EMStatistics.ReadFactor(EMDeviceDataInfo, ii, Value);
                     }
                     else
                     {
@@ -110,6 +112,7 @@ namespace 隧道施工人员安全管理系统_WEB_.EMDevice
                 foreach (EMFactorDataInfo ii in EMFactorDataInfo)
                 {
                     ii.Value = 0;
+                    EMStatistics.ReadFactor(EMDeviceDataInfo, ii, 0);
                 }
                 LogMessage.Info(EMDeviceDataInfo.Name + "通讯异常：" + ex.Message);
             }
@@ -125,11 +128,30 @@ namespace 隧道施工人员安全管理系统_WEB_.EMDevice
             }
         }
 
+        /// <summary>
+        /// Reads the factor at address from the device's holding registers: one register as a
+        /// 16-bit integer, two as a float. A device's error answer returns false with its text.
+        /// </summary>
         private bool ReadType(int len, int address, out float Value, out string ErrMessage)
         {
             ErrMessage = "";
             Value = 0;
-            return true;
+            if (len == 1)
+            {
+                var Result = client.ReadInt16(address.ToString(), SlaveAddress);
+                Value = Result.Value;
+                ErrMessage = Result.Err;
+                return Result.IsSucceed;
+            }
+            else if (len == 2)
+            {
+                var Result = client.ReadFloat(address.ToString(), SlaveAddress);
+                Value = Result.Value;
+                ErrMessage = Result.Err;
+                return Result.IsSucceed;
+            }
+            ErrMessage = "数据长度错误：" + len;
+            return false;
         }
     }
 }

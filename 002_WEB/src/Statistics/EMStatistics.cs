@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using 隧道施工人员安全管理系统_WEB_.Codes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 
@@ -12,7 +14,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
     public static class EMStatistics
     {
         /// <summary>
-        /// 环境因子历史数据，暂时还没有历史数据统计需要，暂时没有用处，以备将来使用
+        /// 环境因子数据：按设备名称存放各因子最近一次读数（ReadFactor 写入，apis/HomeData/GetGasMonitorValue 读取）
         /// </summary>
         public static ConcurrentDictionary<string, List<EMFactorDataValue>> EMFactorDataValues = new ConcurrentDictionary<string, List<EMFactorDataValue>>();
 
@@ -52,6 +54,17 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <param name="value"></param>
         public static void ReadFactor(EMDeviceDataInfo EMDeviceDataInfo, EMFactorDataInfo EMFactorDataInfo, float value)
         {
+            EMFactorDataValue data = new EMFactorDataValue
+            {
+                Name = EMFactorDataInfo.Name,
+                Value = value,
+                Color = EMFactorDataInfo.Color,
+                Time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
+            };
+            // Each device's list is replaced, never changed in place, so readers always see a whole list.
+            EMFactorDataValues.AddOrUpdate(EMDeviceDataInfo.Name, k => new List<EMFactorDataValue> { data },
+                (k, list) => list.Any(f => f.Name == data.Name) ? list.Select(f => f.Name == data.Name ? data : f).ToList() : list.Concat(new[] { data }).ToList());
+            PushEMSDataEvent?.Invoke(data, EMDeviceDataInfo);
         }
         #endregion
 
