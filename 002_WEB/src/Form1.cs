@@ -8,6 +8,7 @@ using System.Threading;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
 using 隧道施工人员安全管理系统_WEB_.Device.EMDevice;
+using 隧道施工人员安全管理系统_WEB_.PointingDevice;
 using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 
@@ -52,6 +53,7 @@ namespace 隧道施工人员安全管理系统_WEB_
             LocationQuery.Init();
             AreaSubdomainStatistics.Init();
             EMDeviceInit.Init();
+            PointingDeviceInit.Init();
             InitHttpService();
         }
 
@@ -89,6 +91,7 @@ namespace 隧道施工人员安全管理系统_WEB_
             LogReadThread = false;
             WebApiClose();
             EMDeviceInit.Close();
+            PointingDeviceInit.Close();
         }
 
 

@@ -1,6 +1,6 @@
 // Replacement of the TouchSocket library's surface that this repository's code calls
-// (namespace TouchSocket.Core): configuration, plugin manager, EasyTask, ByteBlock and
-// PackageBehavior. Written from the callers; not the library itself.
+// (namespace TouchSocket.Core): configuration, plugin manager, EasyTask, ByteBlock,
+// PackageBehavior and SafeDispose. Written from the callers; not the library itself.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -45,6 +45,16 @@ namespace TouchSocket.Core
         {
             foreach (var p in plugins) if (p is T t) return t;
             return null;
+        }
+    }
+
+    public static class DisposableExtensions
+    {
+        /// <summary>Disposes, swallowing any exception.</summary>
+        public static void SafeDispose(this IDisposable disposable)
+        {
+            try { disposable?.Dispose(); }
+            catch (Exception) { }
         }
     }
 

@@ -1,7 +1,7 @@
 // Replacement of the TouchSocket library's surface that this repository's code calls
 // (namespace TouchSocket.Sockets): a TCP client over System.Net.Sockets with a background
-// receive loop, Connected/Closed/Received callbacks and optional reconnection. Written from
-// the callers; not the library itself.
+// receive loop, Connected/Closed/Received callbacks, Online and optional reconnection. Written
+// from the callers (003's fw_update, 002's LC_UWB/LC_STEP/LC_NRF24); not the library itself.
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -21,6 +21,10 @@ namespace TouchSocket.Sockets
 
     public class ClosedEventArgs : EventArgs
     {
+        internal ClosedEventArgs(string message) => Message = message;
+
+        /// <summary>Why the connection ended.</summary>
+        public string Message { get; }
     }
 
     public class ReceivedDataEventArgs : EventArgs
@@ -39,6 +43,8 @@ namespace TouchSocket.Sockets
             Host = hostAndPort.Substring(0, colon);
             Port = int.Parse(hostAndPort.Substring(colon + 1));
         }
+
+        public static implicit operator IPHost(string hostAndPort) => new IPHost(hostAndPort);
 
         internal string Host { get; }
         internal int Port { get; }
@@ -65,8 +71,14 @@ namespace TouchSocket.Sockets
         public static void UseTcpReconnection(this PluginManager plugins) => plugins.Add(new TcpReconnectionPlugin());
     }
 
+    /// <summary>The client as the callbacks of the device classes name it.</summary>
+    public interface ITcpClient
+    {
+        bool Online { get; }
+    }
+
     /// <summary>TCP client: Connect, Send, Close; received data and state changes come as callbacks.</summary>
-    public class TcpClient
+    public class TcpClient : ITcpClient, IDisposable
     {
         readonly object sync = new object();
         IPHost remoteIPHost;
@@ -77,6 +89,9 @@ namespace TouchSocket.Sockets
         public ConnectedEventHandler<TcpClient> Connected { get; set; }
         public ClosedEventHandler<TcpClient> Closed { get; set; }
         public ReceivedEventHandler<TcpClient> Received { get; set; }
+
+        /// <summary>True while connected.</summary>
+        public bool Online => socket != null;
 
         public void Setup(TouchSocketConfig config)
         {
@@ -142,15 +157,18 @@ namespace TouchSocket.Sockets
             s.Close();
         }
 
+        public void Dispose() => Close();
+
         void ReceiveLoop(Socket s)
         {
             var buffer = new byte[65536];
+            string message = "closed by the remote host";
             while (true)
             {
                 int n;
                 try { n = s.Receive(buffer); }
-                catch (SocketException) { break; }
-                catch (ObjectDisposedException) { break; }
+                catch (SocketException ex) { message = ex.Message; break; }
+                catch (ObjectDisposedException) { message = "closed"; break; }
                 if (n == 0) break;
                 var data = new byte[n];
                 Buffer.BlockCopy(buffer, 0, data, 0, n);
@@ -163,7 +181,7 @@ namespace TouchSocket.Sockets
                 reconnect = !closedByUser && reconnection != null;
             }
             s.Close();
-            Raise(() => Closed?.Invoke(this, new ClosedEventArgs()));
+            Raise(() => Closed?.Invoke(this, new ClosedEventArgs(message)));
             while (reconnect)
             {
                 Thread.Sleep(reconnection.PollingIntervalMs);

@@ -35,7 +35,8 @@ namespace Web.Tests
             return JObject.Parse(web.Client.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
         }
 
-        private static int[] Devices(JObject reply) => reply["Data"]["SuccessDeviceList"].ToObject<int[]>();
+        // The targets of the notice; with no positioning device connected they are all in ErrorDeviceList.
+        private static int[] Devices(JObject reply) => reply["Data"]["SuccessDeviceList"].Concat(reply["Data"]["ErrorDeviceList"]).Select(d => (int)d).ToArray();
 
         [Fact]
         public void NoticeKeepsTargetsUntilClearedOrItsTimeIsUp()

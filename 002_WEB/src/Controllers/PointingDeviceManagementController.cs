@@ -3,6 +3,7 @@ using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using System.Collections.Generic;
 using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.PointingDevice;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -60,7 +61,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Reload([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = PointingDeviceInit.ReloadPointingDevice(RequestObj.Id, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
     }
 }

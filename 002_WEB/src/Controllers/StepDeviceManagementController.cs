@@ -1,5 +1,6 @@
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.PointingDevice;
 using System.Web.Http;
 using System.Collections.Generic;
 using 隧道施工人员安全管理系统_WEB_.Models;
@@ -44,7 +45,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Reload"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
         public IHttpActionResult Reload([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = PointingDeviceInit.ReloadStepDevice(RequestObj.Id, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
     }
 }

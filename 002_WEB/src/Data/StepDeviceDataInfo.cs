@@ -16,5 +16,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public string Ip { get; set; }
         public int Port { get; set; }
         public string Version { get; set; }
+        /// <summary>
+        /// Address and link of the device's client (LC_STEP): the record's Ip and Port; the
+        /// program connects as a TCP client.
+        /// </summary>
+        public string TCPHost => Ip;
+        public int TCPPort => Port;
+        public string Way => "TCPClient";
     }
 }

@@ -588,6 +588,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
                 tunnelLengthAnchor = value;
             }
         }
+
+        /// <summary>
+        /// Address and link of the device's client (LC_UWB, LC_NRF24): the record's Ip and Port;
+        /// the program connects as a TCP client.
+        /// </summary>
+        public string Host => Ip;
+        public string TCPHost => Ip;
+        public int TCPPort => Port;
+        public string Way => "TCPClient";
     }
     #endregion
     #region 远程访问响应信息类--远程设置人脸设备-响应

@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using log4net;
@@ -5,6 +6,7 @@ using System.Timers;
 using TouchSocket.Core;
 using TouchSocket.Sockets;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
 {
@@ -22,18 +24,20 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
         private System.Timers.Timer HeartBeatTimer;
         private System.Timers.Timer ConnectTimer;
 
+        public int Id { get; set; }
+
         /// <summary>
         /// 设备IP
         /// </summary>
-        public string Ip { get => null; set { } }
+        public string Ip { get => ip; set => ip = value; }
         /// <summary>
         /// 设备端口
         /// </summary>
-        private int Port { get => 0; set { } }
+        private int Port { get => port; set => port = value; }
         /// <summary>
         /// 设备主机名
         /// </summary>
-        private string Host { get => null; set { } }
+        private string Host { get => host; set => host = value; }
 
         /// <summary>
         /// 定位器
@@ -58,6 +62,15 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
         /// </summary>
         public void Close()
         {
+            try
+            {
+                HeartBeatTimer?.Stop();
+                ConnectTimer?.Stop();
+                tcpClient?.Close();
+                tcpClient?.SafeDispose();
+                LogMessage.Info("断开连接->============" + PointingDeviceDataInfo.Name + "===============");
+            }
+            catch (Exception) { }
         }
 
         /// <summary>
@@ -65,6 +78,37 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
         /// </summary>
         public void StartClientConnect()
         {
+            try
+            {
+                Close();
+                TouchSocketConfig config = new TouchSocketConfig();
+                config.SetRemoteIPHost(Host + ":" + Port);
+                tcpClient = new TcpClient();
+                tcpClient.Connected = TcpClient_Connected;
+                tcpClient.Closed = TcpClient_Closed;
+                tcpClient.Received = TcpClient_Received;
+                tcpClient.Setup(config);
+                tcpClient.Connect();
+                if (PointingDeviceDataInfo.Way == "UDP")
+                {
+                    throw new Exception("暂不支持UDP通信：" + PointingDeviceDataInfo.Way);
+                }
+                else if (PointingDeviceDataInfo.Way == "TCPClient")
+                {
+                    HeartBeatTimer = new System.Timers.Timer(10000) { AutoReset = true, Enabled = true };
+                    HeartBeatTimer.Elapsed += HeartBeatCall;
+                }
+                else if (PointingDeviceDataInfo.Way == "TCPServer")
+                {
+                    ConnectTimer = new System.Timers.Timer(60000) { AutoReset = true, Enabled = true };
+                    ConnectTimer.Elapsed += Connect;
+                }
+                else
+                {
+                    LogMessage.Info(PointingDeviceDataInfo.Name + "数据通信方式错误：" + PointingDeviceDataInfo.Way);
+                }
+            }
+            catch (Exception ex) { LogMessage.Error(ex); }
         }
 
         /// <summary>
@@ -72,6 +116,17 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
         /// </summary>
         private void Connect(object source, System.Timers.ElapsedEventArgs e)
         {
+            try
+            {
+                if (!tcpClient.Online)
+                {
+                    tcpClient.Connect();
+                }
+            }
+            catch (Exception ex)
+            {
+                LogMessage.Info(PointingDeviceDataInfo.Name + "-重连异常：" + ex.Message);
+            }
         }
 
         /// <summary>
@@ -79,7 +134,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
         /// </summary>
         private Task TcpClient_Received(ITcpClient client, ReceivedDataEventArgs e)
         {
-            return null;
+            return Task.CompletedTask;
         }
 
         /// <summary>
@@ -87,7 +142,8 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
         /// </summary>
         private Task TcpClient_Closed(ITcpClient client, ClosedEventArgs e)
         {
-            return null;
+            LogMessage.Info(PointingDeviceDataInfo.Name + "断开连接->" + e.Message);
+            return Task.CompletedTask;
         }
 
         /// <summary>
@@ -95,7 +151,8 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
         /// </summary>
         private Task TcpClient_Connected(ITcpClient client, ConnectedEventArgs e)
         {
-            return null;
+            LogMessage.Info(PointingDeviceDataInfo.Name + "连接成功->");
+            return Task.CompletedTask;
         }
 
         /// <summary>
@@ -103,6 +160,14 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
         /// </summary>
         private void HeartBeatCall(object source, System.Timers.ElapsedEventArgs e)
         {
+            try
+            {
+                if (!tcpClient.Online)
+                {
+                    StartClientConnect();
+                }
+            }
+            catch (Exception ex) { }
         }
     }
 }

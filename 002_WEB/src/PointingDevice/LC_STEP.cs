@@ -1,4 +1,3 @@
-using LogHelper;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -7,6 +6,7 @@ using System.Threading.Tasks;
 using TouchSocket.Core;
 using TouchSocket.Sockets;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
 {

@@ -1,4 +1,3 @@
-using LogHelper;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -8,6 +7,7 @@ using System.Threading.Tasks;
 using TouchSocket.Core;
 using TouchSocket.Sockets;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
 {
@@ -130,6 +130,17 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
         {
             try
             {
+                // Only the answers to the notice frames are read: d2 = 1 while the device holds a notice.
+                byte[] data = e.ByteBlock.Span.ToArray();
+                for (int i = 0; i + 8 <= data.Length; i++)
+                {
+                    if (data[i] != 0x55 || data[i + 1] != 0xAA || data[i + 2] != 0x04 || data[i + 7] != 0xBB) { continue; }
+                    if (data[i + 3] == NoticeSetCmd || data[i + 3] == NoticeClearCmd || data[i + 3] == NoticeGetCmd)
+                    {
+                        NoticeSuccess = data[i + 6] == 1;
+                    }
+                    i += 7;
+                }
                 return Task.CompletedTask;
             }
             catch (Exception ex)
@@ -166,19 +177,42 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
             catch (Exception ex) { }
         }
 
+        /// <summary>
+        /// Work-area notice frames, in the form of the base-station command frames
+        /// (LC_Aoa.GetBaseIdCommand): 55 AA 04 cmd d0 d1 d2 BB; cmd 0x91 sets the notice (d0 type,
+        /// d1 mode), 0x92 clears it, 0x93 asks for it. The device answers with the same cmd.
+        /// </summary>
+        private const byte NoticeSetCmd = 0x91, NoticeClearCmd = 0x92, NoticeGetCmd = 0x93;
+
+        private void SendNoticeCmd(byte cmd, byte d0, byte d1)
+        {
+            try
+            {
+                tcpClient.Send(new byte[] { 0x55, 0xAA, 0x04, cmd, d0, d1, 0x00, 0xBB });
+            }
+            catch (Exception ex)
+            {
+                LogMessage.Info(PointingDeviceDataInfo.Name + "-发送通知异常：" + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// NoticeSuccess stays false until the device answers that it holds the notice.
+        /// </summary>
         public void SendNoticeInfo(byte type, byte mode)
         {
-
+            NoticeSuccess = false;
+            SendNoticeCmd(NoticeSetCmd, type, mode);
         }
 
         public void SendClearNoticeInfo()
         {
-
+            SendNoticeCmd(NoticeClearCmd, 0x00, 0x00);
         }
 
         public void GetNoticeInfo()
         {
-
+            SendNoticeCmd(NoticeGetCmd, 0x00, 0x00);
         }
 
         public void SendWorkConfig(byte time)

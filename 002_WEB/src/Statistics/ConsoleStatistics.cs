@@ -3,6 +3,7 @@ using System.Linq;
 using System.Management;
 using System.Timers;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.PointingDevice;
 
 namespace 隧道施工人员安全管理系统_WEB_.Statistics
 {
@@ -60,6 +61,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             NoticeMode = mode;
             NoticeTime = time;
             NoticeDeviceList = new List<int>(id);
+            Notice(NoticeDeviceList, u => u.SendNoticeInfo(type, mode));
             // Restarted, so the new notice's time counts from now.
             NoticeTimer.Stop();
             NoticeTimer.Start();
@@ -77,6 +79,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 return false;
             }
             NoticeDeviceList = NoticeDeviceList.Where(d => !id.Contains(d)).ToList();
+            Notice(id, u => u.SendClearNoticeInfo());
             if (NoticeDeviceList.Count == 0)
             {
                 NoticeTimer.Stop();
@@ -95,7 +98,23 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             {
                 NoticeTimer.Stop();
                 NoticeTime = 0;
+                Notice(NoticeDeviceList, u => u.SendClearNoticeInfo());
                 NoticeDeviceList = new List<int>();
+            }
+            else
+            {
+                Notice(NoticeDeviceList, u => u.GetNoticeInfo());
+            }
+        }
+
+        /// <summary>
+        /// Hands the notice to the positioning devices (LC_UWB) among the ids.
+        /// </summary>
+        private static void Notice(List<int> id, System.Action<LC_UWB> send)
+        {
+            foreach (LC_UWB Uwb in PointingDeviceInit.LC_UWB_LIST.Where(u => id.Contains(u.Id)))
+            {
+                send(Uwb);
             }
         }
 
@@ -106,10 +125,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static GetOnNoticeInfoData GetNoticeSuccessDevice()
         {
+            // A target succeeds once its positioning device has answered that it holds the notice.
+            List<int> Targets = NoticeDeviceList;
+            List<int> Success = Targets.Where(d => PointingDeviceInit.LC_UWB_LIST.Any(u => u.Id == d && u.NoticeSuccess)).ToList();
             return new GetOnNoticeInfoData
             {
-                SuccessDeviceList = new List<int>(NoticeDeviceList),
-                ErrorDeviceList = new List<int>()
+                SuccessDeviceList = Success,
+                ErrorDeviceList = Targets.Except(Success).ToList()
             };
         }
         #endregion
