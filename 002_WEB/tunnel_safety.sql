@@ -297,3 +297,73 @@ ALTER TABLE `Personnel`
   ADD COLUMN IF NOT EXISTS `Picture` MEDIUMTEXT,
   ADD COLUMN IF NOT EXISTS `SignIn` TINYINT(1) NOT NULL DEFAULT 0,
   ADD COLUMN IF NOT EXISTS `Message` VARCHAR(255) NOT NULL DEFAULT '';
+
+-- records, warnings and the operation log (issue 11) --------------------------------------------
+-- (person and car access records: tables `personsaccessrecords` + view `PersonsAccessRecord`, and
+-- `CarsAccessRecord`, in the on-site block above)
+
+-- attendance access records by card (AccessRecordModel.QueryAttendancePersonsAccessRecord)
+CREATE TABLE IF NOT EXISTS `accessmonstatistics` (
+  `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `CardId` INT NOT NULL DEFAULT 0,
+  `AccessTime` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `GateNo` VARCHAR(64) NOT NULL DEFAULT '',
+  `Direction` VARCHAR(16) NOT NULL DEFAULT '',
+  `State` VARCHAR(64) NOT NULL DEFAULT '',
+  `Flag` INT NULL DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+-- person position records (PersonsPointRecordModel, RemovePersonsPointRecord, ExportPersonsPointRecord)
+CREATE TABLE IF NOT EXISTS `personspointrecords` (
+  `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `CardId` INT NOT NULL DEFAULT 0,
+  `Name` VARCHAR(64) NOT NULL DEFAULT '',
+  `Area` VARCHAR(64) NOT NULL DEFAULT '',
+  `Subdomain` VARCHAR(64) NOT NULL DEFAULT '',
+  `Distance` FLOAT NOT NULL DEFAULT 0,
+  `Time` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+) DEFAULT CHARSET=utf8mb4;
+
+-- alarm notices (WarningNoticeModel); Dispose 0 open, 1 dealt with
+CREATE TABLE IF NOT EXISTS `warningnotice` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `Type` VARCHAR(64) NOT NULL DEFAULT '',
+  `Content` VARCHAR(512) NOT NULL DEFAULT '',
+  `Time` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `Dispose` INT NOT NULL DEFAULT 0,
+  `DisposeTime` DATETIME NULL
+) DEFAULT CHARSET=utf8mb4;
+
+-- gas-monitor alarm notices (EMDWarningNoticeModel); Abnormal 0 ordinary, 1 abnormal
+CREATE TABLE IF NOT EXISTS `emdwarningnotice` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `DeviceName` VARCHAR(64) NOT NULL DEFAULT '',
+  `Factor` VARCHAR(64) NOT NULL DEFAULT '',
+  `Value` FLOAT NOT NULL DEFAULT 0,
+  `Content` VARCHAR(512) NOT NULL DEFAULT '',
+  `Abnormal` INT NOT NULL DEFAULT 0,
+  `Time` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `Dispose` INT NOT NULL DEFAULT 0,
+  `DisposeTime` DATETIME NULL
+) DEFAULT CHARSET=utf8mb4;
+
+-- stored environment-factor values (EMFactorValueRecordModel)
+CREATE TABLE IF NOT EXISTS `emfactorvaluerecord` (
+  `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `DevId` INT NOT NULL DEFAULT 0,
+  `DeviceName` VARCHAR(64) NOT NULL DEFAULT '',
+  `FacId` INT NOT NULL DEFAULT 0,
+  `Factor` VARCHAR(64) NOT NULL DEFAULT '',
+  `Value` FLOAT NOT NULL DEFAULT 0,
+  `Time` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+) DEFAULT CHARSET=utf8mb4;
+
+-- operation log (OperationLogModel, fed by UserApplication/OperationLog.Add)
+CREATE TABLE IF NOT EXISTS `operationlog` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `Api` VARCHAR(128) NOT NULL DEFAULT '',
+  `ApiName` VARCHAR(128) NOT NULL DEFAULT '',
+  `Success` INT NOT NULL DEFAULT 0,
+  `Operation` VARCHAR(128) NOT NULL DEFAULT '',
+  `Time` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+) DEFAULT CHARSET=utf8mb4;

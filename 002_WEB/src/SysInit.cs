@@ -14,6 +14,8 @@ using System.Linq;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.DataProcessing;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 using Microsoft.Win32;
 
@@ -45,6 +47,10 @@ namespace 隧道施工人员安全管理系统_WEB_
             PersonsTimeOutExitTimer = new System.Timers.Timer(60000);
             PersonsTimeOutExitTimer.Elapsed += PersonsTimeOutCall;
             PersonsTimeOutExitTimer.Start();
+            // the operation log queue goes to the database every 5 s
+            LogWriteTimer = new System.Timers.Timer(5000);
+            LogWriteTimer.Elapsed += LogSaveCall;
+            LogWriteTimer.Start();
         }
 
         /// <summary>
@@ -64,7 +70,15 @@ namespace 隧道施工人员安全管理系统_WEB_
 
         private void LogSaveCall(Object source, ElapsedEventArgs e)
         {
-
+            List<OperationLogDataInfo> list = new List<OperationLogDataInfo>();
+            while (OperationLog.OperationLogDataInfoList.TryDequeue(out OperationLogDataInfo dataInfo))
+            {
+                list.Add(dataInfo);
+            }
+            if (list.Count > 0 && !new OperationLogModel().OperationLogAdd(list, out string ErrMessage))
+            {
+                LogHelper.Error($"操作日志保存失败: {ErrMessage}");
+            }
         }
 
 

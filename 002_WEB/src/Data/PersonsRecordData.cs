@@ -51,5 +51,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public string Picture { get => picture; set => picture = value; }
         public string Branch { get => branch; set => branch = value; }
         public string Position { get => position; set => position = value; }
+        /// <summary>
+        /// Columns of an access-record row beside the person (AccessRecordModel).
+        /// </summary>
+        public string CameraType { get; set; }
+        public string CameraID { get; set; }
+        public string SnapTime { get; set; }
+        public string GateNo { get; set; }
+        public string State { get; set; }
+        public string AccessMethod { get; set; }
     }
 }

@@ -1,8 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
 using log4net;
 using Dapper;
 using System.Net.Sockets;
+using MySql.Data.MySqlClient;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace 隧道施工人员安全管理系统_WEB_.Models
@@ -21,7 +25,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool AddNormalEMDWarningNotice(EMDWarningNoticeData EMDWarningNoticeData, out string ErrMessage)
         {
-            return true;
+            return Add(EMDWarningNoticeData, 0, out ErrMessage);
         }
 
         /// <summary>
@@ -32,6 +36,25 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool AddAbnormalEMDWarningNotice(EMDWarningNoticeData EMDWarningNoticeData, out string ErrMessage)
         {
+            return Add(EMDWarningNoticeData, 1, out ErrMessage);
+        }
+
+        private bool Add(EMDWarningNoticeData EMDWarningNoticeData, int Abnormal, out string ErrMessage)
+        {
+            ErrMessage = "";
+            MySqlCommand command = new MySqlCommand("INSERT INTO `emdwarningnotice`(`Id`, `DeviceName`, `Factor`, `Value`, `Content`, `Abnormal`, `Time`, `Dispose`) VALUES (@Id, @DeviceName, @Factor, @Value, @Content, @Abnormal, NOW(), 0);");
+            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = UniqueGenerator.GenerateUniqueIntId();
+            command.Parameters.Add("@DeviceName", MySqlDbType.VarString).Value = EMDWarningNoticeData.DeviceName ?? "";
+            command.Parameters.Add("@Factor", MySqlDbType.VarString).Value = EMDWarningNoticeData.Factor ?? "";
+            command.Parameters.Add("@Value", MySqlDbType.Float).Value = EMDWarningNoticeData.Value;
+            command.Parameters.Add("@Content", MySqlDbType.VarString).Value = EMDWarningNoticeData.Content ?? "";
+            command.Parameters.Add("@Abnormal", MySqlDbType.Int32).Value = Abnormal;
+            if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
+                            command.Parameters.ToArray()) <= 0)
+            {
+                ErrMessage = $"数据库错误!";
+                return false;
+            }
             return true;
         }
 
@@ -47,6 +70,46 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool QueryWarningNoticeSelectTime(out List<EMDWarningNoticeData> EMDWarningNoticeData, int Count, int Dispose, string StartTime, string EndTime, out string ErrMessage)
         {
+            ErrMessage = "";
+            EMDWarningNoticeData = new List<EMDWarningNoticeData>();
+            if (!string.IsNullOrEmpty(StartTime) && !string.IsNullOrEmpty(EndTime))
+            {
+                if (Convert.ToDateTime(StartTime) > Convert.ToDateTime(EndTime))
+                {
+                    ErrMessage = $"开始时间不能大于截止时间";
+                    return false;
+                }
+            }
+            // the newest Count notices that are open (Dispose 0) or dealt with (Dispose 1)
+            MySqlCommand command = new MySqlCommand("SELECT `Id`, `DeviceName`, `Factor`, `Value`, `Content`, `Abnormal`, `Time`, `Dispose`, `DisposeTime` FROM `emdwarningnotice` WHERE `Dispose` = @Dispose"
+                + (!string.IsNullOrEmpty(StartTime) ? " AND `Time` >= @StartTime" : "")
+                + (!string.IsNullOrEmpty(EndTime) ? " AND `Time` <= @EndTime" : "")
+                + " ORDER BY `Time` DESC LIMIT @Count;");
+            command.Parameters.Add("@Dispose", MySqlDbType.Int32).Value = Dispose;
+            command.Parameters.Add("@StartTime", MySqlDbType.VarString).Value = StartTime;
+            command.Parameters.Add("@EndTime", MySqlDbType.VarString).Value = EndTime;
+            command.Parameters.Add("@Count", MySqlDbType.Int32).Value = Count;
+            DataTable Result;
+            if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out Result, command.Parameters.ToArray()))
+            {
+                ErrMessage = $"数据库错误!";
+                return false;
+            }
+            foreach (DataRow row in Result.Rows)
+            {
+                EMDWarningNoticeData.Add(new EMDWarningNoticeData
+                {
+                    Id = Convert.ToInt32(row["Id"]),
+                    DeviceName = row["DeviceName"].ToString(),
+                    Factor = row["Factor"].ToString(),
+                    Value = Convert.ToSingle(row["Value"]),
+                    Content = row["Content"].ToString(),
+                    Abnormal = Convert.ToInt32(row["Abnormal"]),
+                    Time = Convert.ToDateTime(row["Time"]).ToString("yyyy-MM-dd HH:mm:ss"),
+                    Dispose = Convert.ToInt32(row["Dispose"]),
+                    DisposeTime = row["DisposeTime"] is DBNull ? "" : Convert.ToDateTime(row["DisposeTime"]).ToString("yyyy-MM-dd HH:mm:ss")
+                });
+            }
             return true;
         }
 
@@ -60,7 +123,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool QueryEMDWarningNotice(out List<EMDWarningNoticeData> EMDWarningNoticeData, int Count, int Dispose, out string ErrMessage)
         {
-            return true;
+            return QueryWarningNoticeSelectTime(out EMDWarningNoticeData, Count, Dispose, "", "", out ErrMessage);
         }
 
         /// <summary>
@@ -70,6 +133,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool DisposeAllWarningNotice(out string ErrMessage)
         {
+            ErrMessage = "";
+            if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, "UPDATE `emdwarningnotice` SET `Dispose` = 1, `DisposeTime` = NOW() WHERE `Dispose` = 0;") < 0)
+            {
+                ErrMessage = $"数据库错误!";
+                return false;
+            }
             return true;
         }
     }

@@ -1,8 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
 using log4net;
 using Dapper;
 using System.Net.Sockets;
+using MySql.Data.MySqlClient;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace 隧道施工人员安全管理系统_WEB_.Models
@@ -21,6 +25,20 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool AddWarningNotice(List<WarningNoticeData> WarningNoticeData, out string ErrMessage)
         {
+            ErrMessage = "";
+            foreach (WarningNoticeData notice in WarningNoticeData)
+            {
+                MySqlCommand command = new MySqlCommand("INSERT INTO `warningnotice`(`Id`, `Type`, `Content`, `Time`, `Dispose`) VALUES (@Id, @Type, @Content, NOW(), 0);");
+                command.Parameters.Add("@Id", MySqlDbType.Int32).Value = UniqueGenerator.GenerateUniqueIntId();
+                command.Parameters.Add("@Type", MySqlDbType.VarString).Value = notice.Type ?? "";
+                command.Parameters.Add("@Content", MySqlDbType.VarString).Value = notice.Content ?? "";
+                if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
+                                command.Parameters.ToArray()) <= 0)
+                {
+                    ErrMessage = $"数据库错误!";
+                    return false;
+                }
+            }
             return true;
         }
 
@@ -34,7 +52,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool QueryWarningNotice(out List<WarningNoticeData> WarningNoticeData, int Count, int Dispose, out string ErrMessage)
         {
-            return true;
+            return QueryWarningNoticeSelectTime(out WarningNoticeData, Count, Dispose, "", "", out ErrMessage);
         }
 
         /// <summary>
@@ -60,6 +78,43 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool QueryWarningNoticeSelectTime(out List<WarningNoticeData> WarningNoticeData, int Count, int Dispose, string StartTime, string EndTime, out string ErrMessage)
         {
+            ErrMessage = "";
+            WarningNoticeData = new List<WarningNoticeData>();
+            if (!string.IsNullOrEmpty(StartTime) && !string.IsNullOrEmpty(EndTime))
+            {
+                if (Convert.ToDateTime(StartTime) > Convert.ToDateTime(EndTime))
+                {
+                    ErrMessage = $"开始时间不能大于截止时间";
+                    return false;
+                }
+            }
+            // the newest Count notices that are open (Dispose 0) or dealt with (Dispose 1)
+            MySqlCommand command = new MySqlCommand("SELECT `Id`, `Type`, `Content`, `Time`, `Dispose`, `DisposeTime` FROM `warningnotice` WHERE `Dispose` = @Dispose"
+                + (!string.IsNullOrEmpty(StartTime) ? " AND `Time` >= @StartTime" : "")
+                + (!string.IsNullOrEmpty(EndTime) ? " AND `Time` <= @EndTime" : "")
+                + " ORDER BY `Time` DESC LIMIT @Count;");
+            command.Parameters.Add("@Dispose", MySqlDbType.Int32).Value = Dispose;
+            command.Parameters.Add("@StartTime", MySqlDbType.VarString).Value = StartTime;
+            command.Parameters.Add("@EndTime", MySqlDbType.VarString).Value = EndTime;
+            command.Parameters.Add("@Count", MySqlDbType.Int32).Value = Count;
+            DataTable Result;
+            if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out Result, command.Parameters.ToArray()))
+            {
+                ErrMessage = $"数据库错误!";
+                return false;
+            }
+            foreach (DataRow row in Result.Rows)
+            {
+                WarningNoticeData.Add(new WarningNoticeData
+                {
+                    Id = Convert.ToInt32(row["Id"]),
+                    Type = row["Type"].ToString(),
+                    Content = row["Content"].ToString(),
+                    Time = Convert.ToDateTime(row["Time"]).ToString("yyyy-MM-dd HH:mm:ss"),
+                    Dispose = Convert.ToInt32(row["Dispose"]),
+                    DisposeTime = row["DisposeTime"] is DBNull ? "" : Convert.ToDateTime(row["DisposeTime"]).ToString("yyyy-MM-dd HH:mm:ss")
+                });
+            }
             return true;
         }
 
@@ -70,6 +125,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <param name="ErrMessage">异常消息</param>
         public bool DisposeWarningNotice(int id, out string ErrMessage)
         {
+            ErrMessage = "";
+            MySqlCommand command = new MySqlCommand("UPDATE `warningnotice` SET `Dispose` = 1, `DisposeTime` = NOW() WHERE `Id` = @Id;");
+            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = id;
+            if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
+                            command.Parameters.ToArray()) <= 0)
+            {
+                ErrMessage = $"报警不存在!";
+                return false;
+            }
             return true;
         }
 
@@ -80,6 +144,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool DisposeAllWarningNotice(out string ErrMessage)
         {
+            ErrMessage = "";
+            if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, "UPDATE `warningnotice` SET `Dispose` = 1, `DisposeTime` = NOW() WHERE `Dispose` = 0;") < 0)
+            {
+                ErrMessage = $"数据库错误!";
+                return false;
+            }
             return true;
         }
     }

@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using log4net;
+using Newtonsoft.Json;
+using 隧道施工人员安全管理系统_WEB_.Data;
 
 namespace 隧道施工人员安全管理系统_WEB_.UserApplication
 {
@@ -74,5 +76,41 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
             ILog log = LogManager.GetLogger("Error");
             log.Error(message);
         }
+    
+        /// <summary>
+        /// The person of an access record (JSON text); an empty record when the text is no such JSON.
+        /// </summary>
+        public static bool TryDeserializePersonsRecordData(string json, out PersonsRecordData data)
+        {
+            return TryDeserialize(json, out data);
+        }
+
+        /// <summary>
+        /// The car of an access record (JSON text); an empty record when the text is no such JSON.
+        /// </summary>
+        public static bool TryDeserializeCarsRecordData(string json, out CarsRecordData data)
+        {
+            return TryDeserialize(json, out data);
+        }
+
+        private static bool TryDeserialize<T>(string json, out T data) where T : new()
+        {
+            try
+            {
+                data = JsonConvert.DeserializeObject<T>(json);
+            }
+            catch (JsonException ex)
+            {
+                Error($"记录数据不是JSON: {json}", ex);
+                data = default;
+            }
+            if (data == null)
+            {
+                data = new T();
+                return false;
+            }
+            return true;
+        }
     }
+
 }

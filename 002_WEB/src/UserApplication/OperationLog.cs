@@ -14,11 +14,11 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
         {
             OperationLogDataInfo dataInfo = new OperationLogDataInfo
             {
-                create_time = DateTime.Now,
-                operation = operation,
-                api = api,
-                api_name = api_name,
-                success = success
+                Time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                Operation = operation,
+                Api = api,
+                ApiName = api_name,
+                Success = success
             };
             OperationLogDataInfoList.Enqueue(dataInfo);
             return true;

@@ -2,6 +2,7 @@ using System.Net.Http;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 using MySql.Data.MySqlClient;
 using System.Web;
 using Newtonsoft.Json.Linq;
@@ -18,28 +19,34 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [HttpPost]
         public IHttpActionResult GetWarningNotice()
         {
-            return null;
+            bool ok = new EMDWarningNoticeModel().QueryWarningNoticeSelectTime(out var EMDWarningNoticeData, Request.QueryInt("Count"), Request.QueryInt("Dispose"),
+                Request.QueryValue("StartTime"), Request.QueryValue("EndTime"), out string ErrMessage);
+            return Json(HomeDataExtralClass.QueryReply(ok, EMDWarningNoticeData, ErrMessage));
         }
         [Route("GetEMDUndisposedWarningNotice100")]
         [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole" })]
         [HttpPost]
         public IHttpActionResult GetEMDUndisposedWarningNotice100()
         {
-            return null;
+            bool ok = new EMDWarningNoticeModel().QueryEMDWarningNotice(out var EMDWarningNoticeData, 100, 0, out string ErrMessage);
+            return Json(HomeDataExtralClass.QueryReply(ok, EMDWarningNoticeData, ErrMessage));
         }
         [Route("GetEMDDisposedWarningNotice100")]
         [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole" })]
         [HttpPost]
         public IHttpActionResult GetEMDDisposedWarningNotice100()
         {
-            return null;
+            bool ok = new EMDWarningNoticeModel().QueryEMDWarningNotice(out var EMDWarningNoticeData, 100, 1, out string ErrMessage);
+            return Json(HomeDataExtralClass.QueryReply(ok, EMDWarningNoticeData, ErrMessage));
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "NoticeDisposeRole" })]
         [Route("EMDDisposeAllWarningNotice")]
         [HttpPost]
         public IHttpActionResult EMDDisposeAllWarningNotice()
         {
-            return null;
+            bool ok = new EMDWarningNoticeModel().DisposeAllWarningNotice(out string ErrMessage);
+            OperationLog.Add("处理全部气体报警", "apis/HomeData/EMDDisposeAllWarningNotice", "EMDDisposeAllWarningNotice", ok);
+            return Json(new ApiErrorClass { ErrCode = ok ? ParameterErrEnum.ERRNONE : ParameterErrEnum.ERROTHER, Msg = ErrMessage });
         }
     }
 }

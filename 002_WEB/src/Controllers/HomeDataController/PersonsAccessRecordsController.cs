@@ -13,6 +13,8 @@ using Newtonsoft.Json.Linq;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
+using Logger = 隧道施工人员安全管理系统_WEB_.UserApplication.LogHelper;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
 {
@@ -46,7 +48,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("QueryPersonsAccessRecord")]
         public IHttpActionResult QueryPersonsAccessRecord()
         {
-            return null;
+            bool ok = new AccessRecordModel().QueryPersonsAccessRecord(out var PersonsRecordData, out string ErrMessage, Request.QueryInt("count"),
+                Request.QueryValue("Name"), Request.QueryInt("CardId"), Request.QueryValue("StartTime"), Request.QueryValue("EndTime"));
+            return Json(HomeDataExtralClass.QueryReply(ok, PersonsRecordData, ErrMessage));
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole", "HistoryRole" })]
         [HttpPost]
@@ -62,6 +66,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
                     mysql.CreateCommandWhitSqlstring("delete from personsaccessrecords where Id = @Id");
                     mysql.AddParameterWithValue("@Id", RequestObj.Id);
                     mysql.ExecuteNonQueryAsync();
+                    OperationLog.Add("删除人员出入记录", "apis/HomeData/RemovePersonsAccessRecord", "RemovePersonsAccessRecord", true);
 
                     mysql.CreateCommandWhitSqlstring("select LAST_INSERT_ID() as Id");
                     mysql.ExecuteNonQueryAsync();
@@ -76,6 +81,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
                 catch (Exception ex)
                 {
                     Logger.Error($"code -> {ex.HResult}, msg -> {ex.Message + " | " + ex.StackTrace}");
+                    OperationLog.Add("删除人员出入记录", "apis/HomeData/RemovePersonsAccessRecord", "RemovePersonsAccessRecord", false);
                     return Json(new ApiErrorClass
                     {
                         ErrCode = ParameterErrEnum.CATCHEXEPT,
@@ -89,7 +95,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("ExportPersonsAccessRecord")]
         public HttpResponseMessage ExportPersonsAccessRecord()
         {
-            var QueryId = int.Parse(HttpContext.Current.Request.QueryString["Id"]);
+            var QueryId = int.Parse(Request.GetQueryNameValuePairs().FirstOrDefault(q => q.Key == "Id").Value);
             
             Logger.Info($"ExportPersonsAccessRecord -->");
             HttpResponseMessage result;
@@ -98,7 +104,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
             {
                 Directory.CreateDirectory(path);
             }
-            path = System.Web.Hosting.HostingEnvironment.MapPath("~" + path);
+            path = Path.GetFullPath(path);
 
             try
             {
@@ -110,7 +116,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
 
                 var fname = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
 
-                MySqlBackup mb = new MySqlBackup(@"C:\Program Files\MariaDB 10.6\bin\mysqldump.exe", connectstr)
+                MySqlBackup mb = new MySqlBackup($@"{ConfigurationManager.AppSettings.Get("MariaDBbin")}\mysqldump.exe", connectstr)
                 {
                     BasePath = path,
                     FileName = $"{fname}.sql",

@@ -8,15 +8,14 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Web;
 using System.Web.Http;
-using TouchSocket.Core;
-using TouchSocket.Http;
-using 隧道施工人员安全管理系统_WEB_.Common;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
+using Logger = 隧道施工人员安全管理系统_WEB_.UserApplication.LogHelper;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
 {
@@ -28,7 +27,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [HttpPost]
         public IHttpActionResult QueryPersonsPointRecord()
         {
-            return null;
+            bool ok = new PersonsPointRecordModel().QueryPersonsPointRecord(out var PersonsPonitRecordData, out string ErrMessage, Request.QueryInt("count"),
+                Request.QueryInt("CardId"), Request.QueryValue("StartTime"), Request.QueryValue("EndTime"));
+            return Json(HomeDataExtralClass.QueryReply(ok, PersonsPonitRecordData, ErrMessage));
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole", "HistoryRole" })]
         [Route("RemovePersonsPointRecord")]
@@ -44,6 +45,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
                         mysql.CreateCommandWhitSqlstring("delete from personspointrecords where Id = @Id");
                         mysql.AddParameterWithValue("@Id", RequestObj.Id);
                         mysql.ExecuteNonQueryAsync();
+                        OperationLog.Add("删除人员定位记录", "apis/HomeData/RemovePersonsPointRecord", "RemovePersonsPointRecord", true);
 
                         mysql.CreateCommandWhitSqlstring("select LAST_INSERT_ID() as Id");
                         mysql.ExecuteNonQueryAsync();
@@ -59,6 +61,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
                 catch (Exception ex)
                 {
                     Logger.Error($"code -> {ex.HResult}, msg -> {ex.Message + " | " + ex.StackTrace}");
+                    OperationLog.Add("删除人员定位记录", "apis/HomeData/RemovePersonsPointRecord", "RemovePersonsPointRecord", false);
                     return Json(new ApiErrorClass
                     {
                         ErrCode = ParameterErrEnum.CATCHEXEPT,
@@ -73,14 +76,16 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [HttpPost]
         public IHttpActionResult QueryPersonsPointTrackRecord()
         {
-            return null;
+            bool ok = new PersonsPointRecordModel().QueryPersonsPointTrackRecord(out var PersonsPonitRecordData, out string ErrMessage, Request.QueryInt("count"),
+                Request.QueryInt("CardId"), Request.QueryValue("StartTime"), Request.QueryValue("EndTime"));
+            return Json(HomeDataExtralClass.QueryReply(ok, PersonsPonitRecordData, ErrMessage));
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole", "HistoryRole" })]
         [Route("ExportPersonsPointRecord")]
         [HttpPost]
         public HttpResponseMessage ExportPersonsPointRecord()
         {
-            var QueryId = int.Parse(HttpContext.Current.Request.QueryString["Id"]);
+            var QueryId = int.Parse(Request.GetQueryNameValuePairs().FirstOrDefault(q => q.Key == "Id").Value);
             Logger.Info($"ExportPersonsPointRecord -->");
 
             string path = ConfigurationManager.AppSettings.Get("ExportTempPath");
@@ -88,7 +93,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
             {
                 Directory.CreateDirectory(path);
             }
-            path = System.Web.Hosting.HostingEnvironment.MapPath("~" + path);
+            path = Path.GetFullPath(path);
 
             HttpResponseMessage result;
             try
