@@ -83,14 +83,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         /// </summary>
         public static HttpResponseMessage FileResponse(string path, string fileName)
         {
-            fileName = WebUtility.UrlEncode(fileName).Replace("+", "%20");
+            string encoded = WebUtility.UrlEncode(fileName).Replace("+", "%20");
             var result = new HttpResponseMessage(HttpStatusCode.OK)
             {
                 Content = new ByteArrayContent(File.ReadAllBytes(path))
             };
             result.Content.Headers.ContentDisposition = new ContentDispositionHeaderValue("attachment")
             {
-                FileName = fileName
+                FileName = encoded
             };
             result.Content.Headers.ContentDisposition.FileNameStar = fileName;
             result.Content.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
