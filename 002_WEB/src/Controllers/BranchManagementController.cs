@@ -3,6 +3,7 @@ using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -26,6 +27,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
 
             // Add and Change bind the same BranchData body.
             bool ok = new BranchModel().BranchAdd(RequestObj, out string ErrMessage);
+            OperationLog.Add("添加部门", "apis/BranchManagement/Add", "Add", ok);
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
@@ -40,6 +42,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
             // Delete keys on an id alone, through GeneralIdDeleteClass.
             bool ok = new BranchModel().BranchRemove(RequestObj, out string ErrMessage);
+            OperationLog.Add("删除部门", "apis/BranchManagement/Delete", "Delete", ok);
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
 
@@ -67,6 +70,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Change([FromBody] BranchData RequestObj)
         {
             bool ok = new BranchModel().BranchChange(RequestObj, out string ErrMessage);
+            OperationLog.Add("修改部门", "apis/BranchManagement/Change", "Change", ok);
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
     }

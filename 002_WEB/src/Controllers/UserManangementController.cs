@@ -5,6 +5,7 @@ using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -40,6 +41,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
             // Delete binds no body, while Change and Add both bind UserApi.
             string UserName = Request.GetQueryNameValuePairs().FirstOrDefault(p => p.Key == "UserName").Value;
             bool ok = new UserRolesModel().UserRolesRemove(UserName, out string ErrMessage);
+            OperationLog.Add("删除用户", "apis/UserManagement/Delete", "Delete", ok);
             UserAuth.GetUserList(out _);
             return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage });
         }
@@ -56,6 +58,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
             // Change and Add share the UserApi body, so both routes accept the same request shape.
             bool ok = new UserRolesModel().UserRolesChange(RequestObj.Data, out string ErrMessage);
+            OperationLog.Add("修改用户", "apis/UserManagement/Change", "Change", ok);
             UserAuth.GetUserList(out _);
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
@@ -70,6 +73,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Add([FromBody] UserApi RequestObj)
         {
             bool ok = new UserRolesModel().UserRolesAdd(RequestObj.Data, out string ErrMessage);
+            OperationLog.Add("添加用户", "apis/UserManagement/Add", "Add", ok);
             UserAuth.GetUserList(out _);
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
