@@ -13,6 +13,7 @@ using 隧道施工人员安全管理系统_WEB_;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
 using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace Web.Tests
 {
@@ -183,6 +184,10 @@ namespace Web.Tests
 
             Assert.Equal(0, Call("RemoveEMFactorValueRecord", new { Id = id }).ErrCode);
             Assert.Equal(2, Call("RemoveEMFactorValueRecord", new { Id = id }).ErrCode);
+
+            // the current values, as the device readers keep them
+            EMStatistics.EMFactorDataValues[device] = new System.Collections.Generic.List<EMFactorDataValue> { new EMFactorDataValue { Name = "CO", Value = 5.5f } };
+            Assert.Equal(5.5f, (float)Call("GetGasMonitorValue").Msg[device][0]["Value"]);
         }
 
         [Fact]

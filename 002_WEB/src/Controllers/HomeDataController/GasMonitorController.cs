@@ -1,6 +1,8 @@
 using Dapper;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using System.Web.Http;
+using Newtonsoft.Json;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
 {
     [RoutePrefix("apis/HomeData")]
@@ -12,7 +14,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("GetGasMonitorValue"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult GetGasMonitorValue()
         {
-            return null;
+            // the current values of each device's factors, by device name
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = JsonConvert.SerializeObject(EMStatistics.EMFactorDataValues) });
         }
     }
 }
