@@ -191,6 +191,15 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void FaceRecordsAnswerTheLastFacesOfTheOnSiteStatistics()
+        {
+            PersonsStatistics.FaceRecordPictrueApiDatas.Name = "赵六" + run;
+            PersonsStatistics.FaceRecordPictrueApiDatas5.Enqueue(new FaceRecordPictrueApiData { Name = "孙七" + run, Warning = false });
+            Assert.Equal("赵六" + run, (string)Call("GetFaceRecord").Msg["FaceRecord"]["Name"]);
+            Assert.Contains(Call("GetFaceRecord5").Msg, f => (string)f["Name"] == "孙七" + run && !(bool)f["Warning"]);
+        }
+
+        [Fact]
         public void WriteActionsAreLoggedAndTheLogIsRead()
         {
             string since = DateTime.Now.AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");

@@ -48,7 +48,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Export
         public string PersonsPointRecordExport(List<PersonsPonitRecordData> PersonsPonitRecordData)
         {
             return Save("人员定位记录", new[] { "卡号", "姓名", "区域", "子区域", "距离", "时间" },
-                PersonsPonitRecordData.Select(r => new object[] { r.CardId, r.Name, r.Area, r.Subdomain, r.Distance, r.Time }));
+                PersonsPonitRecordData.Select(r => new object[] { r.CardId, r.Name, r.Area, r.Subdomain, r.Distance, r.Time.ToString("yyyy-MM-dd HH:mm:ss") }));
         }
 
         /// <summary>

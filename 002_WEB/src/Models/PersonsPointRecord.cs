@@ -73,7 +73,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                     Area = row["Area"].ToString(),
                     Subdomain = row["Subdomain"].ToString(),
                     Distance = Convert.ToSingle(row["Distance"]),
-                    Time = Convert.ToDateTime(row["Time"]).ToString("yyyy-MM-dd HH:mm:ss")
+                    Time = Convert.ToDateTime(row["Time"])
                 });
             }
             return true;

@@ -4,6 +4,8 @@ using 隧道施工人员安全管理系统_WEB_.Data;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web.Http;
+using Newtonsoft.Json;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataController
 {
     /// <summary>
@@ -17,12 +19,17 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("GetFaceRecord"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult GetFaceRecord()
         {
-            return null;
+            // the last recognised face and the last stranger
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = JsonConvert.SerializeObject(new
+            {
+                FaceRecord = PersonsStatistics.FaceRecordPictrueApiDatas,
+                StrangerFaceRecord = PersonsStatistics.StrangerFaceRecordPictrueApiDatas
+            }) });
         }
         [Route("GetFaceRecord5"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole" })]
         public IHttpActionResult GetFaceRecord5()
         {
-            return null;
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = JsonConvert.SerializeObject(PersonsStatistics.FaceRecordPictrueApiDatas5) });
         }
     }
 }
