@@ -35,7 +35,7 @@ namespace 隧道施工人员安全管理系统_WEB_.DataProcessing
         public const int PersonsRecord_StrangerNoAlarm_WORK_TYPE = 5;
 
         /// <summary>
-        /// 人员列表（Personnel 表），按卡号；出错返回 null
+        /// 人员列表（Personnel 表中启用的人员），按卡号；出错返回 null
         /// </summary>
         public static ConcurrentDictionary<int, PersonsInfo> PersonsListSearch()
         {
@@ -44,7 +44,7 @@ namespace 隧道施工人员安全管理系统_WEB_.DataProcessing
                 using (MySqlConnection conn = new MySqlConnection(SystemConfig.Instance().DBCon))
                 {
                     ConcurrentDictionary<int, PersonsInfo> list = new ConcurrentDictionary<int, PersonsInfo>();
-                    foreach (PersonsInfo item in conn.Query<PersonsInfo>("SELECT * FROM `Personnel`;"))
+                    foreach (PersonsInfo item in conn.Query<PersonsInfo>("SELECT * FROM `Personnel` WHERE `Exists` = 1;"))
                     {
                         list[item.CardId] = item;
                     }
