@@ -81,6 +81,13 @@ namespace Web.Tests
             new SysInit().HistorySync();
             Assert.Equal(new[] { "IN" }, Directions(a));
             Assert.Equal(new[] { "IN", "OUT" }, Directions(b));
+
+            // the last records, and attendance: an entrance paired with the exit after it
+            var recent = JArray.Parse((string)Home("QueryPersonsThe15Record")["Msg"]);
+            Assert.Equal(new[] { "IN", "OUT" }, recent.Where(r => (int)r["CardId"] == b).Select(r => (string)r["Direction"]));
+            var attendance = JArray.Parse((string)Home($"QueryPersonsAttendanceRecord?Branch={Uri.EscapeDataString("班" + run)}")["Msg"]);
+            Assert.Single(attendance.Single(p => (string)p["Name"] == "乙" + run)["Data"]);
+            Assert.Empty(attendance.Single(p => (string)p["Name"] == "甲" + run)["Data"]);
         }
 
         [Fact]

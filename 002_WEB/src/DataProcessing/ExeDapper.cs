@@ -261,7 +261,7 @@ namespace 隧道施工人员安全管理系统_WEB_.DataProcessing
                         " INNER JOIN `Personnel` P ON P.`CardId` = JSON_EXTRACT(A.`WorkerALLInfo`, '$.CardId')" +
                         " WHERE not(A.`Flag` <=> '1') AND (@Branch = '' OR P.`Branch` = @Branch) AND (@Position = '' OR P.`Position` = @Position)" +
                         " AND (@StartTime = '' OR A.`SnapTime` >= @StartTime) AND (@EndTime = '' OR A.`SnapTime` <= @EndTime)" +
-                        " ORDER BY P.`CardId`, A.`SnapTime`;",
+                        " ORDER BY P.`CardId`, A.`SnapTime`, A.`Id`;",
                         new { Branch = Branch ?? "", Position = Position ?? "", StartTime = StartTime ?? "", EndTime = EndTime ?? "" });
                     foreach (var person in rows.GroupBy(e => e.CardId))
                     {

@@ -26,21 +26,23 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         [Route("QueryPersonsThe5Record")]
         public IHttpActionResult QueryPersonsThe5Record()
         {
-            return null;
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = Newtonsoft.Json.JsonConvert.SerializeObject(Statistics.PersonsStatistics.PersonsRecordData5.ToArray()) });
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole" })]
         [HttpPost]
         [Route("QueryPersonsThe15Record")]
         public IHttpActionResult QueryPersonsThe15Record()
         {
-            return null;
+            return Json(new ApiErrorClass { ErrCode = ParameterErrEnum.ERRNONE, Msg = Newtonsoft.Json.JsonConvert.SerializeObject(Statistics.PersonsStatistics.PersonsRecordData15.ToArray()) });
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "HistoryRole" })]
         [HttpPost]
         [Route("QueryPersonsAttendanceRecord")]
         public IHttpActionResult QueryPersonsAttendanceRecord()
         {
-            return null;
+            bool ok = Statistics.PersonsStatistics.GetPersonsAttendanceRecode(Request.QueryValue("Branch"), Request.QueryValue("Position"),
+                Request.QueryValue("StartTime"), Request.QueryValue("EndTime"), out var ard, out string ErrMessage);
+            return Json(HomeDataExtralClass.QueryReply(ok, ard, ErrMessage));
         }
 
         [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole", "HistoryRole" })]
