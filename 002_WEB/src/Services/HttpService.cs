@@ -23,7 +23,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Services
 
             // Mono's self-host keeps one blocked thread-pool thread per concurrent receive: with 3000 the
             // pool (200 threads) starves, each request waits ~1 s and the service stops after ~200 requests
-            config.MaxConcurrentRequests = 4; // 最大请求数量 // 最大请求数量
+            config.MaxConcurrentRequests = 4; // 最大请求数量
             config.MaxBufferSize = 10 * 1024 * 1024; // 最大请求正文的大小
             config.MaxReceivedMessageSize = 10 * 1024 * 1024;
             config.TransferMode = TransferMode.Buffered;
