@@ -20,6 +20,21 @@ namespace TouchSocket.Core
             return this;
         }
 
+        internal IPHost BindIPHost { get; private set; }
+        internal Func<UdpDataHandlingAdapter> UdpAdapter { get; private set; }
+
+        public TouchSocketConfig SetBindIPHost(IPHost host)
+        {
+            BindIPHost = host;
+            return this;
+        }
+
+        public TouchSocketConfig SetUdpDataHandlingAdapter(Func<UdpDataHandlingAdapter> adapter)
+        {
+            UdpAdapter = adapter;
+            return this;
+        }
+
         public TouchSocketConfig ConfigurePlugins(Action<PluginManager> action)
         {
             PluginActions.Add(action);
@@ -69,7 +84,7 @@ namespace TouchSocket.Core
         readonly byte[] buffer;
         readonly int length;
 
-        internal ByteBlock(byte[] buffer, int length)
+        public ByteBlock(byte[] buffer, int length)
         {
             this.buffer = buffer;
             this.length = length;

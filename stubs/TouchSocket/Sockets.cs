@@ -1,7 +1,8 @@
 // Replacement of the TouchSocket library's surface that this repository's code calls
 // (namespace TouchSocket.Sockets): a TCP client over System.Net.Sockets with a background
 // receive loop, Connected/Closed/Received callbacks, Online and optional reconnection. Written
-// from the callers (003's fw_update, 002's LC_UWB/LC_STEP/LC_NRF24); not the library itself.
+// from the callers (003's fw_update, 002's LC_UWB/LC_STEP/LC_NRF24); and a UDP session
+// (UdpSession, 002's LC_KeyAlarm). Not the library itself.
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -44,12 +45,19 @@ namespace TouchSocket.Sockets
             Port = int.Parse(hostAndPort.Substring(colon + 1));
         }
 
+        /// <summary>Any local address, the given port (0: any port).</summary>
+        public IPHost(int port)
+        {
+            Host = IPAddress.Any.ToString();
+            Port = port;
+        }
+
         public static implicit operator IPHost(string hostAndPort) => new IPHost(hostAndPort);
 
         internal string Host { get; }
         internal int Port { get; }
 
-        internal IPEndPoint EndPoint
+        public IPEndPoint EndPoint
         {
             get
             {

@@ -8,6 +8,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
     public class KeyAlarmDeviceDataInfo
     {
         public int Id { get; set; }
+        /// <summary>Address of the screen, "ip:port" (LC_KeyAlarm sends to it).</summary>
+        public string Ip { get; set; }
+        public byte SequenceId { get; set; }
         public string State { get; set; }
         public string GroupName { get; set; }
         public byte GroupNumber { get; set; }

@@ -8,6 +8,7 @@ using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.DataProcessing;
+using 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm;
 
 namespace 隧道施工人员安全管理系统_WEB_.Statistics
 {
@@ -58,6 +59,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             // The text occupies bytes 12 to 20. Math.Min keeps at most 9 bytes, so 12 + 9 ends
             // exactly at the frame length of 21. A shorter text leaves the remaining bytes zero.
             Buffer.BlockCopy(tt, 0, data.CreateSendData, 12, Math.Min(tt.Length, 9));
+            LC_KeyAlarm.SendGroup(data.GroupNumber, data.CreateSendData);
             return true;
         }
 
@@ -79,6 +81,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             data.CreateSendData[(int)ProtocolFormat.DataIndex.CmdType + 1] = data.GroupNumber;
             data.CreateSendData[(int)ProtocolFormat.DataIndex.CmdType + 2] = data.AlarmCount;
             data.CreateSendData[(int)ProtocolFormat.DataIndex.CmdType + 3] = 0;
+            LC_KeyAlarm.SendGroup(data.GroupNumber, data.CreateSendData);
             return true;
         }
 

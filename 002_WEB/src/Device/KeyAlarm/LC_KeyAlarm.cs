@@ -1,7 +1,4 @@
-using ded;
-using double_check_trigger_pattern;
 using log4net;
-using Quartz.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +9,7 @@ using TouchSocket.Core;
 using TouchSocket.Sockets;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.FixedAddress;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
 {
@@ -122,7 +120,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
                         // Restarts the retry timer only while the instance is still open, so a
                         // failed bind after Close does not start retrying again.
                         if (this.CloseFlag == false) this.ConnectTimer.Start();
-                        cs_Log.Write("UDP连接失败，原因：" + ec.Message.ToString(), GlobalExective.dateTime, "Log/", GlobalExective.CurrentClassName, System.Reflection.MethodBase.GetCurrentMethod().Name);
+                        LogHelper.Error("UDP连接失败，原因：" + ec.Message.ToString());
                         return;
                     }
                     catch (Exception ex)
@@ -155,11 +153,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
                     byte[] cmd;
                     if (FixedAddressController.WaittingAlarm.Count - FixedAddressController.ShowAlarm.Count <= 0)
                     {
-                        // GroupNumber is parsed as hex, so "10" becomes group 16. A value above FF
-                        // throws and that screen is skipped.
-                        if (CreateStopSendData(k.SequenceId, Convert.ToByte(k.GroupNumber, 16), out cmd))
+                        if (CreateStopSendData(k.SequenceId, k.GroupNumber, out cmd))
                         {
-                            SendData(cmd);
+                            SendData(k.Ip, cmd);
                         }
                     }
                     else
@@ -175,9 +171,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
                         }
 
                         // Convert.ToByte throws once more than 255 alarms are pending.
-                        if (CreateSendData(k.SequenceId, Convert.ToByte(k.GroupNumber, 16), Convert.ToByte(count), info, out cmd))
+                        if (CreateSendData(k.SequenceId, k.GroupNumber, Convert.ToByte(count), info, out cmd))
                         {
-                            SendData(cmd);
+                            SendData(k.Ip, cmd);
                         }
 
                     }
@@ -236,10 +232,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
             // overwrites them from offset 11.
             Array.Copy(SendData, 0, SendDatas, 2, SendData.Length-43);
             Array.Copy(buffer_02, 0, SendDatas, 2+9, buffer_02.Length);
-            // Source index 9 + 45 = 54 is past the 49-byte array, so this copy throws
-            // ArgumentException. SendParse catches it, which means no alarm frame is actually
-            // sent.
-            Array.Copy(SendData, 9+ SendData.Length-4, SendDatas, 255, SendData.Length-9-4);
+            // The index byte and ETX go to offsets 255–256.
+            Array.Copy(SendData, SendData.Length-2, SendDatas, 255, 2);
 
             create_data = SendDatas;
             return true;
@@ -263,28 +257,42 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
             // Copies 45 bytes to offsets 2–46. Those are the header fields followed by zeroed info
             // bytes.
             Array.Copy(SendData, 0, SendDatas, 2, SendData.Length - 4);
-            // Source offset 54 is past the 49-byte array, so this copy throws too. SendParse
-            // catches it, which means no stop frame is actually sent.
-            Array.Copy(SendData, 9 + SendData.Length - 4, SendDatas, 255, 5);
+            // The index byte and ETX go to offsets 255–256.
+            Array.Copy(SendData, SendData.Length - 2, SendDatas, 255, 2);
 
             create_data = SendDatas;
             return true;
         }
 
         /// <summary>
-        /// Sends to IPHost(0).EndPoint. Any failure, including a null session, comes back as false.
+        /// Sends to the screen at ip ("ip:port"). Any failure, including a null session, comes back as false.
         /// </summary>
-        public static bool SendData(byte[] data)
+        public static bool SendData(string ip, byte[] data)
         {
             try
             {
-                udpService.Send(new IPHost(0).EndPoint, data);//发送数据
+                udpService.Send(new IPHost(ip).EndPoint, data);//发送数据
                 return true;
             }
             catch (Exception ex)
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Sends a frame built by KeyAlarmStatistics to the screens of the group; false when no
+        /// screen of the group took it.
+        /// </summary>
+        public static bool SendGroup(byte group_number, byte[] data)
+        {
+            if (udpService == null || KeyAlarmDeviceDataInfo == null) return false;
+            bool sent = false;
+            foreach (var k in KeyAlarmDeviceDataInfo.Where(k => k.GroupNumber == group_number))
+            {
+                sent |= SendData(k.Ip, data);
+            }
+            return sent;
         }
 
 
