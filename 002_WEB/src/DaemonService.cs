@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
 using log4net;
@@ -10,32 +12,62 @@ namespace 隧道施工人员安全管理系统_WEB_
     public class DaemonService
     {
         /// <summary>
-        /// Taken from the folder of the running executable and passed to UninstallService as the
-        /// service file path.
+        /// The running executable, registered as the service's program.
         /// </summary>
-        private string serviceFilePath = Application.StartupPath;
+        private string serviceFilePath = Application.ExecutablePath;
         private string serviceName = "隧道施工人员安全管理系统(WEB)";
+        /// <summary>
+        /// Installs the service when it is missing and starts it.
+        /// </summary>
         public bool Init()
         {
-            
+            try
+            {
+                if (IsServiceExisted(serviceName) == false)
+                {
+                    InstallService(serviceFilePath);
+                }
+                ServiceStart(serviceName);
+            }
+            catch
+            {
+                return false;
+            }
             return true;
         }
 
 
         public bool InstallService()
         {
-            
+            try
+            {
+                if (IsServiceExisted(serviceName) == true)
+                {
+                    UninstallService(serviceFilePath);
+                }
+                InstallService(serviceFilePath);
+            }
+            catch
+            {
+                return false;
+            }
             return true;
         }
 
         public void StartService()
         {
-           
+            if (IsServiceExisted(serviceName) == true)
+            {
+                ServiceStart(serviceName);
+            }
         }
 
         public void StopService()
         {
-            
+            if (IsServiceExisted(serviceName) == true)
+            {
+                ServiceStop(serviceName);
+            }
          }
 
         public bool UnInstallServices()
@@ -70,24 +102,57 @@ namespace 隧道施工人员安全管理系统_WEB_
 
         private bool IsServiceExisted(string serviceName)
         {
-            return true;
+            return ServiceController.GetServices().Any(sc => sc.ServiceName.ToLower() == serviceName.ToLower());
         }
 
+        /// <summary>
+        /// Registers the program with the service control manager (sc.exe), started automatically.
+        /// </summary>
         private void InstallService(string serviceFilePath)
         {
+            RunSc($"create \"{serviceName}\" binPath= \"\\\"{serviceFilePath}\\\"\" start= auto");
         }
 
         private void UninstallService(string serviceFilePath)
         {
+            RunSc($"delete \"{serviceName}\"");
+        }
+
+        private void RunSc(string arguments)
+        {
+            using (Process sc = Process.Start(new ProcessStartInfo("sc.exe", arguments) { UseShellExecute = false, CreateNoWindow = true }))
+            {
+                sc.WaitForExit();
+                if (sc.ExitCode != 0)
+                {
+                    throw new InvalidOperationException($"sc.exe {arguments}: {sc.ExitCode}");
+                }
+            }
         }
 
         private void ServiceStart(string serviceName)
 
         {
+            using (ServiceController control = new ServiceController(serviceName))
+            {
+                if (control.Status == ServiceControllerStatus.Stopped)
+                {
+                    control.Start();
+                    control.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
+                }
+            }
         }
 
         private void ServiceStop(string serviceName)
         {
+            using (ServiceController control = new ServiceController(serviceName))
+            {
+                if (control.Status == ServiceControllerStatus.Running)
+                {
+                    control.Stop();
+                    control.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
+                }
+            }
         }
 
         #endregion
@@ -106,13 +171,22 @@ namespace 隧道施工人员安全管理系统_WEB_
         [DllImport("User32.dll", EntryPoint = "SetForegroundWindow")]
         private static extern bool SetForegroundWindow(IntPtr hWnd);
 
+        /// <summary>
+        /// Another running process of this program (same process name, other id), or null.
+        /// </summary>
         public static System.Diagnostics.Process RunningCheck()
         {
-            return null;
+            Process current = Process.GetCurrentProcess();
+            return Process.GetProcessesByName(current.ProcessName).FirstOrDefault(p => p.Id != current.Id);
         }
 
+        /// <summary>
+        /// Shows the window of the other instance (SW_SHOWNORMAL) and brings it to the front.
+        /// </summary>
         public static void HandleRunningInstance(System.Diagnostics.Process instance)
         {
+            ShowWindowAsync(instance.MainWindowHandle, 1);
+            SetForegroundWindow(instance.MainWindowHandle);
         }
 
     }

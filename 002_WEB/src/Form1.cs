@@ -79,8 +79,16 @@ namespace 隧道施工人员安全管理系统_WEB_
             }
         }
 
+        /// <summary>
+        /// 重启HTTP服务
+        /// </summary>
         private async void button4_Click(object sender, EventArgs e)
         {
+            if (_http != null)
+            {
+                await _http.CloseHttpServer();
+            }
+            WebApiInit();
         }
 
         /// <summary>
@@ -124,8 +132,7 @@ namespace 隧道施工人员安全管理系统_WEB_
         /// <param name="e"></param>
         private void LoginBtn_Click(object sender, EventArgs e)
         {
-
-
+            OpenPage(ConfigurationManager.AppSettings["LoginPageUrl"]);
         }
         /// <summary>
         /// 激活相关按钮
@@ -134,13 +141,28 @@ namespace 隧道施工人员安全管理系统_WEB_
         /// <param name="e"></param>
         private void ActivetionBtn_Click(object sender, EventArgs e)
         {
+            string state = SystemActivetion.GetActivetionState(out string ErrMessage) ? "已激活" : ErrMessage;
+            MessageBox.Show($"激活状态: {state}\r\n机器码: {MachineCode.GetMachineCodeString()}", "激活");
         }
 
         private void UserManagementBtn_Click(object sender, EventArgs e)
         {
+            OpenPage(ConfigurationManager.AppSettings["UserManagementPageUrl"]);
+        }
 
-
-
+        /// <summary>
+        /// Opens a page of the web client in the default browser.
+        /// </summary>
+        private void OpenPage(string url)
+        {
+            try
+            {
+                System.Diagnostics.Process.Start(url);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error($"打开页面失败: {url}", ex);
+            }
         }
 
         private void button2_Click(object sender, EventArgs e)
@@ -163,6 +185,7 @@ namespace 隧道施工人员安全管理系统_WEB_
 
         private void MinimizedBtn_Click(object sender, EventArgs e)
         {
+            WindowState = FormWindowState.Minimized;
         }
 
         private void button1_Click_1(object sender, EventArgs e)

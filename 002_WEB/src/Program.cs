@@ -11,6 +11,20 @@ namespace 隧道施工人员安全管理系统_WEB_
         [STAThread]
         private static void Main()
         {
+            // a second start brings the running window forward and ends
+            System.Diagnostics.Process instance = RunningInstance.RunningCheck();
+            if (instance != null)
+            {
+                try
+                {
+                    RunningInstance.HandleRunningInstance(instance);
+                }
+                catch (DllNotFoundException)
+                {
+                    // User32 exists on Windows only
+                }
+                return;
+            }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new Form1());

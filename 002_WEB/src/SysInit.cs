@@ -14,6 +14,7 @@ using System.Linq;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.DataProcessing;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
+using 隧道施工人员安全管理系统_WEB_.Config;
 using 隧道施工人员安全管理系统_WEB_.Models;
 using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
@@ -37,8 +38,17 @@ namespace 隧道施工人员安全管理系统_WEB_
         private static System.Timers.Timer LogWriteTimer;
         private static System.Timers.Timer PersonsTimeOutExitTimer;
 
+        /// <summary>
+        /// The settings document as read at start-up (the defaults of Config/ when none is saved).
+        /// </summary>
+        private static WebConfig Config = new WebConfig();
+
         public void ConfigInit()
         {
+            if (!new ConfigSettingModel().GetConfigSetting(out Config, out string ErrMessage))
+            {
+                LogHelper.Error($"配置读取失败: {ErrMessage}");
+            }
             // access records, online persons and day counts go to the database every 5 s
             HistoryDataSaveTimer = new System.Timers.Timer(5000);
             HistoryDataSaveTimer.Elapsed += HistoryDataSaveCall;
@@ -51,6 +61,13 @@ namespace 隧道施工人员安全管理系统_WEB_
             LogWriteTimer = new System.Timers.Timer(5000);
             LogWriteTimer.Elapsed += LogSaveCall;
             LogWriteTimer.Start();
+            // LED data every SyncPeriod seconds (0: no sync)
+            if (Config.LedData.SyncPeriod > 0)
+            {
+                LedDataSaveTimer = new System.Timers.Timer(Config.LedData.SyncPeriod * 1000);
+                LedDataSaveTimer.Elapsed += LedDataSaveCall;
+                LedDataSaveTimer.Start();
+            }
         }
 
         /// <summary>
@@ -61,10 +78,18 @@ namespace 隧道施工人员安全管理系统_WEB_
 
         {
             HistorySync();
+            // at the first tick and then once an hour (720 ticks of 5 s), access records older than
+            // the settings' SaveDay days are deleted (0: kept for ever)
+            if (HistoryDataSaveTimerCount++ % 720 == 0
+                && new ConfigSettingModel().GetConfigSetting(out WebConfig setting, out _) && setting.DataSave.SaveDay > 0)
+            {
+                ExeDapper.DeleteAccessRecordsBefore(DateTime.Now.Date.AddDays(-setting.DataSave.SaveDay));
+            }
         }
 
         private void LedDataSaveCall(Object source, ElapsedEventArgs e)
         {
+            LedDataSync();
         }
 
 

@@ -221,6 +221,26 @@ namespace 隧道施工人员安全管理系统_WEB_.DataProcessing
         }
 
         /// <summary>
+        /// 删除 before 之前的人员和车辆出入记录（历史数据保存天数），返回删除行数
+        /// </summary>
+        public static int DeleteAccessRecordsBefore(DateTime before)
+        {
+            try
+            {
+                using (MySqlConnection conn = new MySqlConnection(SystemConfig.Instance().DBCon))
+                {
+                    return conn.Execute("DELETE FROM `personsaccessrecords` WHERE `SnapTime` < @before;", new { before })
+                        + conn.Execute("DELETE FROM `CarsAccessRecord` WHERE `SnapTime` < @before;", new { before });
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("ExeDapper.DeleteAccessRecordsBefore", ex);
+                return 0;
+            }
+        }
+
+        /// <summary>
         /// 人员签到（Personnel.SignIn），返回改动行数
         /// </summary>
         public static int AddSignInRecord(int CardId)

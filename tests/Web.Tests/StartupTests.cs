@@ -1,0 +1,96 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
+using Xunit;
+using 隧道施工人员安全管理系统_WEB_;
+using 隧道施工人员安全管理系统_WEB_.Config;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
+
+namespace Web.Tests
+{
+    /// <summary>
+    /// Start-up work: the history-save timer's handler, the running-instance check, service mode.
+    /// </summary>
+    [Collection("Web")]
+    public class StartupTests
+    {
+        public StartupTests(WebFixture web)
+        {
+        }
+
+        private static long Records(string gate) =>
+            (long)SQLHelper.ExecuteScalar(SystemConfig.Instance().DBCon, "SELECT COUNT(*) FROM `personsaccessrecords` WHERE `GateNo` = @GateNo;", new MySqlParameter("@GateNo", gate));
+
+        private static void SaveDay(int days)
+        {
+            Assert.True(new ConfigSettingModel().GetConfigSetting(out WebConfig config, out _));
+            config.DataSave.SaveDay = days;
+            Assert.True(new ConfigSettingModel().ConfigSettingUpdata(JsonConvert.SerializeObject(config), "admin", out _));
+        }
+
+        private static void HistoryTick() =>
+            typeof(SysInit).GetMethod("HistoryDataSaveCall", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new SysInit(), new object[] { null, null });
+
+        [Fact]
+        public void HistorySaveTickDeletesAccessRecordsOlderThanSaveDay()
+        {
+            string gate = "门" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            foreach (string time in new[] { "2000-01-01 08:00:00", DateTime.Now.AddDays(-2).ToString("yyyy-MM-dd HH:mm:ss") })
+            {
+                SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, "INSERT INTO `personsaccessrecords`(`WorkerALLInfo`, `SnapTime`, `GateNo`, `Direction`) VALUES ('{}', @SnapTime, @GateNo, 'IN');",
+                    new MySqlParameter("@SnapTime", time), new MySqlParameter("@GateNo", gate));
+            }
+            try
+            {
+                // SaveDay 0 keeps every record
+                SaveDay(0);
+                HistoryTick();
+                Assert.Equal(2, Records(gate));
+
+                SaveDay(30);
+                HistoryTick();
+                Assert.Equal(1, Records(gate));
+            }
+            finally
+            {
+                SaveDay(0);
+            }
+        }
+
+        [Fact]
+        public void RunningCheckFindsAnotherProcessOfThisProgram()
+        {
+            // a second process carrying this process's name (a copy of sleep); under Mono other
+            // mono-hosted processes are all named mono-sgen, so only this one matches
+            string name = Process.GetCurrentProcess().ProcessName;
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy("/bin/sleep", Path.Combine(dir, name));
+            using (Process other = Process.Start(new ProcessStartInfo(Path.Combine(dir, name), "30") { UseShellExecute = false }))
+            {
+                try
+                {
+                    Assert.Equal(other.Id, RunningInstance.RunningCheck()?.Id);
+                }
+                finally
+                {
+                    other.Kill();
+                    Directory.Delete(dir, true);
+                }
+            }
+            Assert.Null(RunningInstance.RunningCheck());
+        }
+
+        [Fact]
+        public void ServiceInstallAnswersFalseWithoutAServiceManager()
+        {
+            // Mono has no service control manager: the lookup throws and the install reports failure
+            Assert.False(new DaemonService().InstallService());
+            Assert.False(new DaemonService().Init());
+        }
+    }
+}
