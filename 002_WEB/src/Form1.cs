@@ -9,6 +9,8 @@ using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
 using 隧道施工人员安全管理系统_WEB_.Device.EMDevice;
 using 隧道施工人员安全管理系统_WEB_.PointingDevice;
+using 隧道施工人员安全管理系统_WEB_.Device.FaceDevice;
+using 隧道施工人员安全管理系统_WEB_.FaceDevice;
 using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 
@@ -54,6 +56,8 @@ namespace 隧道施工人员安全管理系统_WEB_
             AreaSubdomainStatistics.Init();
             EMDeviceInit.Init();
             PointingDeviceInit.Init();
+            FaceDeviceInit.Init();
+            RuiYingGeneralFace.StartClientConnect();
             InitHttpService();
         }
 
@@ -100,6 +104,8 @@ namespace 隧道施工人员安全管理系统_WEB_
             WebApiClose();
             EMDeviceInit.Close();
             PointingDeviceInit.Close();
+            FaceDeviceInit.Close();
+            RuiYingGeneralFace.Close();
         }
 
 

@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Device.FaceDevice;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -58,7 +61,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult PersonsIssue([FromBody] FacePersonsIssueClass RequestObj)
         {
-            return null;
+            bool Result = FaceDeviceInit.FaceIssue(RequestObj.SerialNo, RequestObj.PersonWno, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -69,7 +73,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult GetPersons()
         {
-            return null;
+            // The device comes from the query string (?SerialNo=...), since GetPersons binds no body.
+            string SerialNo = Request.GetQueryNameValuePairs().FirstOrDefault(e => e.Key == "SerialNo").Value ?? "";
+            bool Result = FaceDeviceInit.GetPersons(SerialNo, out string[] GetFacePersons, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = 0, Code = Result ? 0 : 1, Message = ErrMessage, Data = GetFacePersons });
         }
 
         [Route("PersonsRemove")]
@@ -77,7 +84,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult PersonsRemove([FromBody] FacePersonsIssueClass RequestObj)
         {
-            return null;
+            bool Result = FaceDeviceInit.PersonsRemove(RequestObj.SerialNo, RequestObj.PersonWno, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -89,7 +97,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult PersonsAllRemove([FromBody] FacePersonsIssueClass RequestObj)
         {
-            return null;
+            bool Result = FaceDeviceInit.PersonsAllRemove(RequestObj.SerialNo, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
 
         [Route("Reload")]
@@ -97,7 +106,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Reload([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool Result = FaceDeviceInit.ReloadDevice();
+            return Json(new ResponsesData { RequestId = RequestObj?.RequestId ?? 0, Code = Result ? 0 : 1 });
         }
     }
 }

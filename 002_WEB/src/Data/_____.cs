@@ -922,6 +922,20 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         /// 设备类型
         /// </summary>
         public string Type { get; set; }
+
+        /// <summary>
+        /// 连接信息 / 状态信息 (RuiYing terminals)
+        /// </summary>
+        public string ConnectInfo { get; set; }
+        public string EnableInfo { get; set; }
+
+        public FaceDeviceDataInfo() { }
+
+        public FaceDeviceDataInfo(string Ip, string SerialNo)
+        {
+            this.Ip = Ip;
+            this.SerialNo = SerialNo;
+        }
     }
     #endregion
     #region 远程访问响应信息类--人脸设备--下发人员

@@ -1,4 +1,3 @@
-using LogHelper;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -6,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Fleck;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 using System.Threading;
 
 namespace 隧道施工人员安全管理系统_WEB_.FaceDevice

@@ -57,6 +57,15 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
         /// <summary>
         /// 记录异常日志
         /// </summary>
+        /// <param name="ex">错误信息</param>
+        public static void Error(Exception ex)
+        {
+            Error(ex.Message, ex);
+        }
+
+        /// <summary>
+        /// 记录异常日志
+        /// </summary>
         /// <param name="message">操作描述</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Error(string message)

@@ -13,6 +13,11 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
             LogHelper.Info(message);
         }
 
+        public static void Debug(string message)
+        {
+            LogHelper.Info(message);
+        }
+
         public static void Error(Exception ex)
         {
             LogHelper.Error(ex.Message, ex);

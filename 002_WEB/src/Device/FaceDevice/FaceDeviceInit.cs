@@ -1,4 +1,6 @@
+using System.Linq;
 using log4net;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 using 隧道施工人员安全管理系统_WEB_.Data;
 
 namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
@@ -12,6 +14,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
         public static bool Init()
         {
             QuareLioGeneralFace.UpdateFaceDeviceList();
+            QuareLioGeneralFace.StartClientConnect();
             return true;
         }
 
@@ -27,10 +30,6 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
             return true;
         }
 
-        /// <summary>
-        /// Only checks that the serial number is known and pushes nothing, so it returns true for
-        /// any registered device.
-        /// </summary>
         public static bool FaceIssue(string SerialNo, string PersonWno,out string ErrMessage)
         {
             ErrMessage = null;          
@@ -38,6 +37,17 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
             {
                 ErrMessage = "未找到设备信息";
                 return false;
+            }
+
+            if (FaceDeviceDataInfo.Type == "华安")
+            {
+                PersonsInfo PersonsInfo = PersonsStatistics.PersonsList.Values.FirstOrDefault(p => p.Wno == PersonWno);
+                if (PersonsInfo == null)
+                {
+                    ErrMessage = "未找到人员信息";
+                    return false;
+                }
+                if (QuareLioGeneralFace.SavePersons(SerialNo, PersonsInfo, out ErrMessage) == false) return false;
             }
 
             return true;

@@ -9,13 +9,9 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using log4net;
 using 隧道施工人员安全管理系统_WEB_.Data;
-using 隧道施工人员安全管理系统_WEB_.XMLConfigHelper;
-using 隧道施工人员安全管理系统_WEB_.RVCHelper;
-using 隧道施工人员安全管理系统_WEB_.BGHelper.Tool;
 using System.Net.Sockets;
-using 隧道施工人员安全管理系统_WEB_.BGHelper.HTTPHelper;
 using 隧道施工人员安全管理系统_WEB_.MySqlManager;
-using 隧道施工人员安全管理系统_WEB_.Camera;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
 {
@@ -98,7 +94,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
             QuareLioFaceDevice.Clear();
 
             MySqlManager.MySqlManager msm = new MySqlManager.MySqlManager();
-            string query = $"select SerialNumber,IP from { MySqlTableDefine.FaceDevice }";
+            string query = $"select SerialNumber,IP,Type from { MySqlTableDefine.FaceDevice }";
             query += ";";
             DataTable res = msm.Query(query);
 
@@ -111,6 +107,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
             {
                 DataRow dr = res.Rows[i];
                 FaceDeviceDataInfo info = new FaceDeviceDataInfo((string)dr["IP"], (string)dr["SerialNumber"]);
+                info.Type = (string)dr["Type"];
                 QuareLioFaceDevice.Add((string)dr["SerialNumber"], info);
             }
         }
@@ -127,13 +124,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                     socket.OnOpen = () =>
                     {
                         LogHelper.Info("新客户端：" + socket.ConnectionInfo.ClientIpAddress);
-                        string id = get_id();
-                        dic_Sockets.Add(id, socket);
-                        HeartBeatTioeOut.Add(id, DateTime.Now);
                     };
                     socket.OnClose = () =>
                     {
-                        string id = get_id();
+                        string id = get_id(socket);
                         if (string.IsNullOrEmpty(id))
                             return;
                         if (dic_Sockets.Keys.Contains(id))
@@ -153,6 +147,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                         string id = ret_json["id"].ToString();
                         if (cmd == "reg_device")
                         {
+                            dic_Sockets[id] = socket;
+                            HeartBeatTioeOut[id] = DateTime.Now;
                             socket.Send(JsonConvert.SerializeObject(new { cmd = "reg_device", ret = true, result = 0 }));//接受注册消息
                         }
                         else if (cmd == "keep_alive")
@@ -206,10 +202,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                 {
                     UpdateUserJson objUpdateUserJSON = new UpdateUserJson();
                     objUpdateUserJSON.id = SerialNo;
-                    objUpdateUserJSON.name = PersonsInfo.PersonName;
+                    objUpdateUserJSON.name = PersonsInfo.Name;
                     objUpdateUserJSON.birthday = "";
                     objUpdateUserJSON.jobnum = "222";
-                    objUpdateUserJSON.wnum = PersonsInfo.WorkNO;
+                    objUpdateUserJSON.wnum = PersonsInfo.Wno;
                     objUpdateUserJSON.infonum = "2222222";
                     objUpdateUserJSON.worktype = "";
                     objUpdateUserJSON.gender = "Male";
@@ -403,9 +399,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
         }
         #endregion
         #region
-        private static string get_id()
+        private static string get_id(IWebSocketConnection socket)
         {
-            return System.Threading.Thread.CurrentThread.ManagedThreadId.ToString();
+            return dic_Sockets.FirstOrDefault(kvp => kvp.Value == socket).Key;
         }
         #endregion
 

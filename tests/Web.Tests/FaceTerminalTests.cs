@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Threading;
+using FaceTerminalStandIn;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using 隧道施工人员安全管理系统_WEB_.Device.FaceDevice;
+using 隧道施工人员安全管理系统_WEB_.FaceDevice;
+
+namespace Web.Tests
+{
+    /// <summary>
+    /// Face terminals: the face servers started as the program starts them, a terminal stand-in of
+    /// each kind connected to them, persons issued and removed through the API.
+    /// </summary>
+    [Collection("Web")]
+    public class FaceTerminalTests : IDisposable
+    {
+        private readonly WebFixture web;
+
+        public FaceTerminalTests(WebFixture web)
+        {
+            this.web = web;
+            FaceDeviceInit.Init();
+            RuiYingGeneralFace.StartClientConnect();
+        }
+
+        public void Dispose()
+        {
+            FaceDeviceInit.Close();
+            RuiYingGeneralFace.Close();
+        }
+
+        private void AddDevice(string serialNo, string type)
+        {
+            var data = new { Name = "F" + serialNo, SerialNo = serialNo, Ip = "127.0.0.1", Port = 0, Type = type, Direction = "入口" };
+            web.Post("apis/FaceManagement/Add", new { RequestId = 1, Data = data });
+            Assert.Equal(0, (int)web.Post("apis/FaceManagement/Reload", new { RequestId = 2, Id = 0 }).Body["Code"]);
+        }
+
+        private void AddPerson(int cardId, string name)
+        {
+            var person = new { Id = 0, Name = name, Sex = "男", Age = 30, CardId = cardId, Wno = "W" + cardId, Branch = "隧道一队", Position = "", IdCard = "", ContactWay = "", Picture = "", Message = "" };
+            web.Post("apis/PersonsManagement/Add", new { RequestId = 1, Data = person });
+        }
+
+        private static bool Within(Func<bool> condition)
+        {
+            for (int i = 0; i < 30 && !condition(); i++) Thread.Sleep(100);
+            return condition();
+        }
+
+        private JObject Issue(string action, string serialNo, string wno) =>
+            web.Post("apis/FaceManagement/" + action, new { RequestId = 3, SerialNo = serialNo, PersonWno = wno }).Body;
+
+        [Fact]
+        public void PersonsIssuedToAQuareLioTerminalReachItAndAreRemoved()
+        {
+            AddDevice("QL-930", "华安");
+            AddPerson(930001, "周一");
+            AddPerson(930002, "吴二");
+            using (var terminal = new FaceTerminal("quarelio", "QL-930"))
+            {
+                Assert.True(terminal.Connect());
+                Assert.Equal(0, (int)Issue("PersonsIssue", "QL-930", "W930001")["Code"]);
+                Assert.Equal(0, (int)Issue("PersonsIssue", "QL-930", "W930002")["Code"]);
+                Assert.True(Within(() => terminal.Persons.Count == 2));
+                Assert.Equal("周一", terminal.Persons["W930001"]);
+
+                Assert.Equal(0, (int)Issue("PersonsRemove", "QL-930", "W930001")["Code"]);
+                Assert.True(Within(() => !terminal.Persons.ContainsKey("W930001")));
+                Assert.Equal(0, (int)Issue("PersonsAllRemove", "QL-930", "")["Code"]);
+                Assert.True(Within(() => terminal.Persons.IsEmpty));
+
+                var unknownPerson = Issue("PersonsIssue", "QL-930", "W-none");
+                Assert.Equal("未找到人员信息", (string)unknownPerson["Message"]);
+            }
+            // the terminal gone, the device is offline
+            Thread.Sleep(300);
+            var offline = Issue("PersonsIssue", "QL-930", "W930002");
+            Assert.Equal(1, (int)offline["Code"]);
+            Assert.Equal("设备不在线", (string)offline["Message"]);
+            var unknown = Issue("PersonsIssue", "QL-none", "W930002");
+            Assert.Equal("未找到设备信息", (string)unknown["Message"]);
+        }
+    }
+}
