@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using 隧道施工人员安全管理系统_WEB_.Device.FaceDevice;
 using 隧道施工人员安全管理系统_WEB_.FaceDevice;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace Web.Tests
 {
@@ -42,6 +43,7 @@ namespace Web.Tests
         {
             var person = new { Id = 0, Name = name, Sex = "男", Age = 30, CardId = cardId, Wno = "W" + cardId, Branch = "隧道一队", Position = "", IdCard = "", ContactWay = "", Picture = "", Message = "" };
             web.Post("apis/PersonsManagement/Add", new { RequestId = 1, Data = person });
+            PersonsStatistics.UpdatePersonsList(out _);
         }
 
         private static bool Within(Func<bool> condition)
