@@ -41,20 +41,30 @@ namespace 隧道施工人员安全管理系统_WEB_
             this.LogTextBox.Dock = DockStyle.Fill;
 
             this.LoginBtn.Name = "LoginBtn";
+            this.LoginBtn.Text = "登录页面";
+            this.LoginBtn.Dock = DockStyle.Top;
             this.LoginBtn.Click += new EventHandler(this.LoginBtn_Click);
 
             this.ActivetionBtn.Name = "ActivetionBtn";
+            this.ActivetionBtn.Text = "激活";
+            this.ActivetionBtn.Dock = DockStyle.Top;
             this.ActivetionBtn.Click += new EventHandler(this.ActivetionBtn_Click);
 
             this.UserManagementBtn.Name = "UserManagementBtn";
+            this.UserManagementBtn.Text = "用户管理";
+            this.UserManagementBtn.Dock = DockStyle.Top;
             this.UserManagementBtn.Click += new EventHandler(this.UserManagementBtn_Click);
 
             this.button4.Name = "button4";
+            this.button4.Text = "重启服务";
+            this.button4.Dock = DockStyle.Top;
             this.button4.Click += new EventHandler(this.button4_Click);
 
             this.label1.Name = "label1";
 
             this.MinimizedBtn.Name = "MinimizedBtn";
+            this.MinimizedBtn.Text = "最小化";
+            this.MinimizedBtn.Dock = DockStyle.Top;
             this.MinimizedBtn.Click += new EventHandler(this.MinimizedBtn_Click);
 
             this.Controls.Add(this.LogTextBox);
