@@ -85,5 +85,35 @@ namespace Web.Tests
             var unknown = Issue("PersonsIssue", "QL-none", "W930002");
             Assert.Equal("未找到设备信息", (string)unknown["Message"]);
         }
+
+        [Fact]
+        public void RecognitionOfAKnownPersonOpensTheDoorAndEntersThePerson()
+        {
+            AddDevice("QL-931", "华安");
+            AddDevice("RY-931", "瑞英");
+            AddPerson(930011, "冯三");
+            AddPerson(930012, "陈四");
+            using (var quareLio = new FaceTerminal("quarelio", "QL-931"))
+            using (var ruiYing = new FaceTerminal("ruiying", "RY-931"))
+            {
+                var open = JObject.Parse(quareLio.PostRecognition(web.Port, 930011));
+                Assert.Equal("1", (string)open["gateway_ctrl"]["ctrl_mode"]);
+                Assert.True(PersonsStatistics.OnlinePeople.ContainsKey(930011));
+                Assert.Contains(PersonsStatistics.PersonsRecordData, r => r.CardId == 930011 && r.Direction == "IN" && r.Picture.Length == 32);
+
+                var ruiYingOpen = JObject.Parse(ruiYing.PostRecognition(web.Port, 930012));
+                Assert.Equal(JTokenType.Object, ruiYingOpen["DoorOpenAndShowTips"].Type);
+                Assert.True(PersonsStatistics.OnlinePeople.ContainsKey(930012));
+
+                // a stranger is not let in
+                var stranger = JObject.Parse(quareLio.PostRecognition(web.Port, 0));
+                Assert.Equal(JTokenType.Null, stranger["gateway_ctrl"].Type);
+                var ruiYingStranger = JObject.Parse(ruiYing.PostRecognition(web.Port, 0));
+                Assert.Equal(JTokenType.Null, ruiYingStranger["DoorOpenAndShowTips"].Type);
+            }
+            // a terminal not in the registry does not open the door for a known person
+            using (var unknown = new FaceTerminal("quarelio", "QL-none"))
+                Assert.Equal(JTokenType.Null, JObject.Parse(unknown.PostRecognition(web.Port, 930011))["gateway_ctrl"].Type);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -19,7 +20,19 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Subscription([FromBody] QuareLioFaceLoadPicture RequestObj)
         {
-            return null;
+            // The terminal must be a registered face device; a recognised person (wg_card_id the
+            // card number) goes in or out by the device's direction, anyone else is a stranger.
+            if (!FaceDeviceRecognition.CheckDevice(RequestObj?.device_sn, out FaceDeviceDataInfo Face))
+            {
+                return Json(FaceDeviceControls.QuareLioControlsDoorNoOpen(RequestObj?.sequence_no ?? 0, RequestObj?.cap_time));
+            }
+            int.TryParse(RequestObj.match?.wg_card_id, out int CardId);
+            if (!FaceDeviceRecognition.Recognition(Face, CardId, RequestObj.closeup_pic?.data ?? RequestObj.overall_pic?.data))
+            {
+                return Json(FaceDeviceControls.QuareLioControlsDoorNoOpen(RequestObj.sequence_no, RequestObj.cap_time));
+            }
+            FaceDeviceControls.QuareLioControlsDoorOpen(RequestObj.sequence_no, RequestObj.cap_time, CardId, Face, out QuareLioFaceControls Controls);
+            return Json(Controls);
         }
     }
 }

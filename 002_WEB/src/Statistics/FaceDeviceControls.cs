@@ -41,9 +41,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static RuiYingFaceControls? RuiYingControlsDoorNoOpen(string PicId)
         {
-            // Callers get null and must null-check it before building a reply to the device.
-            return null;
-           
+            return new RuiYingFaceControls { PictureAck = new RuiYingFaceControlsPictureAck { Result = true, PicID = PicId } };
         }
         #endregion
 
@@ -56,9 +54,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static QuareLioFaceControls? QuareLioControlsDoorNoOpen(int sequence_no, string cap_time)
         {
-            // Returns null for every sequence_no and cap_time.
-            return null; 
-           
+            return new QuareLioFaceControls { reply = "ACK", cmd = "face", code = 0, sequence_no = sequence_no, cap_time = cap_time };
         }
         #endregion
 
@@ -73,9 +69,25 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static bool RuiYingControlsDoorOpen(string PicId, int CardId, FaceDeviceDataInfo FaceDeviceDataInfo, out RuiYingFaceControls? RuiYingFaceControls)
         {
-            // A true result still comes with a null RuiYingFaceControls, so callers must check the
-            // out value and not rely on the bool alone.
-            RuiYingFaceControls = null;
+            if (!PersonsStatistics.PersonsList.TryGetValue(CardId, out PersonsInfo PersonsInfo))
+            {
+                RuiYingFaceControls = RuiYingControlsDoorNoOpen(PicId);
+                return false;
+            }
+            RuiYingFaceControls = new RuiYingFaceControls
+            {
+                PictureAck = new RuiYingFaceControlsPictureAck { Result = true, PicID = PicId },
+                DoorOpenAndShowTips = new RuiYingFaceControlsDoorOpenAndShowTips
+                {
+                    Type = "Custom",
+                    Customtip = PersonsInfo.Name + " " + FaceDeviceDataInfo.Direction,
+                    Tipstime = 3,
+                    BorderColor = new byte[] { 0, 255, 0 },
+                    BackgroundColor = new byte[] { 0, 0, 0 },
+                    DoorIndex = 0,
+                    Opendelay = 0
+                }
+            };
             return true;
         }
         #endregion
@@ -92,9 +104,33 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public static bool QuareLioControlsDoorOpen(int sequence_no, string cap_time, int CardId, FaceDeviceDataInfo FaceDeviceDataInfo, out QuareLioFaceControls? QuareLioFaceControls)
         {
-            // A true result still comes with a null QuareLioFaceControls, so callers must null-check
-            // the out value.
-            QuareLioFaceControls = null;
+            if (!PersonsStatistics.PersonsList.TryGetValue(CardId, out PersonsInfo PersonsInfo))
+            {
+                QuareLioFaceControls = QuareLioControlsDoorNoOpen(sequence_no, cap_time);
+                return false;
+            }
+            QuareLioFaceControls = new QuareLioFaceControls
+            {
+                reply = "ACK",
+                cmd = "face",
+                code = 0,
+                sequence_no = sequence_no,
+                cap_time = cap_time,
+                tts = new QuareLioFaceControlsTTS { text = PersonsInfo.Name },
+                gateway_ctrl = new QuareLioFaceControlsGatewayCtrl { device_type = "gpio", device_no = 1, ctrl_mode = "1" },
+                text_displays = new List<QuareLioFaceControlsTextDisplays>
+                {
+                    new QuareLioFaceControlsTextDisplays
+                    {
+                        position = new QuareLioFaceControlsTextDisplaysPosition { x = 0, y = 0 },
+                        alive_time = 3000,
+                        font_size = 40,
+                        font_spacing = 1,
+                        font_color = "0x00ff00",
+                        text = PersonsInfo.Name + " " + FaceDeviceDataInfo.Direction
+                    }
+                }
+            };
             return true;
         }
         #endregion

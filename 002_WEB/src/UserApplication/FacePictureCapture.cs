@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using 隧道施工人员安全管理系统_WEB_.DataProcessing;
 
 namespace 隧道施工人员安全管理系统_WEB_.UserApplication
 {
@@ -35,6 +36,7 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
             Directory.CreateDirectory(Folder);
             uuid = Guid.NewGuid().ToString("N");
             File.WriteAllBytes(GetPath(uuid), bytes);
+            PhotoContainer.Photos[uuid] = new PhotoData { Base64 = base64Str };
             ErrMessage = string.Empty;
             return true;
         }
@@ -62,9 +64,7 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool StrangerSave(string base64Str, out string uuid, out string ErrMessage)
         {
-            uuid = string.Empty;
-            ErrMessage = string.Empty;
-            return true;
+            return Save(base64Str, out uuid, out ErrMessage);
         }
     }
 }

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.Linq;
+using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
+
+namespace 隧道施工人员安全管理系统_WEB_.Statistics
+{
+    /// <summary>
+    /// Recognition pushes of the face terminals (api/QuareLio/Subscription, api/RuiYing/Subscription):
+    /// the terminal by its serial number in the face-device registry, the picture saved, a known
+    /// person let in or out by the device's direction ("OUT" lets out), a stranger recorded.
+    /// </summary>
+    public static class FaceDeviceRecognition
+    {
+        public static bool CheckDevice(string SerialNo, out FaceDeviceDataInfo FaceDeviceDataInfo)
+        {
+            FaceDeviceDataInfo = null;
+            if (string.IsNullOrEmpty(SerialNo) || !new FaceDeviceModel().FaceDeviceQuery(out List<FaceDeviceDataInfo> List, out _)) return false;
+            FaceDeviceDataInfo = List.FirstOrDefault(e => e.SerialNo == SerialNo);
+            return FaceDeviceDataInfo != null;
+        }
+
+        /// <summary>
+        /// True for a known person (entered or let out), false for a stranger.
+        /// </summary>
+        public static bool Recognition(FaceDeviceDataInfo Face, int CardId, string Picture)
+        {
+            if (CardId == 0 || !PersonsStatistics.CheckPersonExists(CardId, out _))
+            {
+                FacePictureCapture.StrangerSave(Picture, out string StrangerUuid, out _);
+                PersonsStatistics.SetStrangerRecentlyRecord(Face.Area, Face.Name, StrangerUuid);
+                return false;
+            }
+            FacePictureCapture.Save(Picture, out string Uuid, out _);
+            if (Face.Direction == "OUT")
+            {
+                PersonsStatistics.PersonExport(CardId, 0, Face.Area, Face.Name, Uuid, true, true, "人脸");
+            }
+            else
+            {
+                PersonsStatistics.PersonEntrance(CardId, Face.Area, Face.Name, 0, 100, false, Uuid, true, true, 0, "人脸");
+            }
+            PersonsStatistics.SetRecentlyRecord(CardId, Face.Area, Face.Name, Uuid);
+            return true;
+        }
+    }
+}
