@@ -115,5 +115,27 @@ namespace Web.Tests
             using (var unknown = new FaceTerminal("quarelio", "QL-none"))
                 Assert.Equal(JTokenType.Null, JObject.Parse(unknown.PostRecognition(web.Port, 930011))["gateway_ctrl"].Type);
         }
+
+        [Fact]
+        public void RuiYingTerminalIsOnlineAndGetsItsSettingsAndCards()
+        {
+            AddDevice("RY-932", "瑞英");
+            AddPerson(930021, "褚五");
+            using (var terminal = new FaceTerminal("ruiying", "RY-932"))
+            {
+                Assert.True(terminal.Connect());
+                Assert.Contains("\"operator\":\"DeviceInfo\"", terminal.Received.Last());
+                var online = (JArray)JObject.Parse(web.Client.GetStringAsync("api/RuiYing/Online").Result)["Data"];
+                Assert.NotEmpty(online);
+                Assert.Equal("127.0.0.1", (string)online[0]["Ip"]);
+
+                var settings = web.Post("api/RuiYing/GetDeviceDefaultData", new { RequestId = 5, SerialNo = "RY-932" }, "").Body;
+                Assert.Equal("FRY-932", (string)settings["Data"]["Name"]);
+                Assert.Equal("未找到设备信息", (string)web.Post("api/RuiYing/GetDeviceDefaultData", new { RequestId = 5, SerialNo = "RY-none" }, "").Body["Message"]);
+
+                var cards = (JArray)web.Post("api/RuiYing/CardSendData", new { RequestId = 6, SerialNo = "RY-932", Cards = new[] { 930021, 939999 } }, "").Body["Data"];
+                Assert.Equal("褚五", (string)((JObject)cards.Single())["Name"]);
+            }
+        }
     }
 }
