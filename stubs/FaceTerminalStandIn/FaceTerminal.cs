@@ -3,7 +3,8 @@
 // it can post a recognition to the program's HTTP API.
 //   QuareLio kind: ws://127.0.0.1:8080, sends {"cmd":"reg_device","id":sn,"sn":sn}; a message with
 //     "wnum" adds that person (wnum -> name), a message with "type"/"numb" removes one person
-//     (type "1") or all (type "0"). Recognitions go to POST api/QuareLio/Subscription.
+//     (type "1") or all (type "0"); {"cmd":"get_user_list"} is answered with
+//     {"cmd":"get_user_list","id":sn,"wnums":[...]}. Recognitions go to POST api/QuareLio/Subscription.
 //   RuiYing kind: ws://127.0.0.1:48502, subprotocol faceAccess, sends
 //     {"operator":"DeviceInfo","requestID":n,"serialNo":sn}. Recognitions go to POST api/RuiYing/Subscription.
 // Every text it receives is kept in Received.
@@ -62,7 +63,11 @@ namespace FaceTerminalStandIn
             Received.Enqueue(text);
             JObject json;
             try { json = JObject.Parse(text); } catch (JsonReaderException) { return; }
-            if (json["wnum"] != null)
+            if ((string)json["cmd"] == "get_user_list")
+            {
+                socket.Send(JsonConvert.SerializeObject(new { cmd = "get_user_list", id = SerialNo, wnums = Persons.Keys }));
+            }
+            else if (json["wnum"] != null)
             {
                 Persons[(string)json["wnum"]] = (string)json["name"];
             }

@@ -68,6 +68,8 @@ namespace Web.Tests
                 Assert.Equal(0, (int)Issue("PersonsIssue", "QL-930", "W930002")["Code"]);
                 Assert.True(Within(() => terminal.Persons.Count == 2));
                 Assert.Equal("周一", terminal.Persons["W930001"]);
+                var persons = web.Post("apis/FaceManagement/GetPersons?SerialNo=QL-930").Body;
+                Assert.Equal(new[] { "W930001", "W930002" }, persons["Data"].ToObject<string[]>().OrderBy(w => w));
 
                 Assert.Equal(0, (int)Issue("PersonsRemove", "QL-930", "W930001")["Code"]);
                 Assert.True(Within(() => !terminal.Persons.ContainsKey("W930001")));

@@ -160,6 +160,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                                 HeartBeatTioeOut[id] = DateTime.Now;
                             }//更新心跳状态
                         }
+                        else if (cmd == "get_user_list")
+                        {
+                            lock (ReceiveMessage)
+                            {
+                                ReceiveMessage.Add(message);
+                                RecvFlag = true;
+                            }
+                        }
                         else if (cmd == "request_sub_devices")
                         {
                             if (ret_json["results"][0]["dev_numb"] != null)
@@ -322,6 +330,28 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
         {
             WnoList = new string[0];
             ErrMessage = string.Empty;
+            if (!dic_Sockets.ContainsKey(SerialNo))
+            {
+                ErrMessage = "设备不在线";
+                return false;
+            }
+            lock (ReceiveMessage)
+            {
+                ReceiveMessage.Clear();
+                RecvFlag = false;
+            }
+            dic_Sockets[SerialNo].Send(JsonConvert.SerializeObject(new { cmd = "get_user_list", id = SerialNo }));
+            for (int i = 0; i < 30 && !RecvFlag; i++) Thread.Sleep(100);
+            lock (ReceiveMessage)
+            {
+                JObject reply = ReceiveMessage.Select(JObject.Parse).FirstOrDefault(m => (string)m["id"] == SerialNo);
+                if (reply == null)
+                {
+                    ErrMessage = "设备无应答";
+                    return false;
+                }
+                WnoList = reply["wnums"]?.ToObject<string[]>() ?? new string[0];
+            }
             return true;
         }
         #endregion
