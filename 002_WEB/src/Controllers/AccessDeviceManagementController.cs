@@ -1,8 +1,8 @@
+using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
-using 隧道施工人员安全管理系统_WEB_.DataBaseAssisstance;
-using 隧道施工人员安全管理系统_WEB_.ServiceAssistance;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -24,7 +24,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult Add([FromBody] AccessDeviceData RequestObj)
         {
             // Add and Change bind the same AccessDeviceData body.
-            return null;
+            bool ok = new AccessDeviceModel().AccessDeviceAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
 
         /// <summary>
@@ -37,7 +38,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Delete")]
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool ok = new AccessDeviceModel().AccessDeviceRemove(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 查询设备
@@ -48,7 +50,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Query()
         {
-            return null;
+            bool ok = new AccessDeviceModel().AccessDeviceQuery(out List<AccessDeviceDataInfo> AccessDeviceDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = AccessDeviceDataInfo });
         }
         /// <summary>
         /// 修改设备
@@ -60,7 +63,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [Route("Change")]
         public IHttpActionResult Change([FromBody] AccessDeviceData RequestObj)
         {
-            return null;
+            bool ok = new AccessDeviceModel().AccessDeviceChange(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 重新下发设备信息

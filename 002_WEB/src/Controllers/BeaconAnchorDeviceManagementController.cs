@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.Models;
 using log4net;
 using System.Web.Http;
 
@@ -18,7 +20,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
     [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
     public IHttpActionResult Add([FromBody] BeaconAnchorDeviceData RequestObj)
     {
-      return null;
+      bool ok = new BeaconAnchorDeviceModel().BeaconAnchorDeviceAdd(RequestObj, out string ErrMessage);
+      return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
     }
 
     [HttpPost]
@@ -26,7 +29,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
     [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
     public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
     {
-      return null;
+      bool ok = new BeaconAnchorDeviceModel().BeaconAnchorDeviceRemove(RequestObj, out string ErrMessage);
+      return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
     }
 
 
@@ -38,7 +42,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
     [HttpPost]
     public IHttpActionResult Query()
     {
-      return null;
+      bool ok = new BeaconAnchorDeviceModel().BeaconAnchorDeviceQuery(out List<BeaconAnchorDeviceDataInfo> BeaconAnchorDeviceDataInfo, out string ErrMessage);
+      return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = BeaconAnchorDeviceDataInfo });
     }
 
     [ApiAuthorize(roles = new string[] { "AdminRole", "DeviceRole" })]
@@ -46,7 +51,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
     [Route("Change")]
     public IHttpActionResult Change([FromBody] PointingDeviceData RequestObj)
     {
-      return null;
+      bool ok = new BeaconAnchorDeviceModel().BeaconAnchorDeviceChange(RequestObj, out string ErrMessage);
+      return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
     }
   }
 }

@@ -1,8 +1,8 @@
+using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
-using 隧道施工人员安全管理系统_WEB_.DataBaseAssisstance;
-using 隧道施工人员安全管理系统_WEB_.ServiceAssistance;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -26,7 +26,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
 
             // Add and Change bind the same KeyAlarmDeviceData body, so both routes accept one
             // request shape.
-            return null;
+            bool ok = new KeyAlarmDeviceModel().KeyAlarmDeviceAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 删除
@@ -41,7 +42,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
 
             // Delete binds GeneralIdDeleteClass, the id wrapper that every Delete and Remove
             // action in these controllers shares.
-            return null;
+            bool ok = new KeyAlarmDeviceModel().KeyAlarmDeviceRemove(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         /// <summary>
         /// 查询
@@ -54,7 +56,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
 
             // Query binds no body, so a request carries no filter, yet the route is still POST.
-            return null;
+            bool ok = new KeyAlarmDeviceModel().KeyAlarmDeviceQuery(out List<KeyAlarmDeviceDataInfo> KeyAlarmDeviceDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = KeyAlarmDeviceDataInfo });
         }
 
         /// <summary>
@@ -69,7 +72,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
 
 
-            return null;
+            bool ok = new KeyAlarmDeviceModel().KeyAlarmDeviceChange(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
 
     }

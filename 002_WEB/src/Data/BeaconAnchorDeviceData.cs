@@ -29,5 +29,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         /// RSSI信号强度
         /// </summary>
         public int Rssi { get; set; }
+        public string Address { get; set; }
+        public string Server { get; set; }
+        public int Interval { get; set; }
+        public int Port { get; set; }
+        public string Place { get; set; }
+        public string Description { get; set; }
+        public int DepartmentID { get; set; }
+        public string DepartmentName { get; set; }
+        public string Status { get; set; }
+        public string Flag { get; set; }
     }
 }

@@ -22,5 +22,16 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public string SipUserName { get; set; }
         public string SipUserPassword { get; set; }
         public string VideoUrl { get; set; }
+        public int DepartmentID { get; set; }
+        public string DepartmentName { get; set; }
+        public string DevUsername { get; set; }
+        public string DevPassword { get; set; }
+        public string LocalDomainID { get; set; }
+        public string ForeignDomainID { get; set; }
+        public string ForeignIP { get; set; }
+        public int Port { get; set; }
+        public string OutputURI { get; set; }
+        public string Status { get; set; }
+        public string Flag { get; set; }
     }
 }

@@ -15,5 +15,18 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public string GroupName { get; set; }
         public byte GroupNumber { get; set; }
         public string Version { get; set; }
+        public string Name { get; set; }
+        public string Place { get; set; }
+        public int DepartmentID { get; set; }
+        public string DepartmentName { get; set; }
+        public string LampAddress { get; set; }
+        public string LampArea { get; set; }
+        public string ResponseTime { get; set; }
+        public string ClosureTime { get; set; }
+        public string CloseWarning { get; set; }
+        public string OpenWarning { get; set; }
+        public string Error { get; set; }
+        public string Status { get; set; }
+        public string Flag { get; set; }
     }
 }

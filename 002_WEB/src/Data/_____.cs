@@ -597,6 +597,17 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public string TCPHost => Ip;
         public int TCPPort => Port;
         public string Way => "TCPClient";
+        /// <summary>
+        /// Fields that BeaconAnchorDeviceModel.BeaconAnchorDeviceChange reads.
+        /// </summary>
+        public string Address { get; set; }
+        public string Server { get; set; }
+        public int Interval { get; set; }
+        public string Place { get; set; }
+        public string Description { get; set; }
+        public int DepartmentID { get; set; }
+        public string DepartmentName { get; set; }
+        public string Flag { get; set; }
     }
     #endregion
     #region 远程访问响应信息类--远程设置人脸设备-响应

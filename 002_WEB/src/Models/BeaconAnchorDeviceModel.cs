@@ -24,17 +24,17 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             // Flag is not in the column list, so new rows take the table's default for it.
             MySqlCommand command = new MySqlCommand("INSERT INTO `BluetoothBeaconAnchorDevice`(`Id`, `Address`, `Server`, `Interval`, `Port`, `Name`, `Place`, `Description`,  `DepartmentID`, `DepartmentName`) VALUES (@Id, @Address, @Server, @Interval, @Port, @Name, @Place, @Description, @DepartmentID, @DepartmentName);");
             command.Parameters.Add("@Id", MySqlDbType.Int32).Value = Id;
-            command.Parameters.Add("@Address", MySqlDbType.VarString).Value = RequestObj.Address;
-            command.Parameters.Add("@Server", MySqlDbType.VarString).Value = RequestObj.Server;
-            command.Parameters.Add("@Interval", MySqlDbType.Int32).Value = RequestObj.Interval;
-            command.Parameters.Add("@Port", MySqlDbType.Int32).Value = RequestObj.Port;
+            command.Parameters.Add("@Address", MySqlDbType.VarString).Value = RequestObj.Data.Address;
+            command.Parameters.Add("@Server", MySqlDbType.VarString).Value = RequestObj.Data.Server;
+            command.Parameters.Add("@Interval", MySqlDbType.Int32).Value = RequestObj.Data.Interval;
+            command.Parameters.Add("@Port", MySqlDbType.Int32).Value = RequestObj.Data.Port;
             // Null text fields become "" so those columns never get NULL. Address and Server go in
             // as given.
-            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Name==null?"":RequestObj.Name;
-            command.Parameters.Add("@Place", MySqlDbType.VarString).Value = RequestObj.Place==null? "": RequestObj.Place;
-            command.Parameters.Add("@Description", MySqlDbType.VarString).Value = RequestObj.Description==null?"": RequestObj.Description;
-            command.Parameters.Add("@DepartmentID", MySqlDbType.Int32).Value = RequestObj.DepartmentID;
-            command.Parameters.Add("@DepartmentName", MySqlDbType.VarString).Value = RequestObj.DepartmentName==null ? "": RequestObj.DepartmentName;
+            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Data.Name==null?"":RequestObj.Data.Name;
+            command.Parameters.Add("@Place", MySqlDbType.VarString).Value = RequestObj.Data.Place==null? "": RequestObj.Data.Place;
+            command.Parameters.Add("@Description", MySqlDbType.VarString).Value = RequestObj.Data.Description==null?"": RequestObj.Data.Description;
+            command.Parameters.Add("@DepartmentID", MySqlDbType.Int32).Value = RequestObj.Data.DepartmentID;
+            command.Parameters.Add("@DepartmentName", MySqlDbType.VarString).Value = RequestObj.Data.DepartmentName==null ? "": RequestObj.Data.DepartmentName;
 
             if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
                             command.Parameters.ToArray()) <= 0)
@@ -46,12 +46,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             SoftwareDataSource.SDBeaconAnchorDevice.Insert(new BeaconAnchorDeviceDataInfo()
             {
                 Id = Id,
-                Address = RequestObj.Address,
-                Server = RequestObj.Server,
-                Interval = RequestObj.Interval,
-                Port = RequestObj.Port,
+                Address = RequestObj.Data.Address,
+                Server = RequestObj.Data.Server,
+                Interval = RequestObj.Data.Interval,
+                Port = RequestObj.Data.Port,
                 Status = "未激活",
-            },RequestObj.DepartmentName,true);
+            },RequestObj.Data.DepartmentName,true);
             return true;
         }
     
@@ -103,16 +103,16 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         {
             ErrMessage = "";
             MySqlCommand command = new MySqlCommand("UPDATE `BluetoothBeaconAnchorDevice` SET `Address`=@Address,`Server`=@Server,`Interval`=@Interval,`Port`=@Port , `Name` = @Name, `Place` = @Place, `Description` = @Description,  `DepartmentID`=@DepartmentID, `DepartmentName` = @DepartmentName WHERE `Id`=@Id;");
-            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Id;
-            command.Parameters.Add("@Address", MySqlDbType.VarString).Value = RequestObj.Address;
-            command.Parameters.Add("@Server", MySqlDbType.VarString).Value = RequestObj.Server;
-            command.Parameters.Add("@Interval", MySqlDbType.Int32).Value = RequestObj.Interval;
-            command.Parameters.Add("@Port", MySqlDbType.Int32).Value = RequestObj.Port;
-            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Name == null ? "" : RequestObj.Name;
-            command.Parameters.Add("@Place", MySqlDbType.VarString).Value = RequestObj.Place == null ? "" : RequestObj.Place;
-            command.Parameters.Add("@Description", MySqlDbType.VarString).Value = RequestObj.Description == null ? "" : RequestObj.Description;
-            command.Parameters.Add("@DepartmentID", MySqlDbType.Int32).Value = RequestObj.DepartmentID;
-            command.Parameters.Add("@DepartmentName", MySqlDbType.VarString).Value = RequestObj.DepartmentName == null ? "" : RequestObj.DepartmentName;
+            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Data.Id;
+            command.Parameters.Add("@Address", MySqlDbType.VarString).Value = RequestObj.Data.Address;
+            command.Parameters.Add("@Server", MySqlDbType.VarString).Value = RequestObj.Data.Server;
+            command.Parameters.Add("@Interval", MySqlDbType.Int32).Value = RequestObj.Data.Interval;
+            command.Parameters.Add("@Port", MySqlDbType.Int32).Value = RequestObj.Data.Port;
+            command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Data.Name == null ? "" : RequestObj.Data.Name;
+            command.Parameters.Add("@Place", MySqlDbType.VarString).Value = RequestObj.Data.Place == null ? "" : RequestObj.Data.Place;
+            command.Parameters.Add("@Description", MySqlDbType.VarString).Value = RequestObj.Data.Description == null ? "" : RequestObj.Data.Description;
+            command.Parameters.Add("@DepartmentID", MySqlDbType.Int32).Value = RequestObj.Data.DepartmentID;
+            command.Parameters.Add("@DepartmentName", MySqlDbType.VarString).Value = RequestObj.Data.DepartmentName == null ? "" : RequestObj.Data.DepartmentName;
 
             if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
                             command.Parameters.ToArray()) <= 0)
@@ -123,13 +123,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             // method still reports success.
             ErrMessage = SDBeaconAnchorDevice.Change(new BeaconAnchorDeviceDataInfo()
             {
-                Id = RequestObj.Id,
-                Address = RequestObj.Address,
-                Server = RequestObj.Server,
-                Interval = RequestObj.Interval,
-                Port = RequestObj.Port,
-                Flag=!string.IsNullOrEmpty(RequestObj.Flag) && RequestObj.Flag == "1"?"1":"0",
-            }, RequestObj.DepartmentName);
+                Id = RequestObj.Data.Id,
+                Address = RequestObj.Data.Address,
+                Server = RequestObj.Data.Server,
+                Interval = RequestObj.Data.Interval,
+                Port = RequestObj.Data.Port,
+                Flag=!string.IsNullOrEmpty(RequestObj.Data.Flag) && RequestObj.Data.Flag == "1"?"1":"0",
+            }, RequestObj.Data.DepartmentName);
             return true;
         }
         public bool BeaconAnchorDeviceState(int Id,string State)

@@ -27,16 +27,16 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             MySqlCommand command = new MySqlCommand("INSERT INTO `gb28181videodevice`(`Id`, `DepartmentID`, `DepartmentName`, `DevUsername`, `DevPassword`, `LocalDomainID`, `ForeignDomainID`, `ForeignIP`, `Port`," +
                 "`OutputURI`, `Flag`) VALUES (@Id,@DepartmentID,@DepartmentName,@DevUsername,@DevPassword,@LocalDomainID,@ForeignDomainID,@ForeignIP,@Port, @OutputURI, 1);");
             command.Parameters.Add("@Id", MySqlDbType.Int32).Value = Id;
-            command.Parameters.Add("@DepartmentID", MySqlDbType.Int32).Value = RequestObj.DepartmentID;
+            command.Parameters.Add("@DepartmentID", MySqlDbType.Int32).Value = RequestObj.Data.DepartmentID;
             // A null department name is stored as "" but passed to the in-memory state as null.
-            command.Parameters.Add("@DepartmentName", MySqlDbType.VarString).Value = RequestObj.DepartmentName==null? "": RequestObj.DepartmentName;
-            command.Parameters.Add("@DevUsername", MySqlDbType.VarString).Value = RequestObj.DevUsername;
-            command.Parameters.Add("@DevPassword", MySqlDbType.VarString).Value = RequestObj.DevPassword;
-            command.Parameters.Add("@LocalDomainID", MySqlDbType.VarString).Value = RequestObj.LocalDomainID;
-            command.Parameters.Add("@ForeignDomainID", MySqlDbType.VarString).Value = RequestObj.ForeignDomainID;
-            command.Parameters.Add("@ForeignIP", MySqlDbType.VarString).Value = RequestObj.ForeignIP;
-            command.Parameters.Add("@Port", MySqlDbType.Int32).Value = RequestObj.Port;
-            command.Parameters.Add("@OutputURI", MySqlDbType.VarString).Value = RequestObj.OutputURI;
+            command.Parameters.Add("@DepartmentName", MySqlDbType.VarString).Value = RequestObj.Data.DepartmentName==null? "": RequestObj.Data.DepartmentName;
+            command.Parameters.Add("@DevUsername", MySqlDbType.VarString).Value = RequestObj.Data.DevUsername;
+            command.Parameters.Add("@DevPassword", MySqlDbType.VarString).Value = RequestObj.Data.DevPassword;
+            command.Parameters.Add("@LocalDomainID", MySqlDbType.VarString).Value = RequestObj.Data.LocalDomainID;
+            command.Parameters.Add("@ForeignDomainID", MySqlDbType.VarString).Value = RequestObj.Data.ForeignDomainID;
+            command.Parameters.Add("@ForeignIP", MySqlDbType.VarString).Value = RequestObj.Data.ForeignIP;
+            command.Parameters.Add("@Port", MySqlDbType.Int32).Value = RequestObj.Data.Port;
+            command.Parameters.Add("@OutputURI", MySqlDbType.VarString).Value = RequestObj.Data.OutputURI;
             if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
                             command.Parameters.ToArray()) <= 0)
             {
@@ -47,15 +47,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             SDSGB28181VideosState.Insert(new GB28181VideoDeviceDataInfo()
             {
                 Id = Id,
-                DepartmentID = RequestObj.DepartmentID,
-                DepartmentName = RequestObj.DepartmentName,
-                DevUsername = RequestObj.DevUsername,
-                DevPassword = RequestObj.DevPassword,
-                LocalDomainID = RequestObj.LocalDomainID,
-                ForeignDomainID = RequestObj.ForeignDomainID,
-                ForeignIP = RequestObj.ForeignIP,
-                Port = RequestObj.Port,
-                OutputURI = RequestObj.OutputURI,
+                DepartmentID = RequestObj.Data.DepartmentID,
+                DepartmentName = RequestObj.Data.DepartmentName,
+                DevUsername = RequestObj.Data.DevUsername,
+                DevPassword = RequestObj.Data.DevPassword,
+                LocalDomainID = RequestObj.Data.LocalDomainID,
+                ForeignDomainID = RequestObj.Data.ForeignDomainID,
+                ForeignIP = RequestObj.Data.ForeignIP,
+                Port = RequestObj.Data.Port,
+                OutputURI = RequestObj.Data.OutputURI,
                 Status = "未激活",
                 Flag = "1",
             });
@@ -111,13 +111,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             // The UPDATE leaves LocalDomainID, ForeignDomainID, ForeignIP and Flag as stored. Flag
             // changes go through VideoDeviceState.
             MySqlCommand command = new MySqlCommand("UPDATE `gb28181videodevice` SET `DepartmentID`=@DepartmentID,`DepartmentName`=@DepartmentName,`DevUsername`=@DevUsername,`DevPassword`=@DevPassword, `Port`=@Port, `OutputURI`=@OutputURI WHERE `Id`=@Id;");
-            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Id;
-            command.Parameters.Add("@DepartmentID", MySqlDbType.Int32).Value = RequestObj.DepartmentID;
-            command.Parameters.Add("@DepartmentName", MySqlDbType.VarString).Value = RequestObj.DepartmentName==null ? "": RequestObj.DepartmentName;
-            command.Parameters.Add("@DevUsername", MySqlDbType.VarString).Value = RequestObj.DevUsername;
-            command.Parameters.Add("@DevPassword", MySqlDbType.VarString).Value = RequestObj.DevPassword;
-            command.Parameters.Add("@Port", MySqlDbType.Int32).Value = RequestObj.Port;
-            command.Parameters.Add("@OutputURI", MySqlDbType.VarString).Value = RequestObj.OutputURI;
+            command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Data.Id;
+            command.Parameters.Add("@DepartmentID", MySqlDbType.Int32).Value = RequestObj.Data.DepartmentID;
+            command.Parameters.Add("@DepartmentName", MySqlDbType.VarString).Value = RequestObj.Data.DepartmentName==null ? "": RequestObj.Data.DepartmentName;
+            command.Parameters.Add("@DevUsername", MySqlDbType.VarString).Value = RequestObj.Data.DevUsername;
+            command.Parameters.Add("@DevPassword", MySqlDbType.VarString).Value = RequestObj.Data.DevPassword;
+            command.Parameters.Add("@Port", MySqlDbType.Int32).Value = RequestObj.Data.Port;
+            command.Parameters.Add("@OutputURI", MySqlDbType.VarString).Value = RequestObj.Data.OutputURI;
 
             if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
                             command.Parameters.ToArray()) <= 0)
@@ -129,17 +129,17 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             // "0".
             ErrMessage = SDSGB28181VideosState.Change(new GB28181VideoDeviceDataInfo()
             {
-                Id = RequestObj.Id,
-                DepartmentID = RequestObj.DepartmentID,
-                DepartmentName = RequestObj.DepartmentName,
-                DevUsername = RequestObj.DevUsername,
-                DevPassword = RequestObj.DevPassword,
-                LocalDomainID = RequestObj.LocalDomainID,
-                ForeignDomainID = RequestObj.ForeignDomainID,
-                ForeignIP = RequestObj.ForeignIP,
-                Port = RequestObj.Port,
-                OutputURI = RequestObj.OutputURI,
-                Flag=!string.IsNullOrEmpty(RequestObj.Flag) && RequestObj.Flag=="1"?"1":"0",
+                Id = RequestObj.Data.Id,
+                DepartmentID = RequestObj.Data.DepartmentID,
+                DepartmentName = RequestObj.Data.DepartmentName,
+                DevUsername = RequestObj.Data.DevUsername,
+                DevPassword = RequestObj.Data.DevPassword,
+                LocalDomainID = RequestObj.Data.LocalDomainID,
+                ForeignDomainID = RequestObj.Data.ForeignDomainID,
+                ForeignIP = RequestObj.Data.ForeignIP,
+                Port = RequestObj.Data.Port,
+                OutputURI = RequestObj.Data.OutputURI,
+                Flag=!string.IsNullOrEmpty(RequestObj.Data.Flag) && RequestObj.Data.Flag=="1"?"1":"0",
             });
             return true;
         }

@@ -2,6 +2,7 @@ using Dapper;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using System.Collections.Generic;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
@@ -17,28 +18,32 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.GB28181
         [HttpPost]
         public IHttpActionResult Add([FromBody] GB28181VideoDeviceData RequestObj)
         {
-            return null;
+            bool ok = new GB28181VideosModel().VideoDeviceAdd(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "DeviceRole" })]
         [Route("Delete")]
         [HttpPost]
         public IHttpActionResult Delete([FromBody] GeneralIdDeleteClass RequestObj)
         {
-            return null;
+            bool ok = new GB28181VideosModel().VideoDeviceRemove(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "DeviceRole", "ReadRole" })]
         [Route("Query")]
         [HttpPost]
         public IHttpActionResult Query()
         {
-            return null;
+            bool ok = new GB28181VideosModel().VideoDeviceQuery(out List<GB28181VideoDeviceDataInfo> GB28181VideoDeviceDataInfo, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = GB28181VideoDeviceDataInfo });
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "DeviceRole" })]
         [Route("Change")]
         [HttpPost]
         public IHttpActionResult Change([FromBody] GB28181VideoDeviceData RequestObj)
         {
-            return null;
+            bool ok = new GB28181VideosModel().VideoDeviceChange(RequestObj, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = ok ? 0 : 1, Message = ErrMessage });
         }
         [ApiAuthorize(roles: new string[] { "AdminRole", "DeviceRole", "ReadRole" })]
         [Route("GetVideoUrl")]
