@@ -367,3 +367,64 @@ CREATE TABLE IF NOT EXISTS `operationlog` (
   `Operation` VARCHAR(128) NOT NULL DEFAULT '',
   `Time` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 ) DEFAULT CHARSET=utf8mb4;
+
+-- access devices (AccessDeviceModel, SDSBfts)
+CREATE TABLE IF NOT EXISTS `accessdevice` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `Name` VARCHAR(64) NOT NULL DEFAULT '',
+  `Place` VARCHAR(128) NOT NULL DEFAULT '',
+  `DepartmentID` INT NOT NULL DEFAULT 0,
+  `DepartmentName` VARCHAR(64) NOT NULL DEFAULT '',
+  `LampAddress` INT NOT NULL DEFAULT 0,
+  `LampArea` INT NOT NULL DEFAULT 0,
+  `LowerLimit` INT NOT NULL DEFAULT 0,
+  `UpperLimit` INT NOT NULL DEFAULT 0,
+  `Flag` INT NOT NULL DEFAULT 1
+) DEFAULT CHARSET=utf8mb4;
+
+-- key-alarm devices (KeyAlarmDeviceModel, SDSBfts)
+CREATE TABLE IF NOT EXISTS `keyalarmdevice` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `Name` VARCHAR(64) NOT NULL DEFAULT '',
+  `Place` VARCHAR(128) NOT NULL DEFAULT '',
+  `DepartmentID` INT NOT NULL DEFAULT 0,
+  `DepartmentName` VARCHAR(64) NOT NULL DEFAULT '',
+  `LampAddress` INT NOT NULL DEFAULT 0,
+  `LampArea` INT NOT NULL DEFAULT 0,
+  `ResponseTime` INT NOT NULL DEFAULT 0,
+  `ClosureTime` INT NOT NULL DEFAULT 0,
+  `CloseWarning` VARCHAR(128) NOT NULL DEFAULT '',
+  `OpenWarning` VARCHAR(128) NOT NULL DEFAULT '',
+  `Error` VARCHAR(128) NOT NULL DEFAULT '',
+  `Flag` INT NOT NULL DEFAULT 1
+) DEFAULT CHARSET=utf8mb4;
+
+-- Bluetooth beacon anchors (BeaconAnchorDeviceModel, SDBeaconAnchorDevice; the INSERT leaves Flag to its default)
+CREATE TABLE IF NOT EXISTS `BluetoothBeaconAnchorDevice` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `Address` VARCHAR(64) NULL,
+  `Server` VARCHAR(64) NULL,
+  `Interval` INT NOT NULL DEFAULT 0,
+  `Port` INT NOT NULL DEFAULT 0,
+  `Name` VARCHAR(64) NOT NULL DEFAULT '',
+  `Place` VARCHAR(128) NOT NULL DEFAULT '',
+  `Description` VARCHAR(255) NOT NULL DEFAULT '',
+  `DepartmentID` INT NOT NULL DEFAULT 0,
+  `DepartmentName` VARCHAR(64) NOT NULL DEFAULT '',
+  `Flag` INT NOT NULL DEFAULT 1
+) DEFAULT CHARSET=utf8mb4;
+
+-- GB28181 video devices (GB28181VideosModel, SDSGB28181VideosState)
+CREATE TABLE IF NOT EXISTS `gb28181videodevice` (
+  `Id` INT NOT NULL PRIMARY KEY,
+  `DepartmentID` INT NOT NULL DEFAULT 0,
+  `DepartmentName` VARCHAR(64) NOT NULL DEFAULT '',
+  `DevUsername` VARCHAR(64) NULL,
+  `DevPassword` VARCHAR(64) NULL,
+  `LocalDomainID` VARCHAR(64) NULL,
+  `ForeignDomainID` VARCHAR(64) NULL,
+  `ForeignIP` VARCHAR(64) NULL,
+  `Port` INT NOT NULL DEFAULT 0,
+  `OutputURI` VARCHAR(255) NULL,
+  `Flag` INT NOT NULL DEFAULT 1
+) DEFAULT CHARSET=utf8mb4;

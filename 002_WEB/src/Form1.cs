@@ -58,6 +58,9 @@ namespace 隧道施工人员安全管理系统_WEB_
             PointingDeviceInit.Init();
             FaceDeviceInit.Init();
             RuiYingGeneralFace.StartClientConnect();
+            DevicesStatus.Bft.SDSBfts.Init();
+            SoftwareDataSource.SDBeaconAnchorDevice.Init();
+            DevicesStatus.FreeSWITCH.SDSGB28181VideosState.Init();
             InitHttpService();
         }
 

@@ -110,7 +110,7 @@ namespace Web.Tests
             Assert.Equal("A1", BeaconAnchorStatistics.BeaconAnchorList[idA].Address);
 
             // Change takes PointingDeviceData
-            Assert.Equal(0, Code(p + "/Change", new { RequestId = 3, Data = new { Id = idA, Name = "信标A" + tag, Address = "A2", Server = "127.0.0.1", Interval = 1000, Port = 6000, Description = "换位" } }));
+            Assert.Equal(0, Code(p + "/Change", new { RequestId = 3, Data = new { Id = idA, Name = "信标A" + tag, Address = "A2", Server = "127.0.0.1", Interval = 1000, Port = 6000, Description = "换位", DepartmentName = "一工区" } }));
             JObject changed = Find(p, "Name", "信标A" + tag);
             Assert.Equal("A2", (string)changed["Address"]);
             Assert.Equal("换位", (string)changed["Description"]);
