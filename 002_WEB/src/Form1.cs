@@ -20,6 +20,7 @@ namespace 隧道施工人员安全管理系统_WEB_
     {
         #region Fields
         private HttpService _http;
+        private SIPSorceryGb28181 SIP;
         #endregion
 
         public bool LogReadThread;
@@ -61,6 +62,7 @@ namespace 隧道施工人员安全管理系统_WEB_
             DevicesStatus.Bft.SDSBfts.Init();
             SoftwareDataSource.SDBeaconAnchorDevice.Init();
             DevicesStatus.FreeSWITCH.SDSGB28181VideosState.Init();
+            Device.VideoMonitorDevice.SIPSorcery.ZlmediaKitGb28181.StartSipServer();
             InitHttpService();
         }
 

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
@@ -65,7 +67,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult GetVideoUrl()
         {
             // GetVideoUrl binds no body parameter and lists the same roles as Query.
-            return null;
+            int.TryParse(Request.GetQueryNameValuePairs().FirstOrDefault(q => q.Key == "Id").Value, out int Id);
+            bool Result = new Device.VideoMonitorDevice.VideoDeviceInit().CreateFlvUrl(Id, out string Url, out string ErrMessage);
+            return Json(new ResponsesData { RequestId = 0, Code = Result ? 0 : 1, Message = ErrMessage, Data = Url });
         }
 
     }

@@ -3,10 +3,13 @@ using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice.SIPSorcery;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers.GB28181
 {
@@ -50,7 +53,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.GB28181
         [HttpPost]
         public IHttpActionResult GetVideoUrl()
         {
-            return null;
+            string SipUserName = Request.GetQueryNameValuePairs().FirstOrDefault(q => q.Key == "SipUserName").Value ?? "";
+            bool ok = ZlmediaKitGb28181.CreateFlvUrl(SipUserName, out string Url, out string ErrMessage);
+            return Json(new ResponsesData { Code = ok ? 0 : 1, Message = ErrMessage, Data = Url });
         }
     }
 
@@ -62,7 +67,20 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.GB28181
         [HttpPost]
         public IHttpActionResult on_stream_not_found([FromBody] ZlmediaKitOnStreamNotFound RequestObj)
         {
-            return null;
+            // 无人推流：流名即国标设备的SIP用户名，邀请该设备推流
+            if (!ZlmediaKitGb28181.GB28181.GetSIPAccountBinding(RequestObj.stream, out var SipAccount))
+            {
+                return Json(new ZlmediaKitOnStreamNotFoundRespond { code = -1, msg = "设备未注册" });
+            }
+            try
+            {
+                ZlmediaKitGb28181.GB28181.StartVideoHandler(SipAccount).Wait();
+            }
+            catch (System.Exception Ex)
+            {
+                return Json(new ZlmediaKitOnStreamNotFoundRespond { code = -1, msg = Ex.GetBaseException().Message });
+            }
+            return Json(new ZlmediaKitOnStreamNotFoundRespond { code = 0, msg = "success" });
         }
     }
     public class ZlmediaKitOnStreamNotFound

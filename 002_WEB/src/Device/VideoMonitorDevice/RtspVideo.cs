@@ -156,10 +156,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
                     // parameters.
                     string Url = AddStreamProxyUrl + "&url=" + "rtsp://" + VideoDeviceInit.PublicParameters.Username + ":" + VideoDeviceInit.PublicParameters.Password + "@" + Ip + ":" + Port + " " + "&rtsp_user=" + VideoDeviceInit.PublicParameters.Username + "&rtsp_pwd=" + VideoDeviceInit.PublicParameters.Password;
                     string Status = await httpClient.GetStringAsync(GetMediaList);
-                    ZlmediakitResponses R = Newtonsoft.Json.JsonConvert.DeserializeObject<ZlmediakitResponses>(Status);
-                    // A nonzero getMediaList code is taken to mean the stream is not yet on the
-                    // server, so the proxy is added.
-                    if (R.code != 0)
+                    GetMediaListInfo R = Newtonsoft.Json.JsonConvert.DeserializeObject<GetMediaListInfo>(Status);
+                    // The stream is not yet on the server when getMediaList lists nothing, so the
+                    // proxy is added.
+                    if (R.code != 0 || R.data == null || R.data.Count() == 0)
                     {
                         Status = await httpClient.GetStringAsync(Url);
                     }

@@ -97,8 +97,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
         /// <returns></returns>
         public bool GetSIPAccountBinding(string UserName, out GB28181.SIPAccountBinding SipAccount)
         {
-            SipAccount = null;
-            return true;
+            SipAccount = SipRegistrations.Where(x => x.SIPUsername == UserName).FirstOrDefault();
+            return SipAccount != null;
         }
 
         /// <summary>
@@ -106,7 +106,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
         /// </summary>
         public void StartServerHandler()
         {
-
+            _sipTransport = new SIPTransport();
+            _sipTransport.AddSIPChannel(new SIPUDPChannel(new IPEndPoint(IPAddress.Parse(Configs.SIPServerIP), Configs.SipAgentPort)));
+            _sipTransport.SIPTransportRequestReceived += SIPTransportRequestReceived;
+            _sipTransport.SIPTransportResponseReceived += SIPTransportResponseReceived;
+            _sipTransport.SIPTransportError += (remote, message, ex) => UserApplication.LogHelper.Error($"SIP消息处理失败 {remote}", ex);
+            UserApplication.LogHelper.Info($"GB28181 SIP服务已启动, {Configs.SIPServerIP}:{Configs.SipAgentPort}");
         }
 
         /// <summary>
@@ -131,7 +136,20 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
         /// <returns></returns>
         public async Task StartVideoHandler(GB28181.SIPAccountBinding SIPAccountBinding)
         {
-
+            // 流媒体服务器为该设备打开RTP端口(TCP被动)，再邀请设备向该端口推流
+            ZlmediakitParameters P = VideoDeviceInit.PublicParameters;
+            using (var httpClient = new System.Net.Http.HttpClient())
+            {
+                string Status = await httpClient.GetStringAsync($"http://{P.Ip}:{P.Port}/index/api/openRtpServer?secret={P.secret}&port=0&tcp_mode=1&stream_id={SIPAccountBinding.SIPUsername}");
+                SIPSorcery.OpenRtpServerRespond R = JsonConvert.DeserializeObject<SIPSorcery.OpenRtpServerRespond>(Status);
+                if (R.code != 0)
+                {
+                    throw new Exception($"openRtpServer: code {R.code}");
+                }
+                string body = GetBodyLive(SIPAccountBinding.SIPUsername, P.Ip, R.port, out string ssrc_url);
+                SIPAccountBinding.RecordPath = ssrc_url;
+                await SendRequest(SIPAccountBinding, SIPMethodsEnum.INVITE, SDP.SDP_MIME_CONTENT_TYPE, SetSubject(SIPAccountBinding), body);
+            }
         }
 
         /// <summary>
@@ -240,7 +258,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
                     }
                     catch (Exception ex)
                     {
-                        Dx.helpHelper.LogHelper.Error(ex.ToString());
+                        UserApplication.LogHelper.Error(ex.ToString());
                     }
 
                     SIPAccountBinding SIPAccountBinding = SipRegistrations.Where(x => x.SIPUsername.Equals(sipRequest.Header.AuthenticationHeader.SIPDigest.Username) && x.IsOnline == 1).ToList().FirstOrDefault();
@@ -248,7 +266,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
                     {
                         Task.Run(async () =>
                         {
-                            Dx.helpHelper.LogHelper.Info($"设备{SIPAccountBinding.SIPUsername}已成功注册");
+                            UserApplication.LogHelper.Info($"设备{SIPAccountBinding.SIPUsername}已成功注册");
                             await Task.Delay(2000);
                             SIPAccountBinding.IsRegistered = true;
                             SIPAccountBinding.RemoteEndPoint = remoteEndPoint;// 用于后续发送消息
@@ -307,7 +325,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
                 }
                 catch (Exception ex)
                 {
-                    Dx.helpHelper.LogHelper.Error(ex.ToString());
+                    UserApplication.LogHelper.Error(ex.ToString());
                 }
             });
         }
@@ -347,7 +365,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
             sdp += $"c=IN IP4 {Configs.LocalIP}\r\n";
             sdp += "t=0 0\r\n";
             sdp += $"m=video {Configs.RtpSendOutPort} RTP/AVP 96\r\n";
-            for (int i = 0; i < 512; i++)
+            for (int i = 0; i < 1; i++)
             {
                 sdp += $"b=TIAS:{i}\r\n";
                 sdp += $"a=recvonly\r\n";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
 {
     /// <summary>
@@ -26,12 +27,44 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
         }
 
         /// <summary>
-        /// This always returns true, with Url null and ErrMessage empty.
+        /// 创建FlvUrl链接：设备不在当前通道中时，先问流媒体服务器是否可达，再让它拉取该设备的RTSP流
         /// </summary>
         public bool CreateFlvUrl(int Id, out string Url, out string ErrMessage)
         {
             ErrMessage = "";
             Url = null;
+            Data.VideoDeviceDataInfo Device = VideoDeviceDataInfo.Where(e => e.Id == Id).FirstOrDefault();
+            if (Device != null)
+            {
+                Url = new RtspVideo(Device).GetFlvUrl();
+                return true;
+            }
+            if (!new Models.VideoDeviceModel().VideoDeviceQuery(out List<Data.VideoDeviceDataInfo> Devices, out ErrMessage))
+            {
+                return false;
+            }
+            Device = Devices.Where(e => e.Id == Id).FirstOrDefault();
+            if (Device == null)
+            {
+                ErrMessage = "设备不存在!";
+                return false;
+            }
+            try
+            {
+                using (var httpClient = new System.Net.Http.HttpClient())
+                {
+                    httpClient.GetStringAsync("http://" + PublicParameters.Ip + ":" + PublicParameters.Port + "/index/api/getMediaList?secret=" + PublicParameters.secret).Wait();
+                }
+            }
+            catch (Exception Ex)
+            {
+                ErrMessage = "流媒体服务器连接失败!";
+                return false;
+            }
+            RtspVideo Video = new RtspVideo(Device);
+            VideoDeviceDataInfo.Add(Device);
+            Video.PullFlow();
+            Url = Video.GetFlvUrl();
             return true;
         }
 

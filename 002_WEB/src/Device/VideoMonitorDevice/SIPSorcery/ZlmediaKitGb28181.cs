@@ -2,7 +2,6 @@ using log4net;
 using SIPSorcery.Net;
 using System.Collections.Generic;
 using System.Linq;
-using static Quartz.Logging.OperationName;
 
 namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice.SIPSorcery
 {
@@ -23,7 +22,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice.SI
         /// without error.
         /// </summary>
         public static void SetState(string SIPUsername,string state) { 
-            Data.GB28181VideoDeviceDataInfo GB =GB28181VideoDeviceDataInfo.Where(e => e.SIPUsername == SIPUsername).FirstOrDefault();
+            Data.GB28181VideoDeviceDataInfo GB =GB28181VideoDeviceDataInfo.Where(e => e.SipUserName == SIPUsername).FirstOrDefault();
             if (GB != null)
             {
                 GB.State = state;
@@ -40,6 +39,32 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice.SI
         {
             Url = null;
             ErrMessage = "";
+            if (!GB28181.GetSIPAccountBinding(SipUserName, out var SipAccount))
+            {
+                ErrMessage = "设备未注册!";
+                return false;
+            }
+            // 流在流媒体服务器上时直接播放；不在时，播放请求触发 on_stream_not_found，再邀请设备推流
+            ZlmediakitParameters P = VideoDeviceInit.PublicParameters;
+            try
+            {
+                using (var httpClient = new System.Net.Http.HttpClient())
+                {
+                    string Status = httpClient.GetStringAsync($"http://{P.Ip}:{P.Port}/index/api/getMediaList?secret={P.secret}&app=rtp&stream={SipUserName}").Result;
+                    GetMediaListRespond R = Newtonsoft.Json.JsonConvert.DeserializeObject<GetMediaListRespond>(Status);
+                    if (R.code != 0)
+                    {
+                        ErrMessage = $"流媒体服务器错误: {R.code}";
+                        return false;
+                    }
+                }
+            }
+            catch (System.Exception Ex)
+            {
+                ErrMessage = "流媒体服务器连接失败!";
+                return false;
+            }
+            Url = P.Ip + ":" + P.Port + "/rtp/" + SipUserName + ".live.flv";
             return true;
         }
     }

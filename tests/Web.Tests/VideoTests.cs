@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice;
+using 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice.SIPSorcery;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
+
+namespace Web.Tests
+{
+    /// <summary>
+    /// The media server stand-in on the settings' address and port, and the program's GB28181 SIP
+    /// server (as Form1 starts it), once for the video tests.
+    /// </summary>
+    public class VideoServers : IDisposable
+    {
+        public readonly ZLMediaKitStandIn.MediaServer Media;
+
+        public VideoServers()
+        {
+            Media = new ZLMediaKitStandIn.MediaServer(VideoDeviceInit.PublicParameters.Port, VideoDeviceInit.PublicParameters.secret);
+            Media.Start();
+            ZlmediaKitGb28181.StartSipServer();
+        }
+
+        public void Dispose()
+        {
+            Media.Stop();
+        }
+    }
+
+    [Collection("Web")]
+    public class VideoTests : IClassFixture<VideoServers>
+    {
+        private readonly WebFixture web;
+        private readonly VideoServers servers;
+
+        public VideoTests(WebFixture web, VideoServers servers)
+        {
+            this.web = web;
+            this.servers = servers;
+        }
+
+        private static bool Eventually(Func<bool> condition)
+        {
+            for (int i = 0; i < 50 && !condition(); i++) Thread.Sleep(100);
+            return condition();
+        }
+
+        /// <summary>Adds a video device through the registry and returns its Id.</summary>
+        private int AddVideoDevice(int cameraPort)
+        {
+            string name = Guid.NewGuid().ToString("N").Substring(0, 8);
+            Assert.Equal(0, (int)web.Post("apis/VideoDeviceManagement/Add", new { RequestId = 1, Data = new { Name = name, Ip = "127.0.0.1", Port = cameraPort } }).Body["Code"]);
+            return (int)((JArray)web.Post("apis/VideoDeviceManagement/Query").Body["Data"]).First(e => (string)e["Name"] == name)["Id"];
+        }
+
+        [Fact]
+        public void RtspCameraPlayAddressPullsItsStream()
+        {
+            int id = AddVideoDevice(8554);
+            JObject reply = web.Post($"apis/VideoDeviceManagement/GetVideoUrl?Id={id}").Body;
+            Assert.Equal(0, (int)reply["Code"]);
+            Assert.Equal($"127.0.0.1:{VideoDeviceInit.PublicParameters.Port}/live/{id}.live.flv", (string)reply["Data"]);
+            // the media server was asked to pull the camera's RTSP stream under live/<Id>
+            Assert.True(Eventually(() => servers.Media.Streams.ContainsKey($"live/{id}")));
+            Assert.StartsWith("rtsp://admin:admin12345@127.0.0.1:8554", servers.Media.Streams[$"live/{id}"].originUrl);
+
+            // a channel already pulled answers the same address without a second proxy
+            int proxies = servers.Media.Calls.Count(c => c.Contains("addStreamProxy") && c.Contains($"stream={id}&"));
+            Assert.Equal(reply["Data"], web.Post($"apis/VideoDeviceManagement/GetVideoUrl?Id={id}").Body["Data"]);
+            Assert.Equal(proxies, servers.Media.Calls.Count(c => c.Contains("addStreamProxy") && c.Contains($"stream={id}&")));
+        }
+
+        [Fact]
+        public void RtspPlayAddressIsRefusedForAnUnknownIdOrAnUnreachableMediaServer()
+        {
+            JObject reply = web.Post("apis/VideoDeviceManagement/GetVideoUrl?Id=-5").Body;
+            Assert.Equal(1, (int)reply["Code"]);
+            Assert.Equal("设备不存在!", (string)reply["Message"]);
+
+            int id = AddVideoDevice(8555);
+            int port = VideoDeviceInit.PublicParameters.Port;
+            VideoDeviceInit.PublicParameters.Port = 1;   // nothing listens there
+            try
+            {
+                reply = web.Post($"apis/VideoDeviceManagement/GetVideoUrl?Id={id}").Body;
+            }
+            finally
+            {
+                VideoDeviceInit.PublicParameters.Port = port;
+            }
+            Assert.Equal(1, (int)reply["Code"]);
+            Assert.Equal("流媒体服务器连接失败!", (string)reply["Message"]);
+            Assert.Null((string)reply["Data"]);
+        }
+
+        [Fact]
+        public void Gb28181CameraPlayAddressAndTheStreamHookInvitesIt()
+        {
+            string user = "340200000013" + new Random().Next(10000000, 99999999);
+            using (var con = new MySqlConnection(SystemConfig.Instance().DBCon))
+            {
+                con.Open();
+                new MySqlCommand($"INSERT INTO t_db_security (sipUserName) VALUES ('{user}')", con).ExecuteNonQuery();
+            }
+            // not registered yet: no address, and the hook has nobody to invite
+            JObject reply = web.Post($"apis/GB28181VideoDeviceManagement/GetVideoUrl?SipUserName={user}").Body;
+            Assert.Equal(1, (int)reply["Code"]);
+            Assert.Equal("设备未注册!", (string)reply["Message"]);
+            JObject hook = web.Post("Zlmediakit/hook/on_stream_not_found", new { mediaServerId = "m", app = "rtp", stream = user, schema = "rtmp", vhost = "__defaultVhost__" }, "").Body;
+            Assert.Equal(-1, (int)hook["code"]);
+
+            var sip = new 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice.GB28181.ConfigItems();
+            using (var camera = new Gb28181CameraStandIn.Camera(new IPEndPoint(IPAddress.Parse(sip.SIPServerIP), sip.SipAgentPort), user))
+            {
+                camera.Register();
+                Assert.True(camera.Registered.Wait(5000));
+
+                reply = web.Post($"apis/GB28181VideoDeviceManagement/GetVideoUrl?SipUserName={user}").Body;
+                Assert.Equal(0, (int)reply["Code"]);
+                Assert.Equal($"127.0.0.1:{VideoDeviceInit.PublicParameters.Port}/rtp/{user}.live.flv", (string)reply["Data"]);
+
+                // the media server finds no stream rtp/<user> and calls the hook: the camera is invited
+                // to push to the port the media server opened, and the stream appears there
+                hook = web.Post("Zlmediakit/hook/on_stream_not_found", new { mediaServerId = "m", app = "rtp", stream = user, schema = "rtmp", vhost = "__defaultVhost__" }, "").Body;
+                Assert.Equal(0, (int)hook["code"]);
+                Assert.Equal("success", (string)hook["msg"]);
+                Assert.True(camera.Streamed.Wait(5000));
+                Assert.Contains("a=rtpmap:96 PS/90000", camera.InviteBody);
+                Assert.True(Eventually(() => servers.Media.Streams.ContainsKey("rtp/" + user)));
+            }
+        }
+    }
+}
