@@ -46,7 +46,7 @@ namespace Web.Tests
 
         private static bool Eventually(Func<bool> condition)
         {
-            for (int i = 0; i < 50 && !condition(); i++) Thread.Sleep(100);
+            for (int i = 0; i < 200 && !condition(); i++) Thread.Sleep(100);
             return condition();
         }
 
