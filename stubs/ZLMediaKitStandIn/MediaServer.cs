@@ -71,7 +71,7 @@ namespace ZLMediaKitStandIn
             {
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); } catch { return; }
-                ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+                new Thread(() => Handle(ctx)) { IsBackground = true }.Start();
             }
         }
 

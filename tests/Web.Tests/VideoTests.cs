@@ -13,9 +13,10 @@ namespace Web.Tests
 {
     /// <summary>
     /// The media server stand-in on the settings' address and port, and the program's GB28181 SIP
-    /// server (as Form1 starts it), once for the video tests.
+    /// server (as Form1 starts it), once for the video tests; both stay up until the test process
+    /// ends, since the channels pulled keep polling the media server.
     /// </summary>
-    public class VideoServers : IDisposable
+    public class VideoServers
     {
         public readonly ZLMediaKitStandIn.MediaServer Media;
 
@@ -26,10 +27,6 @@ namespace Web.Tests
             ZlmediaKitGb28181.StartSipServer();
         }
 
-        public void Dispose()
-        {
-            Media.Stop();
-        }
     }
 
     [Collection("Web")]
