@@ -63,6 +63,8 @@ namespace 隧道施工人员安全管理系统_WEB_
             SoftwareDataSource.SDBeaconAnchorDevice.Init();
             DevicesStatus.FreeSWITCH.SDSGB28181VideosState.Init();
             Device.VideoMonitorDevice.SIPSorcery.ZlmediaKitGb28181.StartSipServer();
+            Device.KeyAlarm.LC_KeyAlarm.Init();
+            Device.AccessDevice.AccessDeviceInit.Init();
             InitHttpService();
         }
 
@@ -111,6 +113,8 @@ namespace 隧道施工人员安全管理系统_WEB_
             PointingDeviceInit.Close();
             FaceDeviceInit.Close();
             RuiYingGeneralFace.Close();
+            Device.KeyAlarm.LC_KeyAlarm.Instance?.Close();
+            Device.AccessDevice.AccessDeviceInit.Close();
         }
 
 

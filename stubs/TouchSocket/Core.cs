@@ -35,6 +35,21 @@ namespace TouchSocket.Core
             return this;
         }
 
+        internal Func<SingleStreamDataHandlingAdapter> TcpAdapter { get; private set; }
+        internal int BufferLength { get; private set; } = 65536;
+
+        public TouchSocketConfig SetDataHandlingAdapter(Func<SingleStreamDataHandlingAdapter> adapter)
+        {
+            TcpAdapter = adapter;
+            return this;
+        }
+
+        public TouchSocketConfig SetBufferLength(int length)
+        {
+            BufferLength = length;
+            return this;
+        }
+
         public TouchSocketConfig ConfigurePlugins(Action<PluginManager> action)
         {
             PluginActions.Add(action);
@@ -91,6 +106,8 @@ namespace TouchSocket.Core
         }
 
         public Span<byte> Span => new Span<byte>(buffer, 0, length);
+
+        public int Total => length;
     }
 
     /// <summary>Packing behaviour named by the source-generator attribute classes (no member is used).</summary>

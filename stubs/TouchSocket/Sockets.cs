@@ -101,6 +101,9 @@ namespace TouchSocket.Sockets
         /// <summary>True while connected.</summary>
         public bool Online => socket != null;
 
+        /// <summary>The connected socket (null when not connected).</summary>
+        public Socket MainSocket => socket;
+
         public void Setup(TouchSocketConfig config)
         {
             remoteIPHost = config.RemoteIPHost;

@@ -13,6 +13,11 @@ namespace TouchSocket.Sockets
 {
     public delegate Task UdpReceivedEventHandler(EndPoint remote, ReceivedDataEventArgs e);
 
+    /// <summary>Base of the adapters handed to SetDataHandlingAdapter; the stream passes through as received.</summary>
+    public abstract class SingleStreamDataHandlingAdapter
+    {
+    }
+
     /// <summary>Base of the adapters handed to SetUdpDataHandlingAdapter; datagrams pass through whole.</summary>
     public abstract class UdpDataHandlingAdapter
     {

@@ -5,10 +5,12 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using KeyAlarmStandIn;
+using MySql.Data.MySqlClient;
 using Xunit;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm;
 using 隧道施工人员安全管理系统_WEB_.FixedAddress;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 
 namespace Web.Tests
 {
@@ -44,7 +46,12 @@ namespace Web.Tests
         [Fact]
         public void SetAndStopAlarmFramesReachTheScreensOfTheGroup()
         {
-            var (screen, alarm) = Start("127.0.14.1", 5);
+            // the screens of table keyalarmdevice, started as at program start
+            var screen = new KeyAlarmDevice(IPAddress.Parse("127.0.14.1"), 0) { Log = s => { } };
+            screen.Start();
+            SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, "INSERT INTO `keyalarmdevice` (`Id`, `Ip`, `GroupNumber`) VALUES (914201, @Ip, 5);", new MySqlParameter("@Ip", screen.Address + ":" + screen.Port));
+            Assert.True(LC_KeyAlarm.Init());
+            var alarm = LC_KeyAlarm.Instance;
             try
             {
                 Assert.Equal(0, (int)web.Post("apis/ConsoleManagement/SetKeyAlarm", new { RequestId = 1, SelectGroup = new[] { 5 }, AlarmCount = 2, AlarmText = "EXIT" }).Body["Code"]);
@@ -65,6 +72,7 @@ namespace Web.Tests
             }
             finally
             {
+                SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, "DELETE FROM `keyalarmdevice` WHERE `Id` = 914201;");
                 alarm.Close();
                 screen.Stop();
             }

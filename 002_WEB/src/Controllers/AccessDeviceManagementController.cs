@@ -1,8 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Web.Http;
 using 隧道施工人员安全管理系统_WEB_.AuthAttributes;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
+using 隧道施工人员安全管理系统_WEB_.Device.AccessDevice;
+using 隧道施工人员安全管理系统_WEB_.Device.AccessDevice.AoPuAccessController;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace 隧道施工人员安全管理系统_WEB_.Controllers
 {
@@ -78,7 +82,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
             // Reload binds GeneralIdDeleteClass, the same id wrapper that Delete uses, to name the
             // device whose information is issued again.
-            return null;
+            bool ok = AccessDeviceInit.ReloadDevice();
+            return Json(new ResponsesData { RequestId = RequestObj?.RequestId ?? 0, Code = ok ? 0 : 1, Message = ok ? "" : "数据库读取失败" });
         }
 
         /// <summary>
@@ -92,7 +97,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         {
             // RemoveAllCard binds no body, so a request names no device or person; its summary
             // says every person's card is cleared.
-            return null;
+            List<string> Errors = new List<string>();
+            foreach (AoPoSdk Sdk in AccessDeviceInit.AoPoSdkList.ToList())
+            {
+                if (!AccessDeviceInit.RemoveCard(Sdk.SerialNo, out string ErrMessage)) Errors.Add(ErrMessage);
+            }
+            return Json(new ResponsesData { Code = Errors.Count == 0 ? 0 : 1, Message = string.Join(";", Errors) });
         }
         /// <summary>
         /// 读卡器下发信息
@@ -104,7 +114,21 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         public IHttpActionResult CardIssue()
         {
             // CardIssue also binds no body and lists the same roles as RemoveAllCard.
-            return null;
+            List<string> Errors = new List<string>();
+            foreach (AoPoSdk Sdk in AccessDeviceInit.AoPoSdkList.ToList())
+            {
+                int index = 0;
+                foreach (PersonsInfo Person in PersonsStatistics.PersonsList.Values.OrderBy(p => p.Id))
+                {
+                    index++;
+                    if (!AccessDeviceInit.AddCard(Sdk.SerialNo, index, Person.Name, Person.CardId, out string ErrMessage))
+                    {
+                        Errors.Add(ErrMessage);
+                        break;
+                    }
+                }
+            }
+            return Json(new ResponsesData { Code = Errors.Count == 0 ? 0 : 1, Message = string.Join(";", Errors) });
         }
 
 

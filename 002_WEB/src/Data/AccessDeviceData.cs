@@ -34,5 +34,17 @@ namespace 隧道施工人员安全管理系统_WEB_.Data
         public int? UpperLimit { get; set; }
         public string Status { get; set; }
         public string Flag { get; set; }
+        /// <summary>Serial number, infrared door address and card controller address (AccessDeviceInit).</summary>
+        public string SerialNo { get; set; }
+        public string Ip { get; set; }
+        public int Port { get; set; }
+        public RedAlarmDeviceInfo RedAlarmDevice { get; set; }
+    }
+
+    /// <summary>Address of the card controller (AoPoSdk connects to ConsoleIp:ConsolePort).</summary>
+    public class RedAlarmDeviceInfo
+    {
+        public string ConsoleIp { get; set; }
+        public int ConsolePort { get; set; }
     }
 }

@@ -7,49 +7,10 @@ using System.Reflection;
 using System.Threading.Tasks;
 using TouchSocket.Core;
 using TouchSocket.Sockets;
-using 隧道施工人员安全管理系统_WEB_.Device.AccessDevice.AoPuAccessController;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice
 {
-    public static class AccessDeviceInit
-    {
-        public static List<AoPoSdk> AoPoSdkList = new List<AoPoSdk>();
-        public static List<IrAccess> IrAccessList = new List<IrAccess>();
-       
-        public static bool Init()
-        {
-            return true;
-        }
-
-        public static bool ReloadDevice()
-        {
-            return true;
-
-        }
-
-
-        public static bool Close()
-        {
-            return true;
-        }
-
-
-        public static bool RemoveCard(string SerialNo, out string ErrMessage)
-        {
-            ErrMessage = null;
-            return true;
-           
-        }
-
-
-        public static bool AddCard(string SerialNo, int index, string name, int cardid, out string ErrMessage)
-        {
-            ErrMessage = null;
-            return true;
-
-        }
-    }
-
     /// <summary>
     /// Keeps a TCP connection open to a door access controller, retrying every 10 s while it is
     /// down.
@@ -130,7 +91,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice
                         //客户端连接到服务器
                         tcpClient.Connect();//连接
 
-                        cs_Log.Write("以太网设备(Ip：" + this.AccessDeviceDataInfo.Ip + " ,Port:" + this.AccessDeviceDataInfo.Port + ")" + "连接成功", GlobalExective.dateTime, "Log/", GlobalExective.CurrentClassName, System.Reflection.MethodBase.GetCurrentMethod().Name);
+                        LogHelper.Info("以太网设备(Ip：" + this.AccessDeviceDataInfo.Ip + " ,Port:" + this.AccessDeviceDataInfo.Port + ")" + "连接成功");
                         this.ConnectTimer.Stop();//连接成功后关定时器
                         return;
                     }

@@ -9,6 +9,7 @@ using TouchSocket.Core;
 using TouchSocket.Sockets;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.FixedAddress;
+using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
@@ -129,6 +130,28 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
                     return;
                 }
             }
+        }
+
+        /// <summary>
+        /// The screens of table keyalarmdevice with an address, started with the program.
+        /// </summary>
+        public static LC_KeyAlarm Instance;
+
+        public static bool Init()
+        {
+            if (!SQLHelper.ExecuteDataTable(SystemConfig.Instance().DBCon, "SELECT `Id`, `Ip`, `GroupNumber` FROM `keyalarmdevice` WHERE `Ip` <> '';", out System.Data.DataTable Result))
+            {
+                return false;
+            }
+            List<KeyAlarmDeviceDataInfo> Devices = new List<KeyAlarmDeviceDataInfo>();
+            foreach (System.Data.DataRow row in Result.Rows)
+            {
+                Devices.Add(new KeyAlarmDeviceDataInfo { Id = Convert.ToInt32(row[0]), Ip = row[1].ToString(), GroupNumber = (byte)Convert.ToInt32(row[2]) });
+            }
+            if (Devices.Count == 0) return true;
+            Instance = new LC_KeyAlarm(Devices);
+            Instance.StartClientConnect();
+            return true;
         }
 
         //静态区

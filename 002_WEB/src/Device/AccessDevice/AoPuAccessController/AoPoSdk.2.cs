@@ -1,15 +1,10 @@
-using Common;
 using System;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using TcpClass.Client;
 using TcpClass.Controller;
-using TcpClass.Protocol;
-using 隧道施工人员安全管理系统_WEB_.AlarmPushHandles;
 using 隧道施工人员安全管理系统_WEB_.Data;
-using 隧道施工人员安全管理系统_WEB_.Helppers;
 
 namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice.AoPuAccessController
 {
@@ -21,7 +16,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice.AoPuAcce
     ///     berror返回码来自 RETURN FALSE 后的一句：Marshal.ReadByte(this.PullTCPCmd.TCP.In, 3);
     /// 3、获取错误后，陈列出所有错误码大于0的选项。
     /// </summary>
-    public class AoPoSdk
+    public partial class AoPoSdk
     {
         TTCPController TCPClientWorker = null;  //与跑马灯连接的控制器，通过此对象实现对IP继电器设备的操作
         TTCPPullCommand PullTCPCmd = null;
@@ -45,6 +40,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice.AoPuAcce
         public AoPoSdk(隧道施工人员安全管理系统_WEB_.Data.AccessDeviceDataInfo AccessDeviceDataInfos)
         {
             this.AccessDeviceDataInfo = AccessDeviceDataInfos;
+            this.SerialNo = AccessDeviceDataInfos.SerialNo;
+            this.Ip = AccessDeviceDataInfos.RedAlarmDevice.ConsoleIp;
 
             this.PullTCPCmd = new TcpClass.Controller.TTCPPullCommand();
             // The controller comes from TTCPControllerManager and is keyed by the console IP and
@@ -56,22 +53,6 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice.AoPuAcce
             // another pair of subscriptions to the instance the manager returns.
             this.TCPClientWorker.OnEvent += EventHandler;
             this.TCPClientWorker.OnConnected += EventSocketConnected;
-        }
-
-        /// <summary>
-        /// 关闭Socket连接
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Close()
-        {
-        }
-
-        /// <summary>
-        /// 当前实例化类对象的启动。
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Start()
-        {
         }
 
         /// <summary>
@@ -197,72 +178,6 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice.AoPuAcce
                     return false;
                 }
             }
-        }
-
-        /// <summary>
-        /// This is subscribed to OnConnected in the constructor. ConnectFlag is the field meant to
-        /// record the link state.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        void EventSocketConnected(bool link)
-        {
-        }
-
-        #region 对象参数
-        public string Ip
-        {
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return null; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            set { }
-        }
-        int Port
-        {
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return 0; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            set { }
-        }
-        string Host
-        {
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return null; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            set { }
-        }
-
-
-        /// <summary>
-        /// 澳谱的ID地址
-        /// </summary>
-        public string SerialNo
-        {
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return null; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            set { }
-        }
-        #endregion
-
-        /// <summary>
-        /// 澳普推送方法，对应控制器上有事件产生
-        /// </summary>
-        /// <param name="Event"></param>
-        /// <param name="Object"></param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        void EventHandler(RAcsEvent Event, TcpClass.Controller.TTCPControllerBase Object)
-        {
-        }
-
-        /// <summary>
-        /// 输出结果
-        /// </summary>
-        /// <param name="result"></param>
-        /// <param name="lasterror"></param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        string showResult(bool result, byte lasterror)
-        {
-            return null;
         }
     }
 }
