@@ -49,9 +49,14 @@ for p in 0*/*.csproj stubs/*/*.csproj; do
 done
 
 # 4. Run every test project (windows need a display)
-fail=0
+fail=0 passed=0 failed=0
+log=$(mktemp)
 for t in tests/*/*.csproj; do
   echo "== test $t"
-  xvfb-run -a dotnet test "$t" -nologo -v q || fail=1
+  xvfb-run -a dotnet test "$t" -nologo -v q | tee "$log" || fail=1
+  passed=$((passed + $(sed -n 's/.*Passed: *\([0-9]*\),.*/\1/p' "$log" | tail -1 | grep . || echo 0)))
+  failed=$((failed + $(sed -n 's/.*Failed: *\([0-9]*\),.*/\1/p' "$log" | tail -1 | grep . || echo 0)))
 done
+rm -f "$log"
+echo "$passed passed, $failed failed"
 exit $fail
