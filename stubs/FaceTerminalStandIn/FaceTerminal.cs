@@ -6,7 +6,10 @@
 //     (type "1") or all (type "0"); {"cmd":"get_user_list"} is answered with
 //     {"cmd":"get_user_list","id":sn,"wnums":[...]}. Recognitions go to POST api/QuareLio/Subscription.
 //   RuiYing kind: ws://127.0.0.1:48502, subprotocol faceAccess, sends
-//     {"operator":"DeviceInfo","requestID":n,"serialNo":sn}. Recognitions go to POST api/RuiYing/Subscription.
+//     {"operator":"DeviceInfo","requestID":n,"serialNo":sn}. Requests {"operator","requestID","data"} of
+//     AddPerson (data code/name: adds that person), DeletePerson (data code), DeleteAllPerson and
+//     GetPersons are answered with {"operator","requestID","success":true} (GetPersons: "data" = the codes).
+//     Recognitions go to POST api/RuiYing/Subscription.
 // Every text it receives is kept in Received.
 // Usage: FaceTerminalStandIn quarelio|ruiying <serial> [<http port> <card id or 0 for a stranger>]
 using System;
@@ -63,7 +66,18 @@ namespace FaceTerminalStandIn
             Received.Enqueue(text);
             JObject json;
             try { json = JObject.Parse(text); } catch (JsonReaderException) { return; }
-            if ((string)json["cmd"] == "get_user_list")
+            string op = (string)json["operator"];
+            if (Kind == "ruiying" && op != null && op != "DeviceInfo" && op != "SetPersonApiInfo")
+            {
+                JToken data = json["data"];
+                object reply = null;
+                if (op == "AddPerson") Persons[(string)data["code"]] = (string)data["name"];
+                else if (op == "DeletePerson") Persons.TryRemove((string)data["code"], out _);
+                else if (op == "DeleteAllPerson") Persons.Clear();
+                else if (op == "GetPersons") reply = Persons.Keys;
+                socket.Send(JsonConvert.SerializeObject(new Dictionary<string, object> { ["operator"] = op, ["requestID"] = json["requestID"], ["success"] = op == "AddPerson" || op == "DeletePerson" || op == "DeleteAllPerson" || op == "GetPersons", ["data"] = reply }));
+            }
+            else if ((string)json["cmd"] == "get_user_list")
             {
                 socket.Send(JsonConvert.SerializeObject(new { cmd = "get_user_list", id = SerialNo, wnums = Persons.Keys }));
             }

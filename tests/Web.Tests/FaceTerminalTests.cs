@@ -89,6 +89,21 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void PersonIssuedToARuiYingTerminalIsReadBack()
+        {
+            AddDevice("RY-933", "瑞英");
+            AddPerson(930031, "卫六");
+            using (var terminal = new FaceTerminal("ruiying", "RY-933"))
+            {
+                Assert.True(terminal.Connect());
+                Assert.Equal(0, (int)Issue("PersonsIssue", "RY-933", "W930031")["Code"]);
+                Assert.Equal("卫六", terminal.Persons["W930031"]);
+                var persons = web.Post("apis/FaceManagement/GetPersons?SerialNo=RY-933").Body;
+                Assert.Equal(new[] { "W930031" }, persons["Data"].ToObject<string[]>());
+            }
+        }
+
+        [Fact]
         public void RecognitionOfAKnownPersonOpensTheDoorAndEntersThePerson()
         {
             AddDevice("QL-931", "华安");

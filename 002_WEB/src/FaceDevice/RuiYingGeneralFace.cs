@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -6,6 +7,7 @@ using System.Linq;
 using Fleck;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.UserApplication;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 using System.Threading;
 
 namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
@@ -77,6 +79,13 @@ namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
                         {
                             ClientConnectInfo.Remove(socket.ConnectionInfo.Id.ToString());
                         }
+                        lock (RuiYingFaceDevice)
+                        {
+                            foreach (FaceDeviceDataInfo ii in RuiYingFaceDevice.Values.Where(d => d.ConnectInfo == socket.ConnectionInfo.Id.ToString()))
+                            {
+                                ii.ConnectInfo = "";
+                            }
+                        }
                     };
                     socket.OnMessage = message =>
                     {
@@ -93,6 +102,15 @@ namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
                                 DataBody DeviceInformation = new DataBody();
                                 DeviceInformation.Success = true;
                                 DeviceInformation.Code = MessageInfo["serialNo"].ToString();
+                                // A registered terminal is kept by its serial number with the Id of its connection.
+                                if (CheckSerialNo(DeviceInformation.Code, out string SerialNo, out FaceDeviceDataInfo Face))
+                                {
+                                    Face.ConnectInfo = socket.ConnectionInfo.Id.ToString();
+                                    lock (RuiYingFaceDevice)
+                                    {
+                                        RuiYingFaceDevice[SerialNo] = Face;
+                                    }
+                                }
                                 // The reply echoes the terminal's requestID and returns its
                                 // serialNo as Code, so the terminal can pair the answer with its
                                 // request.
@@ -129,6 +147,15 @@ namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
                                     LogMessage.Debug(ex.Message);
                                 }
                             }
+                            else
+                            {
+                                // Any other message answers a request sent to the terminal.
+                                lock (ReceiveMessage)
+                                {
+                                    ReceiveMessage.Add(message);
+                                    RecvFlag = true;
+                                }
+                            }
                         }
                         catch (Exception e)
                         {
@@ -158,8 +185,7 @@ namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
         {
             try
             {
-                ErrMessage = "";
-                return true;
+                return Request(SerialNo, "AddPerson", new { code = PersonsInfo.Wno, name = PersonsInfo.Name, cardId = PersonsInfo.CardId }, out _, out ErrMessage);
             }
             catch (Exception ex)
             {
@@ -172,8 +198,7 @@ namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
         {
             try
             {
-                ErrMessage = "";
-                return true;
+                return Request(SerialNo, "DeletePerson", new { code = code }, out _, out ErrMessage);
             }
             catch (Exception ex)
             {
@@ -186,8 +211,7 @@ namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
         {
             try
             {
-                ErrMessage = "";
-                return true;
+                return Request(SerialNo, "DeleteAllPerson", null, out _, out ErrMessage);
             }
             catch (Exception ex)
             {
@@ -201,7 +225,8 @@ namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
             try
             {
                 WnoList = new string[0];
-                ErrMessage = "";
+                if (Request(SerialNo, "GetPersons", null, out JObject Reply, out ErrMessage) == false) return false;
+                WnoList = Reply["data"]?.ToObject<string[]>() ?? new string[0];
                 return true;
             }
             catch (Exception ex)
@@ -304,8 +329,58 @@ namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
 
         public static bool CheckSerialNo(string path, out string SerialNo, out FaceDeviceDataInfo FaceDeviceDataInfo)
         {
-            FaceDeviceDataInfo = null;
-            SerialNo = "";
+            SerialNo = path;
+            return FaceDeviceRecognition.CheckDevice(path, out FaceDeviceDataInfo);
+        }
+
+        /// <summary>
+        /// Sends {"operator","requestID","data"} to the terminal registered with SerialNo and waits
+        /// up to 3 seconds for its reply with the same requestID; true when the reply says success.
+        /// </summary>
+        private static bool Request(string SerialNo, string OperatorName, object Data, out JObject Reply, out string ErrMessage)
+        {
+            Reply = null;
+            ErrMessage = "";
+            IWebSocketConnection Socket = null;
+            lock (RuiYingFaceDevice)
+            lock (ClientConnectInfo)
+            {
+                if (RuiYingFaceDevice.TryGetValue(SerialNo, out FaceDeviceDataInfo Face) && ClientConnectInfo.TryGetValue(Face.ConnectInfo ?? "", out ClientConnectInfo Client))
+                {
+                    Socket = Client.Socket;
+                }
+            }
+            if (Socket == null)
+            {
+                ErrMessage = "设备不在线";
+                return false;
+            }
+            int Id = GetId();
+            lock (ReceiveMessage)
+            {
+                ReceiveMessage.Clear();
+                RecvFlag = false;
+            }
+            Socket.Send(JsonConvert.SerializeObject(new Dictionary<string, object> { ["operator"] = OperatorName, ["requestID"] = Id, ["data"] = Data }));
+            for (int i = 0; i < 30; i++)
+            {
+                lock (ReceiveMessage)
+                {
+                    Reply = RecvFlag ? ReceiveMessage.Select(JObject.Parse).FirstOrDefault(m => (int?)m["requestID"] == Id) : null;
+                }
+                if (Reply != null) break;
+                Thread.Sleep(100);
+            }
+            if (Reply == null)
+            {
+                ErrMessage = "设备无应答";
+                return false;
+            }
+            if ((bool?)Reply["success"] != true)
+            {
+                ErrMessage = "设备操作失败";
+                return false;
+            }
             return true;
         }
     }

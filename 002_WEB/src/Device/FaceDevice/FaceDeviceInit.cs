@@ -2,12 +2,14 @@ using System.Linq;
 using log4net;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
 using 隧道施工人员安全管理系统_WEB_.Data;
+using 隧道施工人员安全管理系统_WEB_.FaceDevice;
 
 namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
 {
     /// <summary>
-    /// Face device entry points. Only devices of type "华安" are passed on to QuareLioGeneralFace. Other
-    /// types pass the device lookup and return true without doing anything.
+    /// Face device entry points. Devices of type "华安" are passed on to QuareLioGeneralFace, devices of
+    /// type "瑞英" to RuiYingGeneralFace. Other types pass the device lookup and return true without
+    /// doing anything.
     /// </summary>
     public static class FaceDeviceInit
     {        
@@ -49,6 +51,16 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                 }
                 if (QuareLioGeneralFace.SavePersons(SerialNo, PersonsInfo, out ErrMessage) == false) return false;
             }
+            else if (FaceDeviceDataInfo.Type == "瑞英")
+            {
+                PersonsInfo PersonsInfo = PersonsStatistics.PersonsList.Values.FirstOrDefault(p => p.Wno == PersonWno);
+                if (PersonsInfo == null)
+                {
+                    ErrMessage = "未找到人员信息";
+                    return false;
+                }
+                if (RuiYingGeneralFace.SavePersons(SerialNo, PersonsInfo, out ErrMessage) == false) return false;
+            }
 
             return true;
 
@@ -67,6 +79,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
             {
                 if (QuareLioGeneralFace.RemovePersons(SerialNo, PersonsWno, out ErrMessage) == false) return false;
             }
+            else if (FaceDeviceDataInfo.Type == "瑞英")
+            {
+                if (RuiYingGeneralFace.RemovePersons(SerialNo, PersonsWno, out ErrMessage) == false) return false;
+            }
 
             return true;
 
@@ -84,6 +100,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
             if (FaceDeviceDataInfo.Type == "华安")
             {
                 if (QuareLioGeneralFace.RemoveAllPersons(SerialNo, out ErrMessage) == false) return false;
+            }
+            else if (FaceDeviceDataInfo.Type == "瑞英")
+            {
+                if (RuiYingGeneralFace.RemoveAllPersons(SerialNo, out ErrMessage) == false) return false;
             }
 
             return true;
@@ -104,6 +124,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
             {
 
                 if (QuareLioGeneralFace.GetPersons(SerialNo, out GetFacePersons, out ErrMessage) == false) return false;
+            }
+            else if (FaceDeviceDataInfo.Type == "瑞英")
+            {
+                if (RuiYingGeneralFace.GetPersons(SerialNo, out GetFacePersons, out ErrMessage) == false) return false;
             }
 
             return true;
