@@ -7,8 +7,10 @@ using Newtonsoft.Json;
 using Xunit;
 using 隧道施工人员安全管理系统_WEB_;
 using 隧道施工人员安全管理系统_WEB_.Config;
+using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Models;
 using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
+using 隧道施工人员安全管理系统_WEB_.Statistics;
 
 namespace Web.Tests
 {
@@ -58,6 +60,43 @@ namespace Web.Tests
             finally
             {
                 SaveDay(0);
+            }
+        }
+
+        private static void AutoExit(bool on)
+        {
+            Assert.True(new ConfigSettingModel().GetConfigSetting(out WebConfig config, out _));
+            config.PersonsTimeOut.AutoExit = on;
+            Assert.True(new ConfigSettingModel().ConfigSettingUpdata(JsonConvert.SerializeObject(config), "admin", out _));
+        }
+
+        [Fact]
+        public void TimeOutTickExitsPersonsPastTheirClassTimeWhenAutoExitIsOn()
+        {
+            // in since two hours, class over an hour ago, the card at rest at its drift distance:
+            // the stay-time warning exit writes nothing for an unmoved card
+            const int card = 917001;
+            PersonsStatistics.PersonsList[card] = new PersonsInfo { Id = card, Name = "超时甲", CardId = card };
+            var op = new OnlinePeopleInfo { CardId = card, Name = "超时甲", Area = "超时区" + Guid.NewGuid().ToString("N").Substring(0, 6), DeviceName = "基站", Entrance = true, PositionEntrance = true,
+                Position = 50, DriftDistance = 50, OnlineCycle = 5, ConnectTime = DateTime.Now.AddHours(-2), StaffClassType = 1, LastClassTime = DateTime.Now.AddHours(-1) };
+            PersonsStatistics.OnlinePeople[card] = op;
+            MethodInfo tick = typeof(SysInit).GetMethod("PersonsTimeOutCall", BindingFlags.NonPublic | BindingFlags.Instance);
+            try
+            {
+                AutoExit(false);
+                tick.Invoke(new SysInit(), new object[] { null, null });
+                Assert.True(op.IsTimeOut);
+                Assert.True(op.Entrance);
+
+                AutoExit(true);
+                tick.Invoke(new SysInit(), new object[] { null, null });
+                Assert.False(op.Entrance);
+            }
+            finally
+            {
+                AutoExit(true);
+                PersonsStatistics.OnlinePeople.TryRemove(card, out _);
+                PersonsStatistics.PersonsList.TryRemove(card, out _);
             }
         }
 

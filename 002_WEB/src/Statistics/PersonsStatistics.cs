@@ -7,8 +7,10 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using 隧道施工人员安全管理系统_WEB_.Config;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.DataProcessing;
+using 隧道施工人员安全管理系统_WEB_.Models;
 
 namespace 隧道施工人员安全管理系统_WEB_.Statistics
 {
@@ -1019,7 +1021,18 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void PersonsTimeOutExit()
         {
-
+            // UpdateOnlinePersonsStayTime flags the time-out and raises a warning exit, which the
+            // entry rules may hold back; with the settings' AutoExit on, anyone flagged and still
+            // inside is taken out at the stored area and distance.
+            if (!new ConfigSettingModel().GetConfigSetting(out WebConfig WebConfig, out _) || !WebConfig.PersonsTimeOut.AutoExit)
+                return;
+            foreach (var item in OnlinePeople)
+            {
+                if (item.Value.IsTimeOut && item.Value.Entrance)
+                {
+                    PersonExport(item.Key, item.Value.DriftDistance, item.Value.Area, item.Value.DeviceName, "00000000000000000000000000000000", true, false);
+                }
+            }
         }
         /// <summary>
         /// 查询在线人员列表
