@@ -1,5 +1,6 @@
-using System;
+﻿using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
@@ -177,7 +178,12 @@ namespace 隧道施工人员安全管理系统_WEB_
         public static System.Diagnostics.Process RunningCheck()
         {
             Process current = Process.GetCurrentProcess();
-            return Process.GetProcessesByName(current.ProcessName).FirstOrDefault(p => p.Id != current.Id);
+            // under Mono the other instances bear the runtime's name (mono-sgen); their command line names the program
+            string program = Path.GetFileName(Application.ExecutablePath);
+            return Process.GetProcessesByName(current.ProcessName)
+                .Concat(Process.GetProcessesByName(Path.GetFileNameWithoutExtension(current.MainModule.FileName)))
+                .FirstOrDefault(p => p.Id != current.Id && (p.ProcessName == current.ProcessName
+                    || File.Exists($"/proc/{p.Id}/cmdline") && File.ReadAllText($"/proc/{p.Id}/cmdline").Contains(program)));
         }
 
         /// <summary>

@@ -19,9 +19,9 @@ namespace 隧道施工人员安全管理系统_WEB_
                 {
                     RunningInstance.HandleRunningInstance(instance);
                 }
-                catch (DllNotFoundException)
+                catch (TypeLoadException)
                 {
-                    // User32 exists on Windows only
+                    // User32 exists on Windows only (Mono: DllNotFound / EntryPointNotFound)
                 }
                 return;
             }

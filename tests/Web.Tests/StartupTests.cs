@@ -1,6 +1,5 @@
-using System;
+﻿using System;
 using System.Diagnostics;
-using System.IO;
 using System.Reflection;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
@@ -101,27 +100,27 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void RunningCheckFindsAnotherProcessOfThisProgram()
+        public void SecondStartOfTheProgramEndsWhileTheFirstRuns()
         {
-            // a second process carrying this process's name (a copy of sleep); under Mono other
-            // mono-hosted processes are all named mono-sgen, so only this one matches
-            string name = Process.GetCurrentProcess().ProcessName;
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            File.Copy("/bin/sleep", Path.Combine(dir, name));
-            using (Process other = Process.Start(new ProcessStartInfo(Path.Combine(dir, name), "30") { UseShellExecute = false }))
+            // the program started twice as a user starts it (mono, under the tests' xvfb display)
+            var start = new ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TunnelSafetyWeb.exe") + "\"") { UseShellExecute = false };
+            using (Process first = Process.Start(start))
             {
                 try
                 {
-                    Assert.Equal(other.Id, RunningInstance.RunningCheck()?.Id);
+                    System.Threading.Thread.Sleep(3000);
+                    using (Process second = Process.Start(start))
+                    {
+                        Assert.True(second.WaitForExit(20000));
+                        Assert.Equal(0, second.ExitCode);
+                    }
+                    Assert.False(first.HasExited);
                 }
                 finally
                 {
-                    other.Kill();
-                    Directory.Delete(dir, true);
+                    first.Kill();
                 }
             }
-            Assert.Null(RunningInstance.RunningCheck());
         }
 
         [Fact]
