@@ -75,6 +75,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
         /// </summary>
         public static void Close()
         {
+            HeartBeatTimer.Stop();
             if (server != null)
             {
                 try
@@ -180,7 +181,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                     };
                 });
                 #endregion
-
+                // entries older than 45 s leave HeartBeatTioeOut every 15 s
+                HeartBeatTimer.Elapsed -= HeartBeatCall;
+                HeartBeatTimer.Elapsed += HeartBeatCall;
+                HeartBeatTimer.Start();
             }
             catch (Exception e)
             {
