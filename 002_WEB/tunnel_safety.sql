@@ -153,6 +153,16 @@ CREATE TABLE IF NOT EXISTS `onlinepersons` (
   `Info` LONGTEXT NOT NULL
 ) DEFAULT CHARSET=utf8mb4;
 
+-- the secondary database's copies for the LED displays (SysInit.LedDataSync; Info: the JSON of the item)
+CREATE TABLE IF NOT EXISTS `onlinecars` (
+  `PlateNumber` VARCHAR(32) NOT NULL PRIMARY KEY,
+  `Info` LONGTEXT NOT NULL
+) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `emfactorrealtimevalue` (
+  `DeviceName` VARCHAR(64) NOT NULL PRIMARY KEY,
+  `Info` LONGTEXT NOT NULL
+) DEFAULT CHARSET=utf8mb4;
+
 -- day counts of entrances (IN) and exits (OUT) per card
 CREATE TABLE IF NOT EXISTS `personentercount` (
   `CardId` INT NOT NULL,

@@ -114,8 +114,20 @@ namespace 隧道施工人员安全管理系统_WEB_
         }
 
 
+        /// <summary>
+        /// The data the LED displays show, as the settings' LedData switches choose, to the
+        /// secondary database (DbSyncer).
+        /// </summary>
         private void LedDataSync()
         {
+            DataSynchronism sync = new DataSynchronism();
+            string ErrMessage = "";
+            if ((Config.LedData.OnlinePersons && !sync.OnlinePersonsSync(out ErrMessage))
+                || (Config.LedData.OnlineCars && !sync.OnlineCarsSync(out ErrMessage))
+                || (Config.LedData.EMRealTimeData && !sync.EMFactorValueRealTimeSync(out ErrMessage)))
+            {
+                LogHelper.Error($"LED数据同步失败: {ErrMessage}");
+            }
         }
 
         /// <summary>

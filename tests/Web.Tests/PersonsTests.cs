@@ -152,7 +152,7 @@ namespace Web.Tests
         /// A second MariaDB server on another loopback address with the port, database and user of
         /// DBCon, made from the schema file; reached through the mariadb client.
         /// </summary>
-        private sealed class SecondMariaDb : IDisposable
+        internal sealed class SecondMariaDb : IDisposable
         {
             private readonly string dir = Path.Combine(Path.GetTempPath(), "web-syncdb-" + Process.GetCurrentProcess().Id);
             private readonly MySqlConnectionStringBuilder db;

@@ -1,4 +1,5 @@
 ﻿using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using MySql.Data.MySqlClient;
@@ -96,6 +97,43 @@ namespace Web.Tests
                 AutoExit(true);
                 PersonsStatistics.OnlinePeople.TryRemove(card, out _);
                 PersonsStatistics.PersonsList.TryRemove(card, out _);
+            }
+        }
+
+        private static void DbSyncer(bool on, string ip)
+        {
+            Assert.True(new ConfigSettingModel().GetConfigSetting(out WebConfig config, out _));
+            config.DbSyncer = new DbSyncer { Switch = on, Ip = ip };
+            Assert.True(new ConfigSettingModel().ConfigSettingUpdata(JsonConvert.SerializeObject(config), "admin", out _));
+        }
+
+        [Fact]
+        public void LedTickCopiesOnlinePersonsCarsAndFactorValuesToTheSyncDatabase()
+        {
+            PersonsStatistics.OnlinePeople[931001] = new OnlinePeopleInfo { CardId = 931001, Name = "LED-A" };
+            CarStatistics.OnlineCar["LED-1"] = new OnlineCarInfo { PlateNumber = "LED-1" };
+            EMStatistics.EMFactorDataValues["LED-EM"] = new List<EMFactorDataValue> { new EMFactorDataValue { Name = "CO", Value = 3 } };
+            try
+            {
+                DbSyncer(false, "127.0.0.2");
+                Assert.False(new DataSynchronism().OnlinePersonsSync(out string err));
+                Assert.Equal("数据库同步未启用", err);
+
+                using (var second = new PersonsTests.SecondMariaDb("127.0.0.2"))
+                {
+                    DbSyncer(true, "127.0.0.2");
+                    typeof(SysInit).GetMethod("LedDataSaveCall", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new SysInit(), new object[] { null, null });
+                    Assert.Contains("LED-A", second.Scalar("SELECT Info FROM onlinepersons WHERE CardId = 931001"));
+                    Assert.Contains("LED-1", second.Scalar("SELECT Info FROM onlinecars"));
+                    Assert.Contains("\"CO\"", second.Scalar("SELECT Info FROM emfactorrealtimevalue WHERE DeviceName = 'LED-EM'"));
+                }
+            }
+            finally
+            {
+                DbSyncer(false, null);
+                PersonsStatistics.OnlinePeople.TryRemove(931001, out _);
+                CarStatistics.OnlineCar.TryRemove("LED-1", out _);
+                EMStatistics.EMFactorDataValues.TryRemove("LED-EM", out _);
             }
         }
 

@@ -1,6 +1,8 @@
 using log4net;
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
 using System.Data;
 using System.Net.Http;
 using 隧道施工人员安全管理系统_WEB_.Data;
@@ -11,8 +13,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
 {
     /// <summary>
     /// Remote data sync operations. The persons methods copy the local `branch`, `position` and
-    /// `Personnel` tables to the database at RemoteDBCon; the other methods still return true with
-    /// an empty ErrMessage.
+    /// `Personnel` tables, and the online persons, online cars and current factor values, to the
+    /// database at RemoteDBCon; the other methods still return true with an empty ErrMessage.
     /// </summary>
     public class DataSyncModel
     {
@@ -150,13 +152,34 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
 
         public bool EmFactorRealTimeSync(List<EMFactorRealTimeValue> EMFactorRealTimeValue, out string ErrMessage)
         {
-            ErrMessage = "";
-            return true;
+            return ReplaceRemoteRows("emfactorrealtimevalue", "DeviceName", EMFactorRealTimeValue.Select(e => new KeyValuePair<object, object>(e.DeviceName, e)), out ErrMessage);
         }
 
         public bool OnlinePersonsSync(List<OnlinePeopleInfo> OnlinePeopleInfoList, out string ErrMessage)
         {
+            return ReplaceRemoteRows("onlinepersons", "CardId", OnlinePeopleInfoList.Select(e => new KeyValuePair<object, object>(e.CardId, e)), out ErrMessage);
+        }
+
+        /// <summary>
+        /// Replaces the rows of a remote table of key and JSON `Info` rows, as `onlinepersons` holds them.
+        /// </summary>
+        private bool ReplaceRemoteRows(string Table, string KeyColumn, IEnumerable<KeyValuePair<object, object>> Rows, out string ErrMessage)
+        {
             ErrMessage = "";
+            if (SQLHelper.ExecuteNonQuery(RemoteDBCon, $"DELETE FROM `{Table}`;") < 0)
+            {
+                ErrMessage = "同步数据库错误!";
+                return false;
+            }
+            foreach (var Row in Rows)
+            {
+                if (SQLHelper.ExecuteNonQuery(RemoteDBCon, $"INSERT INTO `{Table}`(`{KeyColumn}`, `Info`) VALUES (@Key, @Info);",
+                    new MySqlParameter("@Key", Row.Key), new MySqlParameter("@Info", JsonConvert.SerializeObject(Row.Value))) <= 0)
+                {
+                    ErrMessage = "同步数据库错误!";
+                    return false;
+                }
+            }
             return true;
         }
 
@@ -178,8 +201,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
 
         public bool OnlineCarsSync(List<OnlineCarInfo> OnlineCarInfoList, out string ErrMessage)
         {
-            ErrMessage = "";
-            return true;
+            return ReplaceRemoteRows("onlinecars", "PlateNumber", OnlineCarInfoList.Select(e => new KeyValuePair<object, object>(e.PlateNumber, e)), out ErrMessage);
         }
 
         public bool CarsAccessRecordSync(List<CarsRecordData> CarsRecordDataList, out string ErrMessage)

@@ -1,5 +1,7 @@
 using MySql.Data.MySqlClient;
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using 隧道施工人员安全管理系统_WEB_.Config;
@@ -29,25 +31,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// </summary>
         public bool SyncDoubleDb(out string ErrMessage)
         {
-            if (!new ConfigSettingModel().GetConfigSetting(out WebConfig WebConfig, out ErrMessage))
-            {
-                return false;
-            }
-            PersonsSyncDb PersonsSyncDb = WebConfig.PersonsSyncDb;
-            if (!PersonsSyncDb.Switch)
-            {
-                ErrMessage = "人员数据同步未启用";
-                return false;
-            }
-            if (!ValidateIPAddress(PersonsSyncDb.Ip))
-            {
-                ErrMessage = $"同步数据库地址无效:{PersonsSyncDb.Ip}";
-                return false;
-            }
-            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder(SystemConfig.Instance().DBCon);
-            builder.Server = PersonsSyncDb.Ip;
-            DataSyncModel model = new DataSyncModel { RemoteDBCon = builder.ConnectionString };
-            if (!model.SyncRemoteDbBranch(out ErrMessage) || !model.SyncRemoteDbPosition(out ErrMessage) || !model.ClearRemoteDbPersons(out ErrMessage))
+            DataSyncModel model = RemoteModel(c => new DbSyncer { Switch = c.PersonsSyncDb.Switch, Ip = c.PersonsSyncDb.Ip }, "人员数据同步未启用", out ErrMessage);
+            if (model == null || !model.SyncRemoteDbBranch(out ErrMessage) || !model.SyncRemoteDbPosition(out ErrMessage) || !model.ClearRemoteDbPersons(out ErrMessage))
             {
                 return false;
             }
@@ -81,10 +66,47 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public bool OnlinePersonsSync(out string ErrMessage)
         {
-            // The method always reports success, so a caller loop that stops on false will never
-            // stop here.
-            ErrMessage = string.Empty;
-            return true;
+            DataSyncModel model = DbSyncerModel(out ErrMessage);
+            return model != null && model.OnlinePersonsSync(PersonsStatistics.OnlinePeople.Values.ToList(), out ErrMessage);
+        }
+
+        /// <summary>
+        /// The database of the same name and user (and port, unless one is set) on the server at
+        /// the address of the settings document; null with ErrMessage when the switch is off or
+        /// the address is not valid.
+        /// </summary>
+        private DataSyncModel RemoteModel(Func<WebConfig, DbSyncer> Target, string OffMessage, out string ErrMessage)
+        {
+            if (!new ConfigSettingModel().GetConfigSetting(out WebConfig WebConfig, out ErrMessage))
+            {
+                return null;
+            }
+            DbSyncer DbSyncer = Target(WebConfig);
+            if (!DbSyncer.Switch)
+            {
+                ErrMessage = OffMessage;
+                return null;
+            }
+            if (!ValidateIPAddress(DbSyncer.Ip))
+            {
+                ErrMessage = $"同步数据库地址无效:{DbSyncer.Ip}";
+                return null;
+            }
+            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder(SystemConfig.Instance().DBCon);
+            builder.Server = DbSyncer.Ip;
+            if (DbSyncer.Port > 0)
+            {
+                builder.Port = (uint)DbSyncer.Port;
+            }
+            return new DataSyncModel { RemoteDBCon = builder.ConnectionString };
+        }
+
+        /// <summary>
+        /// The secondary database at DbSyncer.Ip / DbSyncer.Port.
+        /// </summary>
+        private DataSyncModel DbSyncerModel(out string ErrMessage)
+        {
+            return RemoteModel(c => c.DbSyncer, "数据库同步未启用", out ErrMessage);
         }
         #endregion
 
@@ -135,10 +157,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public bool EMFactorValueRealTimeSync(out string ErrMessage)
         {
-            // Always true with an empty ErrMessage, so callers cannot detect a failed real-time
-            // sync from the result.
-            ErrMessage = string.Empty;
-            return true;
+            DataSyncModel model = DbSyncerModel(out ErrMessage);
+            return model != null && model.EmFactorRealTimeSync(EMStatistics.EMFactorDataValues.Select(e => new EMFactorRealTimeValue { DeviceName = e.Key, Factors = e.Value }).ToList(), out ErrMessage);
         }
         #endregion
 
@@ -164,9 +184,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// <returns></returns>
         public bool OnlineCarsSync(out string ErrMessage)
         {
-            // Always true with an empty ErrMessage.
-            ErrMessage = string.Empty;
-            return true;
+            DataSyncModel model = DbSyncerModel(out ErrMessage);
+            return model != null && model.OnlineCarsSync(CarStatistics.OnlineCar.Values.ToList(), out ErrMessage);
         }
         #endregion
 
