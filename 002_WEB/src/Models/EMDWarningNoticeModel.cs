@@ -70,29 +70,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool QueryWarningNoticeSelectTime(out List<EMDWarningNoticeData> EMDWarningNoticeData, int Count, int Dispose, string StartTime, string EndTime, out string ErrMessage)
         {
-            ErrMessage = "";
             EMDWarningNoticeData = new List<EMDWarningNoticeData>();
-            if (!string.IsNullOrEmpty(StartTime) && !string.IsNullOrEmpty(EndTime))
-            {
-                if (Convert.ToDateTime(StartTime) > Convert.ToDateTime(EndTime))
-                {
-                    ErrMessage = $"开始时间不能大于截止时间";
-                    return false;
-                }
-            }
-            // the newest Count notices that are open (Dispose 0) or dealt with (Dispose 1)
-            MySqlCommand command = new MySqlCommand("SELECT `Id`, `DeviceName`, `Factor`, `Value`, `Content`, `Abnormal`, `Time`, `Dispose`, `DisposeTime` FROM `emdwarningnotice` WHERE `Dispose` = @Dispose"
-                + (!string.IsNullOrEmpty(StartTime) ? " AND `Time` >= @StartTime" : "")
-                + (!string.IsNullOrEmpty(EndTime) ? " AND `Time` <= @EndTime" : "")
-                + " ORDER BY `Time` DESC LIMIT @Count;");
-            command.Parameters.Add("@Dispose", MySqlDbType.Int32).Value = Dispose;
-            command.Parameters.Add("@StartTime", MySqlDbType.VarString).Value = StartTime;
-            command.Parameters.Add("@EndTime", MySqlDbType.VarString).Value = EndTime;
-            command.Parameters.Add("@Count", MySqlDbType.Int32).Value = Count;
             DataTable Result;
-            if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out Result, command.Parameters.ToArray()))
+            if (!WarningNoticeModel.SelectNotices("`Id`, `DeviceName`, `Factor`, `Value`, `Content`, `Abnormal`, `Time`, `Dispose`, `DisposeTime` FROM `emdwarningnotice`", Count, Dispose, StartTime, EndTime, out Result, out ErrMessage))
             {
-                ErrMessage = $"数据库错误!";
                 return false;
             }
             foreach (DataRow row in Result.Rows)

@@ -78,29 +78,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool QueryWarningNoticeSelectTime(out List<WarningNoticeData> WarningNoticeData, int Count, int Dispose, string StartTime, string EndTime, out string ErrMessage)
         {
-            ErrMessage = "";
             WarningNoticeData = new List<WarningNoticeData>();
-            if (!string.IsNullOrEmpty(StartTime) && !string.IsNullOrEmpty(EndTime))
-            {
-                if (Convert.ToDateTime(StartTime) > Convert.ToDateTime(EndTime))
-                {
-                    ErrMessage = $"开始时间不能大于截止时间";
-                    return false;
-                }
-            }
-            // the newest Count notices that are open (Dispose 0) or dealt with (Dispose 1)
-            MySqlCommand command = new MySqlCommand("SELECT `Id`, `Type`, `Content`, `Time`, `Dispose`, `DisposeTime` FROM `warningnotice` WHERE `Dispose` = @Dispose"
-                + (!string.IsNullOrEmpty(StartTime) ? " AND `Time` >= @StartTime" : "")
-                + (!string.IsNullOrEmpty(EndTime) ? " AND `Time` <= @EndTime" : "")
-                + " ORDER BY `Time` DESC LIMIT @Count;");
-            command.Parameters.Add("@Dispose", MySqlDbType.Int32).Value = Dispose;
-            command.Parameters.Add("@StartTime", MySqlDbType.VarString).Value = StartTime;
-            command.Parameters.Add("@EndTime", MySqlDbType.VarString).Value = EndTime;
-            command.Parameters.Add("@Count", MySqlDbType.Int32).Value = Count;
             DataTable Result;
-            if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out Result, command.Parameters.ToArray()))
+            if (!SelectNotices("`Id`, `Type`, `Content`, `Time`, `Dispose`, `DisposeTime` FROM `warningnotice`", Count, Dispose, StartTime, EndTime, out Result, out ErrMessage))
             {
-                ErrMessage = $"数据库错误!";
                 return false;
             }
             foreach (DataRow row in Result.Rows)
@@ -114,6 +95,39 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                     Dispose = Convert.ToInt32(row["Dispose"]),
                     DisposeTime = row["DisposeTime"] is DBNull ? "" : Convert.ToDateTime(row["DisposeTime"]).ToString("yyyy-MM-dd HH:mm:ss")
                 });
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The newest Count notices of Source ("columns FROM table") that are open (Dispose 0) or
+        /// dealt with (Dispose 1), between StartTime and EndTime when given; the EM device notices
+        /// use it too.
+        /// </summary>
+        internal static bool SelectNotices(string Source, int Count, int Dispose, string StartTime, string EndTime, out DataTable Result, out string ErrMessage)
+        {
+            ErrMessage = "";
+            Result = null;
+            if (!string.IsNullOrEmpty(StartTime) && !string.IsNullOrEmpty(EndTime))
+            {
+                if (Convert.ToDateTime(StartTime) > Convert.ToDateTime(EndTime))
+                {
+                    ErrMessage = $"开始时间不能大于截止时间";
+                    return false;
+                }
+            }
+            MySqlCommand command = new MySqlCommand("SELECT " + Source + " WHERE `Dispose` = @Dispose"
+                + (!string.IsNullOrEmpty(StartTime) ? " AND `Time` >= @StartTime" : "")
+                + (!string.IsNullOrEmpty(EndTime) ? " AND `Time` <= @EndTime" : "")
+                + " ORDER BY `Time` DESC LIMIT @Count;");
+            command.Parameters.Add("@Dispose", MySqlDbType.Int32).Value = Dispose;
+            command.Parameters.Add("@StartTime", MySqlDbType.VarString).Value = StartTime;
+            command.Parameters.Add("@EndTime", MySqlDbType.VarString).Value = EndTime;
+            command.Parameters.Add("@Count", MySqlDbType.Int32).Value = Count;
+            if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out Result, command.Parameters.ToArray()))
+            {
+                ErrMessage = $"数据库错误!";
+                return false;
             }
             return true;
         }
