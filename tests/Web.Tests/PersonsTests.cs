@@ -57,6 +57,7 @@ namespace Web.Tests
 
             Assert.Equal(0, (int)web.Post("apis/PersonsManagement/Change", new { RequestId = 4, Data = Person(910003, "张三丰", "隧道二队", Id: id) }).Body["Code"]);
             Assert.Empty(Query("CardId=910001"));
+            Assert.False(PersonsStatistics.PersonsList.ContainsKey(910001));
             Assert.Equal("张三丰", (string)Query("CardId=910003").Single()["Name"]);
             Assert.Equal(1, (int)web.Post("apis/PersonsManagement/Change", new { RequestId = 5, Data = Person(910002, "张三丰", "隧道二队", Id: id) }).Body["Code"]);
 
@@ -80,8 +81,11 @@ namespace Web.Tests
             Assert.Equal(0, (int)web.Post("apis/PersonsManagement/Disable", new { RequestId = 1, Id = id }).Body["Code"]);
             Assert.Empty(Query("CardId=920001"));
             Assert.False((bool)Query("CardId=920001&Exists=false").Single()["Exists"]);
+            // a disabled person is an unknown card on site
+            Assert.Equal("人员不存在", (string)web.Post("apis/HomeData/ManualEntrancePerson?CardId=920001&Area=A&DeviceName=d&Distance=1").Body["Msg"]);
             Assert.Equal(0, (int)web.Post("apis/PersonsManagement/Enable", new { RequestId = 1, Id = id }).Body["Code"]);
             Assert.Single(Query("CardId=920001"));
+            Assert.True(PersonsStatistics.PersonsList.ContainsKey(920001));
             var unknown = web.Post("apis/PersonsManagement/Enable", new { RequestId = 1, Id = -1 }).Body;
             Assert.Equal(1, (int)unknown["Code"]);
             Assert.Equal("人员不存在", (string)unknown["Message"]);

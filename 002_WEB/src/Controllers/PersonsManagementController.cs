@@ -80,6 +80,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
             bool Result = new PersonsModel().PersonsChange(RequestObj, out string ErrMessage);
             if (Result)
             {
+                // UpdatePersonsList only merges: the entry of a changed card goes first.
+                foreach (PersonsInfo item in PersonsStatistics.PersonsList.Values.Where(e => e.Id == RequestObj.Data.Id && e.CardId != RequestObj.Data.CardId))
+                {
+                    PersonsStatistics.PersonsList.TryRemove(item.CardId, out _);
+                }
                 PersonsStatistics.UpdatePersonsList(out _);
             }
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
@@ -96,7 +101,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
             bool Result = new PersonsModel().PersonsDisable(RequestObj, out string ErrMessage);
             if (Result)
             {
-                PersonsStatistics.UpdatePersonsList(out _);
+                foreach (PersonsInfo item in PersonsStatistics.PersonsList.Values.Where(e => e.Id == RequestObj.Id))
+                {
+                    PersonsStatistics.PersonsList.TryRemove(item.CardId, out _);
+                }
             }
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
