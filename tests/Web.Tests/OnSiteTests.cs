@@ -25,11 +25,11 @@ namespace Web.Tests
         }
 
         /// <summary>A person of the Personnel table, loaded into the persons list as at start-up.</summary>
-        private static int AddPerson(string name, string branch, string subdomain = "")
+        private static int AddPerson(string name, string branch)
         {
             int card = random.Next(100000, 999999);
-            SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, "INSERT INTO `Personnel`(`Name`, `CardId`, `Branch`, `Position`, `Subdomain`) VALUES (@Name, @CardId, @Branch, '工人', @Subdomain);",
-                new MySqlParameter("@Name", name), new MySqlParameter("@CardId", card), new MySqlParameter("@Branch", branch), new MySqlParameter("@Subdomain", subdomain));
+            SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, "INSERT INTO `Personnel`(`Name`, `CardId`, `Branch`, `Position`) VALUES (@Name, @CardId, @Branch, '工人');",
+                new MySqlParameter("@Name", name), new MySqlParameter("@CardId", card), new MySqlParameter("@Branch", branch));
             PersonsStatistics.UpdatePersonsList(out _);
             return card;
         }
@@ -118,13 +118,17 @@ namespace Web.Tests
             string run = Guid.NewGuid().ToString("N").Substring(0, 6);
             Assert.Equal(0, (int)web.Post("apis/MapAreaManagement/AddArea", new { RequestId = 1, Data = new { Name = "洞" + run } }).Body["Code"]);
             Assert.Equal(0, (int)web.Post("apis/MapAreaManagement/AddSubdomain", new { RequestId = 2, Data = new { Name = "段" + run, SuperiorArea = "洞" + run, Start = 0f, End = 100f, MaxPersons = 7 } }).Body["Code"]);
-            int a = AddPerson("丁" + run, "班" + run, "段" + run);
+            // the person's subdomain given through the registry
+            int a = random.Next(100000, 999999);
+            Assert.Equal(0, (int)web.Post("apis/PersonsManagement/Add", new { RequestId = 3, Data = new { Name = "丁" + run, CardId = a, Branch = "班" + run, Subdomain = "段" + run } }).Body["Code"]);
             Assert.Equal(0, (int)Home($"ManualEntrancePerson?CardId={a}&Area={Uri.EscapeDataString("洞" + run)}&DeviceName=门1&Distance=3")["ErrCode"]);
 
             var counts = web.Post("apis/HomeData/QueryAreaPersonsCarsCount").Body;
             int i = counts["SubdomainList"].Select(e => (string)e).ToList().IndexOf("段" + run);
             Assert.Equal(1, (int)counts["PersonsCountList"][i]);
             Assert.Equal(7, (int)counts["MaxPersons"][i]);
+            var subdomainCounts = web.Post("apis/HomeData/QuerySubdomainPersonsCarsCount").Body;
+            Assert.Equal(1, (int)subdomainCounts["PersonsCountList"][subdomainCounts["SubdomainList"].Select(e => (string)e).ToList().IndexOf("段" + run)]);
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 return false;
             }
             // A new person starts enabled and not signed in.
-            MySqlCommand command = new MySqlCommand($"INSERT INTO `Personnel`({Columns}) VALUES (@Id, @Name, @Sex, @Age, @CardId, @Wno, @Branch, @Position, @IdCard, @ContactWay, 1, @Picture, 0, @Message);");
+            MySqlCommand command = new MySqlCommand($"INSERT INTO `Personnel`({Columns}, `Subdomain`) VALUES (@Id, @Name, @Sex, @Age, @CardId, @Wno, @Branch, @Position, @IdCard, @ContactWay, 1, @Picture, 0, @Message, @Subdomain);");
             command.Parameters.Add("@Id", MySqlDbType.Int32).Value = UniqueGenerator.GenerateUniqueIntId();
             AddParameters(command, RequestObj.Data);
             if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
@@ -93,7 +93,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 return false;
             }
             // Exists and SignIn are left out; Disable/Enable and the sign-in change them.
-            MySqlCommand command = new MySqlCommand("UPDATE `Personnel` SET `Name` = @Name, `Sex` = @Sex, `Age` = @Age, `CardId` = @CardId, `Wno` = @Wno, `Branch` = @Branch, `Position` = @Position, `IdCard` = @IdCard, `ContactWay` = @ContactWay, `Picture` = @Picture, `Message` = @Message WHERE `Id` = @Id;");
+            MySqlCommand command = new MySqlCommand("UPDATE `Personnel` SET `Name` = @Name, `Sex` = @Sex, `Age` = @Age, `CardId` = @CardId, `Wno` = @Wno, `Branch` = @Branch, `Position` = @Position, `IdCard` = @IdCard, `ContactWay` = @ContactWay, `Picture` = @Picture, `Message` = @Message, `Subdomain` = @Subdomain WHERE `Id` = @Id;");
             command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Data.Id;
             AddParameters(command, RequestObj.Data);
             if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
@@ -164,6 +164,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             command.Parameters.Add("@ContactWay", MySqlDbType.VarString).Value = Data.ContactWay == null ? "" : Data.ContactWay;
             command.Parameters.Add("@Picture", MySqlDbType.LongText).Value = Data.Picture == null ? "" : Data.Picture;
             command.Parameters.Add("@Message", MySqlDbType.VarString).Value = Data.Message == null ? "" : Data.Message;
+            command.Parameters.Add("@Subdomain", MySqlDbType.VarString).Value = Data.Subdomain == null ? "" : Data.Subdomain;
         }
 
         /// <summary>

@@ -43,6 +43,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool GetSubdomainPersonsCarCount(out string[] SubdomainList, out int[] PersonsSubdomainCount, out int[] CarsSubdomainCount, out int[] PersonsMax, out int[] CarMax)
         {
+            // the persons on site at the subdomain's area
+            foreach (SubdomainDataInfo item in SubdomainDataInfo.Values)
+            {
+                item.PersonsCount = PersonsStatistics.GetAreaSubdomainPersonsCount(item.SuperiorArea, item.subdomain);
+            }
             SubdomainList = SubdomainDataInfo.Values.Select((item, index) => item.subdomain).ToArray();
             PersonsSubdomainCount = SubdomainDataInfo.Values.Select((item, index) => item.PersonsCount).ToArray();
             CarsSubdomainCount = SubdomainDataInfo.Values.Select((item, index) => item.CarCount).ToArray();
