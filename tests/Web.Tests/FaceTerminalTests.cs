@@ -4,6 +4,7 @@ using System.Threading;
 using FaceTerminalStandIn;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using 隧道施工人员安全管理系统_WEB_.DataProcessing;
 using 隧道施工人员安全管理系统_WEB_.Device.FaceDevice;
 using 隧道施工人员安全管理系统_WEB_.FaceDevice;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
@@ -131,6 +132,26 @@ namespace Web.Tests
             // a terminal not in the registry does not open the door for a known person
             using (var unknown = new FaceTerminal("quarelio", "QL-none"))
                 Assert.Equal(JTokenType.Null, JObject.Parse(unknown.PostRecognition(web.Port, 930011))["gateway_ctrl"].Type);
+        }
+
+        [Fact]
+        public void RecognitionsFillTheFaceRecords()
+        {
+            AddDevice("QL-934", "华安");
+            AddPerson(930041, "蒋七");
+            using (var terminal = new FaceTerminal("quarelio", "QL-934"))
+            {
+                terminal.PostRecognition(web.Port, 930041);
+                terminal.PostRecognition(web.Port, 0);
+            }
+            JObject faces = JObject.Parse((string)web.Post("apis/HomeData/GetFaceRecord").Body["Msg"]);
+            JToken face = faces["FaceRecord"];
+            Assert.Equal(("蒋七", "隧道一队", "FQL-934"), ((string)face["Name"], (string)face["Branch"], (string)face["DeviceName"]));
+            Assert.True(PhotoContainer.Photos.ContainsKey((string)face["Uuid"]));
+            Assert.Equal(("陌生人", 32), ((string)faces["StrangerFaceRecord"]["Name"], ((string)faces["StrangerFaceRecord"]["Uuid"]).Length));
+            var last5 = JArray.Parse((string)web.Post("apis/HomeData/GetFaceRecord5").Body["Msg"]);
+            Assert.Equal((string)face["Uuid"], (string)last5.Last["Uuid"]);
+            Assert.True(last5.Count <= 5);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using 隧道施工人员安全管理系统_WEB_.Data;
@@ -26,13 +27,18 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         /// </summary>
         public static bool Recognition(FaceDeviceDataInfo Face, int CardId, string Picture)
         {
-            if (CardId == 0 || !PersonsStatistics.CheckPersonExists(CardId, out _))
+            if (CardId == 0 || !PersonsStatistics.CheckPersonExists(CardId, out PersonsInfo Person))
             {
                 FacePictureCapture.StrangerSave(Picture, out string StrangerUuid, out _);
+                PersonsStatistics.StrangerFaceRecordPictrueApiDatas = FaceRecord(null, Face, StrangerUuid);
                 PersonsStatistics.SetStrangerRecentlyRecord(Face.Area, Face.Name, StrangerUuid);
                 return false;
             }
             FacePictureCapture.Save(Picture, out string Uuid, out _);
+            // the last face before the pass, which compares its Uuid with the pass's picture id
+            PersonsStatistics.FaceRecordPictrueApiDatas = FaceRecord(Person, Face, Uuid);
+            PersonsStatistics.FaceRecordPictrueApiDatas5.Enqueue(PersonsStatistics.FaceRecordPictrueApiDatas);
+            while (PersonsStatistics.FaceRecordPictrueApiDatas5.Count > 5 && PersonsStatistics.FaceRecordPictrueApiDatas5.TryDequeue(out _)) { }
             if (Face.Direction == "OUT")
             {
                 PersonsStatistics.PersonExport(CardId, 0, Face.Area, Face.Name, Uuid, true, true, "人脸");
@@ -43,6 +49,25 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             }
             PersonsStatistics.SetRecentlyRecord(CardId, Face.Area, Face.Name, Uuid);
             return true;
+        }
+
+        /// <summary>
+        /// The face of a recognition: the person (null for a stranger), the device, the saved picture's id.
+        /// </summary>
+        private static FaceRecordPictrueApiData FaceRecord(PersonsInfo Person, FaceDeviceDataInfo Face, string Uuid)
+        {
+            return new FaceRecordPictrueApiData
+            {
+                Id = Person?.Id.ToString(),
+                Name = Person == null ? "陌生人" : Person.Name,
+                Branch = Person?.Branch,
+                Position = Person?.Position,
+                DeviceName = Face.Name,
+                Area = Face.Area,
+                Time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                Picture = Uuid,
+                Uuid = Uuid
+            };
         }
     }
 }
