@@ -2,7 +2,7 @@
 // speaks the protocol of 003_TouchSocket's fw_update dialog.
 //   start  7A A1 <len:4 BE> <sum:2 BE>   -> (erase) 7A A1 00 01
 //   data   7A A2 <seq> 00 <1024 bytes>   -> 7A A2 <seq> 01
-//   end    7A A3 00 79                   -> 7A A3 00 01
+//   end    7A A3 00 79                   -> 7A A3 00 01 (00 when length or sum differ)
 // At the end it keeps the image trimmed to the announced length, writes it to a file and
 // prints whether length and 16-bit sum match the start frame.
 // Usage: BaseStationStandIn [output file] [--error-at N] [--silent-at N]
@@ -84,8 +84,8 @@ static class Program
                 case 0xA3:
                     var end = new byte[2];
                     if (!ReadExactly(stream, end, 2)) return;
-                    Finish(image, announcedLength, announcedSum);
-                    if (!silent) Reply(stream, 0xA3, 0x00);
+                    bool match = Finish(image, announcedLength, announcedSum);
+                    if (!silent) Reply(stream, 0xA3, 0x00, match ? (byte)0x01 : (byte)0x00);
                     break;
                 default:
                     Console.WriteLine("unknown command " + head[0].ToString("X2"));
@@ -94,7 +94,7 @@ static class Program
         }
     }
 
-    static void Finish(MemoryStream image, int announcedLength, int announcedSum)
+    static bool Finish(MemoryStream image, int announcedLength, int announcedSum)
     {
         var bytes = image.ToArray();
         if (bytes.Length > announcedLength) Array.Resize(ref bytes, announcedLength);
@@ -105,11 +105,12 @@ static class Program
         Console.WriteLine("end: wrote " + bytes.Length + " bytes to " + output);
         Console.WriteLine("length " + bytes.Length + " / announced " + announcedLength + ": " + (bytes.Length == announcedLength ? "match" : "MISMATCH"));
         Console.WriteLine("sum " + sum + " / announced " + announcedSum + ": " + (sum == announcedSum ? "match" : "MISMATCH"));
+        return bytes.Length == announcedLength && sum == announcedSum;
     }
 
-    static void Reply(NetworkStream stream, byte command, byte seq)
+    static void Reply(NetworkStream stream, byte command, byte seq, byte status = 0x01)
     {
-        stream.Write(new byte[] { 0x7A, command, seq, 0x01 }, 0, 4);
+        stream.Write(new byte[] { 0x7A, command, seq, status }, 0, 4);
     }
 
     static bool ReadExactly(Stream stream, byte[] buffer, int count)
