@@ -1,9 +1,14 @@
 ﻿using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
+using System.Net.Http;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using 隧道施工人员安全管理系统_WEB_;
 using 隧道施工人员安全管理系统_WEB_.Config;
@@ -146,7 +151,18 @@ namespace Web.Tests
             {
                 try
                 {
-                    System.Threading.Thread.Sleep(3000);
+                    // the first serves the API on the settings' HttpPort: the administrator logs in
+                    string token = null;
+                    using (var client = new HttpClient())
+                    {
+                        for (int i = 0; i < 60 && token == null; i++)
+                        {
+                            var login = new StringContent("{\"UserName\":\"admin\",\"Password\":\"admin123\"}", Encoding.UTF8, "application/json");
+                            try { token = (string)JObject.Parse(client.PostAsync($"http://127.0.0.1:{ConfigurationManager.AppSettings["HttpPort"]}/apis/token/Login", login).Result.Content.ReadAsStringAsync().Result)["Token"]; }
+                            catch (AggregateException) { Thread.Sleep(500); }
+                        }
+                    }
+                    Assert.False(string.IsNullOrEmpty(token));
                     using (Process second = Process.Start(start))
                     {
                         Assert.True(second.WaitForExit(20000));
