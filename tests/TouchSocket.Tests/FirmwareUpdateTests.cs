@@ -117,9 +117,11 @@ namespace TouchSocket.Tests
 
             public bool WaitFor(string line) => SpinWait.SpinUntil(() => Text.Contains(line), 15000);
 
-            // Clicks 开始更新固件 and picks the file in the dialog it opens, as a user would.
+            // Clicks 开始更新固件 once the dialog is connected and picks the file in the dialog it opens, as a user would.
             public void ClickUpdate(string path)
             {
+                // The Connected handler writes its line before it sets ConnectFlag; a user clicks once connected.
+                Assert.True(SpinWait.SpinUntil(() => Field<bool>(form, "ConnectFlag"), 15000), Text);
                 form.BeginInvoke(new Action(() =>
                 {
                     var timer = new System.Windows.Forms.Timer { Interval = 100 };
