@@ -23,6 +23,7 @@ using Quartz.Listener;
 using Quartz.Logging;
 using Newtonsoft.Json;
 using System.Timers;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatform1
 {
@@ -33,7 +34,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
     public class CQPlatformPushOnlinePersons
     {
         private PlatformChongQing1 PlatformConfig;
-        private ConcurrentQueue<OnlinePeopleInfo> OnlinePeopleInfoData;
+        private ConcurrentQueue<OnlinePeopleInfo> OnlinePeopleInfoData = new ConcurrentQueue<OnlinePeopleInfo>();
         private System.Timers.Timer _timer;
         public CQPlatformPushOnlinePersons(PlatformChongQing1 config) {
             this.PlatformConfig = config;
@@ -47,7 +48,14 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
         }
         private async void OnTimerCallback(object sender, ElapsedEventArgs e)
         {
-            await this.SendMessageAsync();
+            try
+            {
+                await this.SendMessageAsync();
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error($"上报当班人数给重庆市智慧工地监管平台发生错误 {ex.Message}");
+            }
         }
         private void PersonsPointDataCall(OnlinePeopleInfo data)
         {

@@ -14,6 +14,7 @@ using System.Net.Http;
 using System.Globalization;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatform1
 {
@@ -176,6 +177,10 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
                 catch (HttpRequestException ex)
                 {
                     LogHelper.Error($"上报身份识别数据给重庆市智慧工地监管平台 错误，类型:{Ret["finality"]}，网络请求发生错误：{ex.Message}");
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Error($"上报身份识别数据给重庆市智慧工地监管平台 错误，类型:{Ret["finality"]}，{ex.Message}");
                 }
                 
                 return SendSucc;

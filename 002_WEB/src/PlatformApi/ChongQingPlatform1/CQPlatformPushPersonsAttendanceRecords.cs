@@ -25,6 +25,7 @@ using Newtonsoft.Json;
 using System.Timers;
 using System.IO;
 using Newtonsoft.Json.Converters;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatform1
 {
@@ -35,7 +36,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
     public class CQPlatformPushPersonsAttendanceRecords
     {
         private PlatformChongQing1 PlatformConfig;
-        private ConcurrentQueue<PersonsRecordData> PersonsAccessAttendanceData;
+        private ConcurrentQueue<PersonsRecordData> PersonsAccessAttendanceData = new ConcurrentQueue<PersonsRecordData>();
         private System.Timers.Timer _timer;
         public CQPlatformPushPersonsAttendanceRecords(PlatformChongQing1 config) {
             this.PlatformConfig = config;
@@ -49,7 +50,14 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
         }
         private async void OnTimerCallback(object sender, ElapsedEventArgs e)
         {
-            await this.SendMessageAsync();
+            try
+            {
+                await this.SendMessageAsync();
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error($"上报出入井记录给重庆市智慧工地监管平台发生错误 {ex.Message}");
+            }
         }
         private void PersonsAccessRecordCall(PersonsRecordData data)
         {
@@ -58,9 +66,6 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
         private async Task<bool> SendMessageAsync()
         {
             bool created = this.CreatePersonsAccessRecordData(out JObject json_object,out string file_name);
-            // The queue is reset right after the first record is taken, whether or not building
-            // succeeded. Other records queued for this tick are not sent.
-            this.PersonsAccessAttendanceData = new ConcurrentQueue<PersonsRecordData>();
 
             if (created==false) {
                 return false;
@@ -107,7 +112,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
                 return false;
             }
             // 出入井检测记录
-            var item = this.PersonsAccessAttendanceData.First();
+            if (!this.PersonsAccessAttendanceData.TryDequeue(out var item)) return false;
             // Records without a picture path are skipped. The photo is sent twice, embedded as
             // Base64 and uploaded from this path.
             if (string.IsNullOrEmpty(item.picPath))
