@@ -199,9 +199,10 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
             }
             catch
             {
+                _circuitBreaker.RecordFailure();
             }
-            // Reached for every failure: the catch swallows timeouts, cancellation, breaker
-            // cancellation and non-2xx statuses alike. There is one attempt only.
+            // Reached for every failure: the catch records timeouts, cancellation, breaker
+            // cancellation and non-2xx statuses alike on the breaker. There is one attempt only.
             return null;
         }
 
@@ -313,6 +314,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
             }
             catch
             {
+                _circuitBreaker.RecordFailure();
             }
             return null;
         }
@@ -336,11 +338,9 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
             using (var request = new HttpRequestMessage(HttpMethod.Post, uri))
             {
                 request.Content = httpContent;
-                // Entries are added to the caller's own dictionary. Passing the same dictionary to
-                // a second upload makes Add throw on the existing key, and that upload returns
-                // null.
-                if (headers == null)
-                    headers = new Dictionary<string, string>();
+                // Entries are added to a copy, so the caller's dictionary can be passed to the
+                // next upload unchanged.
+                headers = headers == null ? new Dictionary<string, string>() : new Dictionary<string, string>(headers);
                 if (!string.IsNullOrWhiteSpace(dataId))
                     headers.Add("CIE-Data-Id", dataId);
                 headers.Add("CIE-file-name", encodedFilename);
