@@ -74,6 +74,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
                 ConnectTimer.Enabled = true;//是否执行System.Timers.Timer.Elapsed事件；
 
                 SendTh.Priority = ThreadPriority.Highest;
+                SendTh.IsBackground = true;
                 SendTh.Start();
                 return;
             }
@@ -283,7 +284,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
         {
             ConnectTimer.Enabled = false;
 
-            if (client.Connected == false)
+            if (ConnectFlag == false)
             {
                 /* 建立Websocket链接; */
                 string url = ApiUrl.Replace("https", "wss").Replace("http", "ws") + $"/device-access/device/v1/access/{AppKey}/{SecretKey}";
@@ -325,10 +326,21 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
                         });
                     });
 
-                client.Setup(config); // 注册Websocket服务
-                client.Connect();
+                try
+                {
+                    client.Setup(config); // 注册Websocket服务
+                    client.Connect();
+                }
+                catch (Exception ex)
+                {
+                    LogHelpUI.Info($"Websocket连接失败 : {ex.Message}");
+                    ConnectTimer.Enabled = true;
+                    return;
+                }
 
+                client.Closed -= Ws_Closed;
                 client.Closed += Ws_Closed; // 注册关闭事件
+                client.Received -= Ws_Received;
                 client.Received += Ws_Received; // 注册接收事件
 
                 GeneralWSRequestData connectdata = new GeneralWSRequestData();
@@ -344,9 +356,9 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
                 client.Send(JsonConvert.SerializeObject(connectdata)); // 发送连接请求
                 
 
-                ConnectTimer.Elapsed -= new ElapsedEventHandler(ConnectTimerCall);
                 ConnectFlag = true;
 
+                PushTimer.Elapsed -= new ElapsedEventHandler(PushTimerCall);
                 PushTimer.Elapsed += new ElapsedEventHandler(PushTimerCall); //到达时间的时候执行事件；
                 PushTimer.Interval = 9500;//设置计时器的事件间隔（1000 = 1秒）
                 PushTimer.AutoReset = true;//设置是执行一次（false）还是一直执行(true)；
