@@ -6,6 +6,7 @@ using 隧道施工人员安全管理系统_WEB_.PlatformApi.Client;
 using 隧道施工人员安全管理系统_WEB_.PlatformApi.HttpModel;
 using 隧道施工人员安全管理系统_WEB_.Services;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
 {
@@ -35,6 +36,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
         {
             if (SendTimer == null)
             {
+                z1_HttpClient = new z1_HttpClient(AppKey, secretKey);
                 EventDispatcher.PersonsPoint += PersonsPointCall;  // 实时上传监听事件
                 EventDispatcher.PersonsAccess += PersonsAccessCall;  // 实时上传监听事件
                 EventDispatcher.EMSData += EMSDataCall;  // 实时上传监听事件
@@ -53,6 +55,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
         {
             SendTimer.Enabled = false;
 
+            lock (z1_personnel_location_list)
             if (z1_personnel_location_list.Count != 0)
             {
                 var data = new z1_personnel_location[z1_personnel_location_list.Count];
@@ -66,6 +69,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
             }
 
 
+            lock (z1_environment_monitor_list)
             if (z1_environment_monitor_list.Count != 0)
             {
                 var data = new z1_environment_monitor[z1_environment_monitor_list.Count];
@@ -93,7 +97,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
             data1.sosFlag = data.IfSOSActivation ? 1 : 0;
             data1.upTime = DateTime.Now;
 
-            z1_personnel_location_list.Add(data1);
+            lock (z1_personnel_location_list) z1_personnel_location_list.Add(data1);
         }
 
         private void PersonsAccessCall(隧道施工人员安全管理系统_WEB_.Data.PersonsRecordData data)
@@ -122,7 +126,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
             data1.positionX = (decimal)data.Position.X;
             data1.positionY = (decimal)data.Position.Y;
             data1.positionZ = (decimal)data.Position.Z;
-            z1_environment_monitor_list.Add(data1);
+            lock (z1_environment_monitor_list) z1_environment_monitor_list.Add(data1);
         }
 
         private void StepDistanceCall(隧道施工人员安全管理系统_WEB_.Statistics.StepDistanceData data)
@@ -157,7 +161,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
             }
             catch (Exception ex)
             {
-
+                LogHelper.Error("PQ_HTTP.SendDataAsync " + type, ex);
             }
         }
     }
