@@ -150,21 +150,22 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         }
 
         /// <summary>
-        /// The stored time is refreshed to now before it is read. The comparison is therefore
-        /// against this call's own timestamp plus MinEntranceTime minutes.
+        /// The stored time is read before it is refreshed, and refreshed only when the call passes:
+        /// the first sighting of a card, or more than MinEntranceTime minutes after its last pass.
         /// </summary>
         public static bool CheckMinEntranceTime(int CardId)
         {
-            //每次添加刷新最小下井时间
-            PersonsRepeatEntranceTime.AddOrUpdate(CardId, DateTime.Now, (key, oldValue) => DateTime.Now);
             if (PersonsRepeatEntranceTime.TryGetValue(CardId, out DateTime min_entranceTime))
             {
                 if (DateTime.Now > min_entranceTime.AddMinutes(WebConfigSer.MinEntranceTime))
                 {
+                    PersonsRepeatEntranceTime[CardId] = DateTime.Now;
                     return true;
                 }
                 return false;
             }
+            //每次添加刷新最小下井时间
+            PersonsRepeatEntranceTime.AddOrUpdate(CardId, DateTime.Now, (key, oldValue) => DateTime.Now);
             return true;
         }
 
@@ -192,7 +193,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                     {
                         // Once the window is judged expired, the counter is restarted with a fresh
                         // record and the call passes.
-                        if (pi.EnterTime >= DateTime.Now.AddHours(ConfigInfo.Current.PersonEnterHours))
+                        if (DateTime.Now >= pi.EnterTime.AddHours(ConfigInfo.Current.PersonEnterHours))
                         {
                             PersonEnterCountData.TryRemove(CardId, out _);
                             if (PersonEnterCountData.TryAdd(CardId,
@@ -233,7 +234,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                     if (PersonExportCountData.TryGetValue(CardId, out PersonEnterCountInfo pi))
                     {
                         // 判断是否超时
-                        if (pi.ExportTime == default || pi.ExportTime >= DateTime.Now.AddHours(ConfigInfo.Current.PersonEnterHours))
+                        if (pi.ExportTime == default || DateTime.Now >= pi.ExportTime.AddHours(ConfigInfo.Current.PersonEnterHours))
                         {
                             PersonExportCountData.TryRemove(CardId, out _);
                             if (PersonExportCountData.TryAdd(CardId,
