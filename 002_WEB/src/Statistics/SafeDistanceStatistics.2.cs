@@ -17,11 +17,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
 
         public static bool Init()
         {
-            // Cleared first. A failed query leaves the list empty, yet Init still returns true.
+            // Cleared first. A failed query leaves the list empty and Init returns false.
             SafeDistanceSectionList.Clear();
             if (WebDB.QuerySafeDistanceSection_Each(out IEnumerable<SafeDistanceSectionDataInfo> l, out string e))
                 foreach (SafeDistanceSectionDataInfo item in l)
                     SafeDistanceSectionList.Add(item);
+            else
+                return false;
             return true;
         }
 
