@@ -16,6 +16,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <param name="ErrMessage">操作结果</param>
         public bool PersonsResetSignIn(out int Count, out string ErrMessage)
         {
+            Count = 0;
+            ErrMessage = "";
             return true;
         }
 
@@ -27,6 +29,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// <returns>返回操作结果</returns>
         public bool PersonsSignIn(int CardId, out int Count, out string ErrMessage)
         {
+            Count = 0;
+            ErrMessage = "";
             {
                 return true;
             }
