@@ -16,7 +16,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AoaDevice
         public static bool AddTagData(int id, ushort baseId, ushort distance, ushort angle, byte fom, sbyte rssi)
         {
             var value = TagData.GetOrAdd(id, _ => new ConcurrentQueue<LocationInfo>());
-            value.Enqueue(new LocationInfo(baseId, distance, angle, DateTime.Now, fom, rssi));
+            value.Enqueue(new LocationInfo(baseId, distance, angle, fom, rssi));
             if (value.Count >= 10)
             {
                 TagData.TryRemove(id, out value);
@@ -24,7 +24,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AoaDevice
             bool re = TryCalculatePosition(value, out PositionResult result);
             if (re)
             {
-                LogHelper.Info($"标识卡ID：{id}标识卡按照坐标序列依次出现在基站{baseId}的距离：{distance},角度：{angle},时间：{value.Last().time},fom:{fom},场强：{rssi},解算坐标：x:{result.X} Y：{result.Y}");
+                LogHelper.Info($"标识卡ID：{id}标识卡按照坐标序列依次出现在基站{baseId}的距离：{distance},角度：{angle},时间：{value.Last().Time},fom:{fom},场强：{rssi},解算坐标：x:{result.X} Y：{result.Y}");
                  
             }
 
