@@ -31,10 +31,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         {
             if (!基础数据.数据库是否可用)
                 return false;
-            // Only the device-list search decides the return value; the result of the section-list
-            // search is not checked.
             bool b = ExeDapper.SubnauticSearch(ref VirtualStepDeviceDataInfoList, 0);
-            ExeDapper.SubnauticSearch(ref SafeDistanceSectionList, 1);
+            b &= ExeDapper.SubnauticSearch(ref SafeDistanceSectionList, 1);
             mylog.Info($"SafeDistanceStatistics Init done :{b} Subnauticcount:{VirtualStepDeviceDataInfoList.Count} SafeDistance count:{SafeDistanceSectionList.Count}");
             return b;
         }
