@@ -134,7 +134,8 @@ namespace LanPing
                 byte[] bytes = new byte[6];
                 int length = bytes.Length;
                 // length is in/out. A non-zero return code, or zero bytes, means no answer.
-                int rc = SendARP(address, 0, bytes, ref length);
+                // SendARP takes the address in network byte order (first octet first in memory).
+                int rc = SendARP((uint)System.Net.IPAddress.HostToNetworkOrder((int)address), 0, bytes, ref length);
                 if (rc != 0 || length == 0)
                 {
                     return false;
