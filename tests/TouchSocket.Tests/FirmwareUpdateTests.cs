@@ -58,6 +58,23 @@ namespace TouchSocket.Tests
             }
         }
 
+        [Theory]
+        [InlineData(true)]   // closed once connected: the connection ends
+        [InlineData(false)]  // closed before the station listens: no later attempt reaches it
+        public void ClosingTheDialogEndsConnectingAndTheConnection(bool connected)
+        {
+            var peer = connected ? new Peer() : null;
+            using (var dialog = new Dialog())
+            {
+                if (connected) Assert.True(dialog.WaitFor("设备进入更新模式！"), dialog.Text);
+                dialog.Close();
+                if (!connected) peer = new Peer();
+                using (peer)
+                    Assert.Equal(connected, peer.Ended.Wait(5000));
+                Assert.Equal(connected, peer.Accepted);
+            }
+        }
+
         [Fact]
         public void UdpListenerRetriesWhilePortIsHeldAndCloseReleasesIt()
         {
@@ -139,12 +156,16 @@ namespace TouchSocket.Tests
                 }));
             }
 
-            public void Dispose()
+            // Closes the dialog as its close box does.
+            public void Close()
             {
-                Field<System.Timers.Timer>(form, "ConnectTimer").Dispose();
-                Field<TouchSocket.Sockets.TcpClient>(form, "tcpClient").Close();
                 form.Invoke(new Action(form.Close));
                 ui.Join(5000);
+            }
+
+            public void Dispose()
+            {
+                if (!form.IsDisposed) Close();
             }
         }
 
@@ -166,6 +187,8 @@ namespace TouchSocket.Tests
             public byte[] Start;
             public readonly List<byte[]> Blocks = new List<byte[]>();
             public bool End;
+            public bool Accepted;
+            public readonly ManualResetEventSlim Ended = new ManualResetEventSlim();
 
             public Peer(int errorAt = -1, int silentAt = -1)
             {
@@ -179,6 +202,7 @@ namespace TouchSocket.Tests
                 {
                     using (var client = listener.AcceptTcpClient())
                     {
+                        Accepted = true;
                         client.NoDelay = true;
                         var s = client.GetStream();
                         var head = new byte[2];
@@ -214,6 +238,7 @@ namespace TouchSocket.Tests
                     }
                 }
                 catch (Exception) { } // connection or listener closed
+                Ended.Set();
             }
 
             static bool Read(Stream s, byte[] buffer)

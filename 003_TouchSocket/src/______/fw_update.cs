@@ -127,6 +127,8 @@ namespace 基站配置工具
             ConnectTimer.Elapsed += new System.Timers.ElapsedEventHandler(Connect);
             ConnectTimer.AutoReset = true;
             ConnectTimer.Start();
+            // Closing the dialog ends the connect retries and the connection with it.
+            FormClosed += (s, e) => { ConnectTimer.Dispose(); tcpClient.Close(); };
         }
         private void Connect(object source, System.Timers.ElapsedEventArgs e)
         {
