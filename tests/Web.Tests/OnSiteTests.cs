@@ -147,5 +147,16 @@ namespace Web.Tests
             Assert.Equal("A2", PersonsStatistics.OnlinePeople[a].Area);
             Assert.Equal(3, PersonsStatistics.PersonEnterCountData[a].Count);
         }
+
+        [Fact]
+        public void AccessInterlockRefusesTheSameCardWithinItsTime()
+        {
+            int card = random.Next(100000, 999999);
+            Assert.False(AccessStatistics.CheckAccessInterlock(card, 60));
+            Assert.True(AccessStatistics.CheckAccessInterlock(card, 60));
+            // past the interlock time the card passes again
+            AccessStatistics.AccessInterlockData[card].Time = DateTime.Now.AddSeconds(-61);
+            Assert.False(AccessStatistics.CheckAccessInterlock(card, 60));
+        }
     }
 }

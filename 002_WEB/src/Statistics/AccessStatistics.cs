@@ -18,14 +18,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             }
             if (AccessInterlockData.TryGetValue(card, out AccessInterlock accessInterlock))
             {
-                if (DateTime.Now.AddSeconds(InterlockTime) > accessInterlock.Time)
+                if (DateTime.Now > accessInterlock.Time.AddSeconds(InterlockTime))
                 {
                     accessInterlock.Time = DateTime.Now;
                     return false;
                 }
                 if (accessInterlock.Time != DateTime.Parse("2000-01-01"))
                 {
-                    File.AppendAllText(@$"AccessStatisticsLog\{card}.txt", $"[ERROR] {DateTime.Now} {DateTime.Now.AddSeconds(InterlockTime)} > {accessInterlock.Time}\r\n");
+                    Directory.CreateDirectory("AccessStatisticsLog");
+                    File.AppendAllText(@$"AccessStatisticsLog\{card}.txt", $"[ERROR] {DateTime.Now} > {accessInterlock.Time.AddSeconds(InterlockTime)}\r\n");
                     accessInterlock.Time = DateTime.Parse("2000-01-01");
                 }
                 return true;
