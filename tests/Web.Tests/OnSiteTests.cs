@@ -149,6 +149,18 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void PersonReenteringAfterExitIsRecordedAgain()
+        {
+            string run = Guid.NewGuid().ToString("N").Substring(0, 6);
+            int a = AddPerson("戊" + run, "班" + run);
+            PersonsStatistics.PersonEntranceManual(a, "A1", "门1", 10);
+            PersonsStatistics.PersonExport(a, 20, "A1", "门2", "", true, false);
+            PersonsStatistics.PersonEntranceManual(a, "A1", "门1", 30);
+            new SysInit().HistorySync();
+            Assert.Equal(new[] { "IN", "OUT", "IN" }, Directions(a));
+        }
+
+        [Fact]
         public void AccessInterlockRefusesTheSameCardWithinItsTime()
         {
             int card = random.Next(100000, 999999);
