@@ -136,8 +136,14 @@ namespace Web.Tests
         {
             string run = Guid.NewGuid().ToString("N").Substring(0, 6);
             int a = AddPerson("丙" + run, "班" + run);
+            int b = AddPerson("己" + run, "班" + run);
             PersonsStatistics.PersonEntranceManual(a, "A2", "门3", 5);
             PersonsStatistics.PersonEnterCountData[a] = new 隧道施工人员安全管理系统_WEB_.Data.PersonEnterCountInfo { CardId = a, Count = 3, Time = DateTime.Now };
+            // b online, but silent for more than three heartbeat cycles
+            PersonsStatistics.PersonEntranceManual(b, "A2", "门3", 6);
+            PersonsStatistics.OnlinePeople[b].OnlineState = 1;
+            PersonsStatistics.OnlinePeople[b].HeartbeatCycle = 10;
+            PersonsStatistics.OnlinePeople[b].ConnectTime = DateTime.Now.AddMinutes(-1);
             new SysInit().HistorySync();
 
             PersonsStatistics.OnlinePeople.Clear();
@@ -146,6 +152,9 @@ namespace Web.Tests
             Assert.True(PersonsStatistics.OnlinePeople[a].Entrance);
             Assert.Equal("A2", PersonsStatistics.OnlinePeople[a].Area);
             Assert.Equal(3, PersonsStatistics.PersonEnterCountData[a].Count);
+            // the silent card comes back in low power, with a record of it
+            Assert.Equal(3, PersonsStatistics.OnlinePeople[b].OnlineState);
+            Assert.Contains(PersonsStatistics.PersonsRecordData, r => r.CardId == b);
         }
 
         [Fact]

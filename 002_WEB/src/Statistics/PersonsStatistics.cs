@@ -234,7 +234,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                         oldValue.OnlineState = op.OnlineState;
                         return oldValue;
                     });
-                    if (LowPowerWarningData.AddOrUpdate((int)op.CardId, (byte)op.OnlineState, (key, oldValue) => (byte)op.OnlineState) != op.OnlineState)
+                    // A record is written when the stored state changes; LastState is the one stored
+                    // before (0 for a card not seen yet).
+                    LowPowerWarningData.TryGetValue((int)op.CardId, out byte LastState);
+                    if (LowPowerWarningData.AddOrUpdate((int)op.CardId, (byte)op.OnlineState, (key, oldValue) => (byte)op.OnlineState) != LastState)
                     {
                         PersonsRecord((int)op.CardId, op.Name, op.DriftDistance, op.Area, op.Subdomain, op.DeviceName, op.State, op.PictureUuid);
                     }
