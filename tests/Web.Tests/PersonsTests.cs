@@ -114,6 +114,17 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void ResetSignInSignsInEveryoneOnDutyPastThoseWhoAreNot()
+        {
+            web.Post("apis/PersonsManagement/Add", new { RequestId = 1, Data = Person(910011, "周九", "签到班") });
+            web.Post("apis/PersonsManagement/Add", new { RequestId = 2, Data = Person(910012, "吴十", "签到班") });
+            PersonsStatistics.PersonsList[910011].State = "在岗";
+            Assert.True(PersonsStatistics.ResetPersonSignIn());
+            Assert.Equal(1, Convert.ToInt32(Scalar(SystemConfig.Instance().DBCon, "SELECT `SignIn` FROM `Personnel` WHERE `CardId` = 910011")));
+            Assert.Equal(0, Convert.ToInt32(Scalar(SystemConfig.Instance().DBCon, "SELECT `SignIn` FROM `Personnel` WHERE `CardId` = 910012")));
+        }
+
+        [Fact]
         public void SyncIsRefusedWhenOffOrWithoutValidAddress()
         {
             web.Post("apis/ConfigSetting/ConfigData", new { RequestId = 1, Data = new { PersonsSyncDb = new { Switch = true, Ip = "no-address" } } });

@@ -1001,14 +1001,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ResetPersonSignIn()
         {
-            // Stops at the first card that cannot be signed in, including anyone not "在岗". Cards
-            // after it in the dictionary's unspecified order stay signed out, and the method
-            // returns false.
+            // Signs in again everyone "在岗"; stops at the first of them whose sign-in fails, and
+            // the method returns false.
             if (ExeDapper.ResetSignInRecord() == 1)
             {
                 foreach(var item in PersonsList)
                 {
-                    if(!SetPersonSignIn(item.Key))
+                    if(item.Value.State == "在岗" && !SetPersonSignIn(item.Key))
                     {
                         return false;
                     }
