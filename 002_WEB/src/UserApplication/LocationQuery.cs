@@ -84,12 +84,12 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
             ImageDistance = (((Distance - subdomainDataInfo.startMileageNumber) / (subdomainDataInfo.endMileageNumber - subdomainDataInfo.startMileageNumber) * (subdomainDataInfo.width - (subdomainDataInfo.startMileageX + subdomainDataInfo.endMileageX))) + 100);
 
             //计算整数部分
-            int integer = (int)(ImageDistance * 100); ;
+            int integer = (int)ImageDistance;
 
 
             //计算小数部分		
             //小数还需要判断与整数部分是否大于等于50，是则加一
-            int decimals = (int)((ImageDistance * 100) - integer + 0.499);
+            int decimals = (int)((ImageDistance - integer) * 100 + 0.499);
 
             if (decimals >= 100)
             {
@@ -130,9 +130,9 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
                             {
                                 string[] SplineConfig = System.IO.File.ReadAllLines(MapAreaConfigData.QueryTable);
                                 int index = 0;
+                                Dictionary<int, string> keepValues = [];
                                 for (int i = 0; i < SplineConfig.Length; i++)
                                 {
-                                    Dictionary<int, string> keepValues = [];
                                     for (int j = 0; j < MapAreaConfigData.SplineProportion; j++)
                                     {
                                         if (index < SplineConfig.Length)
@@ -142,8 +142,8 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
                                     }
                                     //超出范围
                                     if (index >= SplineConfig.Length) { break; }
-                                    DistanceCoordinate.TryAdd(AreaName, keepValues);
                                 }
+                                DistanceCoordinate.TryAdd(AreaName, keepValues);
                             }
                         }
                     }
