@@ -8,6 +8,7 @@ using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using NPOI.XSSF.UserModel;
 using Xunit;
+using 隧道施工人员安全管理系统_WEB_.Device.IdReader;
 using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
 
@@ -111,6 +112,13 @@ namespace Web.Tests
             var body = web.Post("apis/PersonsManagement/IdCardReaderGet", new { RequestId = 8 }).Body;
             Assert.Equal(1, (int)body["Code"]);
             Assert.Contains("sdtapi", (string)body["Message"]);
+        }
+
+        [Fact]
+        public void IdCardAgeCountsThisYearsBirthdayOnlyOnceItHasCome()
+        {
+            Assert.Equal(29, HuaXuReader.GetAgeByIdCard("110101" + DateTime.Today.AddDays(1).AddYears(-30).ToString("yyyyMMdd") + "0011"));
+            Assert.Equal(30, HuaXuReader.GetAgeByIdCard("110101" + DateTime.Today.AddYears(-30).ToString("yyyyMMdd") + "0011"));
         }
 
         [Fact]

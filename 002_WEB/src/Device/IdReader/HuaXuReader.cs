@@ -150,21 +150,24 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.IdReader
             //接收文本信息字节数组缓冲区 
             var Result = System.Text.Encoding.Unicode.GetString(pucCHMsg);
             IdCardReaderData = new IdCardReaderData();
-            IdCardReaderData.Name = Result.Substring(670 - 650, 15).Trim();
-            IdCardReaderData.Sex = Result.Substring(677 - 650, 1).Trim() == "1" ? "男" : "女";
-            IdCardReaderData.Nation = Result.Substring(684 - 650, 3).Trim();
-            var BirthdayText = Result.Substring(710 - 650, 16).Trim().Replace("年", "-");
+            // Characters of the text, in the order above: name 0-14, sex 15, nation 16-17, birth
+            // date 18-25, address 26-60, ID number 61-78, issuing authority 79-93, valid from
+            // 94-101, valid to 102-109.
+            IdCardReaderData.Name = Result.Substring(0, 15).Trim();
+            IdCardReaderData.Sex = Result.Substring(15, 1).Trim() == "1" ? "男" : "女";
+            IdCardReaderData.Nation = Result.Substring(16, 2).Trim();
+            var BirthdayText = Result.Substring(18, 8).Trim().Insert(6, "-").Insert(4, "-").Replace("年", "-");
             BirthdayText = BirthdayText.Replace("月", "-");
             BirthdayText = BirthdayText.Replace("日", "");
-            // Converts text such as "1990年1月2日" into "1990-1-2" before parsing. Convert.ToDateTime
-            // throws on anything it cannot read.
+            // Gives the yyyyMMdd birth date the dashes of yyyy-MM-dd, as "1990年1月2日" would become
+            // "1990-1-2", before parsing. Convert.ToDateTime throws on anything it cannot read.
             IdCardReaderData.Birthday = Convert.ToDateTime(BirthdayText);
-            IdCardReaderData.IDCard = Result.Substring(730 - 650, 36).Trim();
-            IdCardReaderData.Address = Result.Substring(742 - 650, 35).Trim();
+            IdCardReaderData.IDCard = Result.Substring(61, 18).Trim();
+            IdCardReaderData.Address = Result.Substring(26, 35).Trim();
             // Reads 8 digits in yyyyMMdd form and turns them into yyyy-MM-dd. Example: "20200105"
             // becomes 2020-01-05.
-            IdCardReaderData.ValidStartTime = Convert.ToDateTime(Result.Substring(897 - 650, 8).Trim().Substring(0, 4) + "-" + Result.Substring(897 - 650, 8).Trim().Substring(4, 2) + "-" + Result.Substring(897 - 650, 8).Trim().Substring(6, 2));
-            IdCardReaderData.ValidEndTime = Convert.ToDateTime(Result.Substring(905 - 650, 8).Trim().Substring(0, 4) + "-" + Result.Substring(905 - 650, 8).Trim().Substring(4, 2) + "-" + Result.Substring(905 - 650, 8).Trim().Substring(6, 2));
+            IdCardReaderData.ValidStartTime = Convert.ToDateTime(Result.Substring(94, 8).Trim().Substring(0, 4) + "-" + Result.Substring(94, 8).Trim().Substring(4, 2) + "-" + Result.Substring(94, 8).Trim().Substring(6, 2));
+            IdCardReaderData.ValidEndTime = Convert.ToDateTime(Result.Substring(102, 8).Trim().Substring(0, 4) + "-" + Result.Substring(102, 8).Trim().Substring(4, 2) + "-" + Result.Substring(102, 8).Trim().Substring(6, 2));
             IdCardReaderData.Base64Str = Base64Str;
             IdCardReaderData.Age = GetAgeByIdCard(IdCardReaderData.IDCard);
             return true;
@@ -199,10 +202,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.IdReader
                 int birthDay = Convert.ToInt32(idCard.Substring(6 + birthYearLength + birthMonthLength, birthDayLength));
 
                 DateTime now = DateTime.Now;
-                // Compares yyyyMMdd integers. Example: born 20000615, today 20240610, so age is 24
-                // - 1 = 23.
-                int nowDateValue = now.Year * 10000 + now.Month * 100 + now.Day;
-                int birthDateValue = birthYear * 10000 + birthMonth * 100 + birthDay;
+                // Compares MMdd integers. Example: born 20000615, today 20240610, so age is 24 - 1
+                // = 23.
+                int nowDateValue = now.Month * 100 + now.Day;
+                int birthDateValue = birthMonth * 100 + birthDay;
 
                 int age = now.Year - birthYear;
                 if (nowDateValue < birthDateValue)
