@@ -155,12 +155,12 @@ CREATE TABLE `datasetarea`  (
   `Operation` int NULL DEFAULT NULL COMMENT '逻辑运算符:\r\n1:小于,小于小于\r\n2:小于，小于等于\r\n3:小于等于，大于\r\n4:小于等于,大于等于\r\n5:大于,大于大于\r\n6:大于,大于等于',
   `EndArea` char(36) CHARACTER SET utf8 COLLATE utf8_general_ci NULL DEFAULT NULL COMMENT '如果不为空那么不存在当前线路',
   `EndSubdomain` char(36) CHARACTER SET utf8 COLLATE utf8_general_ci NULL DEFAULT NULL COMMENT '如果为空同区间判断',
-  `TypeWarn` int NToULL DEFAULT NULL,
+  `TypeWarn` int NULL DEFAULT NULL,
   `Coordinate_X` int NULL DEFAULT NULL COMMENT '最小坐标',
   `Coordinate_Y` int NULL DEFAULT NULL COMMENT '最大坐标',
   `OpenTime` datetime NULL DEFAULT NULL,
   `QuitTime` datetime NULL DEFAULT NULL,
-  `AlarmNoteTime` int NToULL DEFAULT NULL COMMENT '用于对报警间隔短信发送的设定(部分活动有变，暂未启用)',
+  `AlarmNoteTime` int NULL DEFAULT NULL COMMENT '用于对报警间隔短信发送的设定(部分活动有变，暂未启用)',
   PRIMARY KEY (`uuid`) USING BTREE
 ) comment='区间隔离配置';
 
