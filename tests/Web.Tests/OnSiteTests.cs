@@ -6,6 +6,7 @@ using Xunit;
 using 隧道施工人员安全管理系统_WEB_;
 using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
+using 隧道施工人员安全管理系统_WEB_.UserApplication;
 
 namespace Web.Tests
 {
@@ -178,6 +179,13 @@ namespace Web.Tests
             // past the interlock time the card passes again
             AccessStatistics.AccessInterlockData[card].Time = DateTime.Now.AddSeconds(-61);
             Assert.False(AccessStatistics.CheckAccessInterlock(card, 60));
+        }
+
+        [Fact]
+        public void PlateCaptureFailsWhenTheFrameCannotBeCopied()
+        {
+            Assert.False(PlateNumberCapture.Save(IntPtr.Zero, "渝A12345", out _, out string ErrMessage));
+            Assert.StartsWith("保存文件出错", ErrMessage);
         }
     }
 }

@@ -25,6 +25,8 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
             catch(Exception ex)
             {
                 ErrMessage = "保存文件出错：" + ex.Message;
+                PictureUuid = string.Empty;
+                return false;
             }
 
 
