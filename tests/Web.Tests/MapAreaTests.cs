@@ -85,7 +85,7 @@ namespace Web.Tests
             // LocationQuery was refreshed by the writes: mileage 1000 lies in A1' (the code adds 2500 to pick it).
             Assert.True(LocationQuery.ConvertDistance("B洞", 1000, out float x, out float y, out string subdomain));
             Assert.Equal("A1'", subdomain);
-            Assert.Equal((10f, 20f), (x, y));
+            Assert.Equal((310f, 20f), (x, y)); // point X + 1000/5000 of the 1000 wide subdomain + 100
 
             Assert.Equal(0, (int)Post("RemoveArea", new { RequestId = 5, Id = areaId })["Code"]);
             Assert.Null(Area("B洞"));
