@@ -36,10 +36,13 @@ namespace Web.Tests
             Assert.True((bool)reader["ReadRole"]);
 
             // a token whose user lacks the action's roles gets 401; ReadRole opens the department query
+            // but removes no records
             string token = (string)web.Login(reader1, "pw1")["Token"];
             Assert.Equal(HttpStatusCode.Unauthorized, web.Post("apis/UserManagement/Query", token: token).Status);
             Assert.Equal(HttpStatusCode.Unauthorized, web.Post("apis/BranchManagement/Add", new { Data = new { Name = "x" } }, token).Status);
             Assert.Equal(HttpStatusCode.OK, web.Post("apis/BranchManagement/Query", token: token).Status);
+            Assert.Equal(HttpStatusCode.Unauthorized, web.Post("apis/HomeData/RemovePersonsAccessRecord", new { Id = -1 }, token).Status);
+            Assert.Equal(HttpStatusCode.Unauthorized, web.Post("apis/HomeData/RemovePersonsPointRecord", new { Id = -1 }, token).Status);
 
             // Change rewrites password and roles, and the token follows the new roles
             Assert.Equal(0, (int)web.Post("apis/UserManagement/Change", UserBody(reader1, "pw2", true, false)).Body["Code"]);

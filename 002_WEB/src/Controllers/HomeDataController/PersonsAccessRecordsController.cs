@@ -54,7 +54,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
                 Request.QueryValue("Name"), Request.QueryInt("CardId"), Request.QueryValue("StartTime"), Request.QueryValue("EndTime"));
             return Json(HomeDataExtralClass.QueryReply(ok, PersonsRecordData, ErrMessage));
         }
-        [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole", "HistoryRole" })]
+        [ApiAuthorize(roles: new string[] { "AdminRole", "HistoryRole" })]
         [HttpPost]
         [Route("RemovePersonsAccessRecord")]
         public IHttpActionResult RemovePersonsAccessRecord([FromBody] GeneralIdDeleteClass RequestObj)

@@ -31,7 +31,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
                 Request.QueryInt("CardId"), Request.QueryValue("StartTime"), Request.QueryValue("EndTime"));
             return Json(HomeDataExtralClass.QueryReply(ok, PersonsPonitRecordData, ErrMessage));
         }
-        [ApiAuthorize(roles: new string[] { "AdminRole", "ReadRole", "HistoryRole" })]
+        [ApiAuthorize(roles: new string[] { "AdminRole", "HistoryRole" })]
         [Route("RemovePersonsPointRecord")]
         [HttpPost]
         public IHttpActionResult RemovePersonsPointRecord([FromBody] GeneralIdDeleteClass RequestObj)
