@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -71,6 +73,16 @@ namespace Web.Tests
             return response.Content.ReadAsByteArrayAsync().Result;
         }
 
+        /// <summary>True while this process holds a mysqldump export file of ExportTempPath open.</summary>
+        private static bool ExportFileOpen()
+        {
+            var ls = Process.Start(new ProcessStartInfo("ls", "-l /proc/" + Process.GetCurrentProcess().Id + "/fd") { RedirectStandardOutput = true, UseShellExecute = false });
+            string open = ls.StandardOutput.ReadToEnd();
+            ls.WaitForExit();
+            string folder = Path.GetFullPath(ConfigurationManager.AppSettings["ExportTempPath"]);
+            return open.Split('\n').Any(file => file.Contains(folder) && file.Contains(".sql"));
+        }
+
         private static ISheet Sheet(byte[] xlsx)
         {
             return new XSSFWorkbook(new MemoryStream(xlsx)).GetSheetAt(0);
@@ -97,6 +109,7 @@ namespace Web.Tests
             string dump = Encoding.UTF8.GetString(Download("ExportPersonsAccessRecord?Id=" + second));
             Assert.Contains($"INSERT INTO `personsaccessrecords` VALUES\n({second},", dump);
             Assert.Contains(name, dump);
+            Assert.False(ExportFileOpen());
 
             // a start after the end is refused
             var refused = Call("QueryPersonsAccessRecord" + Query(("count", 10), ("StartTime", "2026-02-01"), ("EndTime", "2026-01-01")));
@@ -119,6 +132,7 @@ namespace Web.Tests
             Assert.Equal(0, Call("RemovePersonsPointRecord", new { Id = ids[0] }).ErrCode);
             string dump = Encoding.UTF8.GetString(Download("ExportPersonsPointRecord?Id=" + ids[1]));
             Assert.Contains($"INSERT INTO `personspointrecords` VALUES\n({ids[1]},{card},", dump);
+            Assert.False(ExportFileOpen());
             Assert.Equal(2L, SQLHelper.ExecuteScalar(SystemConfig.Instance().DBCon, "SELECT COUNT(*) FROM personspointrecords WHERE CardId = @c", new MySqlParameter("@c", card)));
         }
 

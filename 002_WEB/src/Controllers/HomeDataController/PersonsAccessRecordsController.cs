@@ -136,6 +136,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
                 {
                     Content = new ByteArrayContent(stream.ConvertToBytes())
                 };
+                stream.Dispose();
                 result.Content.Headers.ContentDisposition = new ContentDispositionHeaderValue("attachment")
                 {
                     FileName = tarfilename
