@@ -205,6 +205,18 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void AttendanceRecordsJoinPersonnelAndDepartment()
+        {
+            Insert("INSERT INTO Personnel(Name, Position, CardId, PositionCategory, Branch) VALUES (@p0, '电工', @p1, 1, @p2)", "王五" + run, card, "一队" + run);
+            Insert("INSERT INTO branch(Id, Name) VALUES (@p0, @p1)", card, "一队" + run);
+            Insert("INSERT INTO accessmonstatistics(CardId, GateNo, Direction) VALUES (@p0, '1号门', '进')", card);
+
+            Assert.True(new AccessRecordModel().QueryAttendancePersonsAccessRecord(out var records, out _, 100, "一队" + run, "电工", Start, ""));
+            PersonsRecordData record = records.Single();
+            Assert.Equal(("王五" + run, card, "一队" + run, "进"), (record.Name, record.CardId, record.Branch, record.Direction));
+        }
+
+        [Fact]
         public void WriteActionsAreLoggedAndTheLogIsRead()
         {
             string since = DateTime.Now.AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");

@@ -127,9 +127,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             // Position alone yields "WHERE B.`Position`=@Position"; both yield "WHERE
             // B.`Position`=@Position AND C.`Name`=@Branch". Only Personnel rows with
             // PositionCategory 1 take part.
-            string Sql = "SELECT E.`PersonInformation`, E.`CameraType`, E.`CameraID`, E.`SnapTime`, E.`GateNo`, E.`Direction`, E.`State`FROM" +
+            string Sql = "SELECT JSON_OBJECT('Name',E.`Name`,'CardId',E.`CardId`,'Position',E.`Position`,'Branch',E.`BranchName`), NULL, NULL, D.`AccessTime`, D.`GateNo`, D.`Direction`, D.`State`FROM" +
                 " (SELECT A.`AccessTime`,A.`GateNo`,A.`Direction`,A.`State`,A.CardId FROM (SELECT * FROM accessmonstatistics WHERE not(`Flag` <=> '1')) A) D" +
-                " INNER JoIN (SELECT B.`Name`,B.`Sex`,B.`Position`,B.`CardId`,B.`Operating`,C.`Name` BranchName,C.`Id` BranchId FROM (SELECT * FROM Personnel WHERE PositionCategory=1) B " +
+                " INNER JoIN (SELECT B.`Name`,B.`Sex`,B.`Position`,B.`CardId`,B.`Operating`,C.`Name` BranchName,C.`Id` BranchId FROM (SELECT * FROM Personnel WHERE PositionCategory=1) B LEFT JOIN branch C ON C.`Name`=B.`Branch` " +
                 (!string.IsNullOrEmpty(Branch)||!string.IsNullOrEmpty(Position)? $"WHERE": "")
                 + (!string.IsNullOrEmpty(Position) ? $" B.`Position`=@Position" :"")
                 + (!string.IsNullOrEmpty(Position)&& !string.IsNullOrEmpty(Branch)? $" AND" : "")
