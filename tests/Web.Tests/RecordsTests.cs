@@ -158,6 +158,12 @@ namespace Web.Tests
             Assert.Equal(2, Call("RemoveCarAccessRecord", new { Id = -1 }).ErrCode);
             Assert.Equal(0, Call("RemoveCarAccessRecord", new { Id = id }).ErrCode);
             Assert.Empty(Call("QueryCarsAccessRecord" + args).Msg);
+
+            // without a start time, count rows after the first count: count 1 of three gives the middle one
+            foreach (string t in new[] { "08:00", "09:00", "10:00" })
+                Insert("INSERT INTO CarsAccessRecord(CarAccessRecordBasic, SnapTime) VALUES (@p0, @p1)", $"{{\"PlateNumber\":\"{plate}\"}}", "2026-01-01 " + t);
+            var page = Call("QueryCarsAccessRecord" + Query(("count", 1), ("PlateNumber", plate)));
+            Assert.Equal(9, DateTime.Parse((string)page.Msg.Single()["SnapTime"]).Hour);
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             // where Flag <> '1' would drop them. count is an int, so interpolating it cannot
             // change the statement's shape, and the plate number goes in as a parameter.
             string Sql = "SELECT A.`CarAccessRecordBasic`, A.`CameraType`, A.`CameraID`, A.`SnapTime`, A.`GateNo`, A.`CarOutput` FROM (SELECT * FROM CarsAccessRecord WHERE not(`Flag` <=> '1')) A"+ (!string.IsNullOrEmpty(PlateNumber) ? $" WHERE JSON_EXTRACT(CarAccessRecordBasic, '$.PlateNumber') = @PlateNumber" : "")
-                +(!string.IsNullOrEmpty(StartTime)? $" ORDER BY A.`SnapTime` DESC LIMIT  0,{count};": $" ORDER BY A.`SnapTime` DESC LIMIT {count},2;"); 
+                +(!string.IsNullOrEmpty(StartTime)? $" ORDER BY A.`SnapTime` DESC LIMIT  0,{count};": $" ORDER BY A.`SnapTime` DESC LIMIT {count},{count};"); 
             MySqlCommand command = new MySqlCommand(Sql);
             command.Parameters.Add("@PlateNumber", MySqlDbType.VarString).Value = PlateNumber;
             DataTable Result;
