@@ -61,6 +61,10 @@ namespace Web.Tests
             Assert.Equal("7", (string)Find(p, "Name", "门禁C" + tag)["LampAddress"]);
             Assert.Equal("三工区", SDSBfts.AccessDevices[idA].DepartmentName);
             Assert.Equal("7", SDSBfts.AccessDevices[idA].LampAddress);
+            // a change without Flag leaves the device enabled, in the table as in memory
+            Assert.Equal(0, Code(p + "/Change", new { RequestId = 3, Id = idA, Name = "门禁C" + tag, DepartmentID = 3, DepartmentName = "三工区", LampAddress = 7, LampArea = 2 }));
+            Assert.Equal("1", (string)Find(p, "Name", "门禁C" + tag)["Flag"]);
+            Assert.Equal("1", SDSBfts.AccessDevices[idA].Flag);
 
             Assert.Equal(0, Code(p + "/Delete", new { RequestId = 4, Id = idB }));
             Assert.Null(Find(p, "Name", "门禁B" + tag));
@@ -90,6 +94,8 @@ namespace Web.Tests
             Assert.Equal(0, Code(p + "/Change", new { RequestId = 3, Id = idA, Name = "报警A" + tag, DepartmentID = 1, DepartmentName = "一工区", ResponseTime = 45, ClosureTime = 60, OpenWarning = "已打开" }));
             Assert.Equal("已打开", (string)Find(p, "Name", "报警A" + tag)["OpenWarning"]);
             Assert.Equal("45", SDSBfts.KeyAlarmDevices[idA].ResponseTime);
+            Assert.Equal("1", (string)Find(p, "Name", "报警A" + tag)["Flag"]);
+            Assert.Equal("1", SDSBfts.KeyAlarmDevices[idA].Flag);
 
             Assert.Equal(0, Code(p + "/Delete", new { RequestId = 4, Id = idB }));
             Assert.Null(Find(p, "Name", "报警B" + tag));

@@ -98,7 +98,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                         LampAddress = row[5].ToString(),
                         LampArea = row[6].ToString(),
                         LowerLimit = null,
-                        UpperLimit = null});
+                        UpperLimit = null,
+                        Flag = row[9].ToString()});
                 }
             }
             return true;
@@ -123,8 +124,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             {
                 return false;
             }
-            // Flag becomes "1" only for exactly "1". The in-memory message comes back in
-            // ErrMessage while the method returns true.
+            // A held entry keeps its Flag, as the row does; one not held takes "1" only for exactly
+            // "1". The in-memory message comes back in ErrMessage while the method returns true.
             ErrMessage=SDSBfts.Change(new AccessDeviceDataInfo()
             {
                 Id = RequestObj.Id,
@@ -132,7 +133,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 LampArea = RequestObj.LampArea.ToString(),
                 LowerLimit = null,
                 UpperLimit = null,
-                Flag=!string.IsNullOrEmpty(RequestObj.Flag) && RequestObj.Flag == "1"? "1" : "0"
+                Flag=SDSBfts.AccessDevices.TryGetValue(RequestObj.Id, out AccessDeviceDataInfo Held) ? Held.Flag : !string.IsNullOrEmpty(RequestObj.Flag) && RequestObj.Flag == "1"? "1" : "0"
             }, RequestObj.DepartmentName);
             return true;
         }

@@ -97,7 +97,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                     // Convert.ToInt32 throw.
                     KeyAlarmDeviceDataInfo.Add(new KeyAlarmDeviceDataInfo { Id = Convert.ToInt32(row[0]), Name = row[1].ToString(), Place = row[2].ToString(),
                         DepartmentID = Convert.ToInt32(row[3]), DepartmentName = row[4].ToString(), LampAddress = row[5].ToString(), LampArea = row[6].ToString(), ResponseTime=row[7].ToString(), ClosureTime=row[8].ToString(), 
-                        CloseWarning= row[9].ToString(), OpenWarning= row[10].ToString(), Error= row[11].ToString()});
+                        CloseWarning= row[9].ToString(), OpenWarning= row[10].ToString(), Error= row[11].ToString(), Flag= row[12].ToString()});
                 }
             }
             return true;
@@ -125,8 +125,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             {
                 return false;
             }
-            // Only exactly "1" keeps Flag as "1". The in-memory message is returned while the
-            // method still reports success.
+            // A held entry keeps its Flag, as the row does; one not held takes "1" only for exactly
+            // "1". The in-memory message is returned while the method still reports success.
             ErrMessage = SDSBfts.Change(new KeyAlarmDeviceDataInfo()
             {
                 Id = RequestObj.Id,
@@ -134,7 +134,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 LampArea = RequestObj.LampArea.ToString(),
                 ResponseTime = RequestObj.ResponseTime.ToString(),
                 ClosureTime = RequestObj.ClosureTime.ToString(),
-                Flag=!string.IsNullOrEmpty(RequestObj.Flag) && RequestObj.Flag=="1"?"1":"0",
+                Flag=SDSBfts.KeyAlarmDevices.TryGetValue(RequestObj.Id, out KeyAlarmDeviceDataInfo Held) ? Held.Flag : !string.IsNullOrEmpty(RequestObj.Flag) && RequestObj.Flag=="1"?"1":"0",
             }, RequestObj.DepartmentName);
             return true;
         }
