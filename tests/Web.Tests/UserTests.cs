@@ -41,8 +41,8 @@ namespace Web.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, web.Post("apis/UserManagement/Query", token: token).Status);
             Assert.Equal(HttpStatusCode.Unauthorized, web.Post("apis/BranchManagement/Add", new { Data = new { Name = "x" } }, token).Status);
             Assert.Equal(HttpStatusCode.OK, web.Post("apis/BranchManagement/Query", token: token).Status);
-            Assert.Equal(HttpStatusCode.Unauthorized, web.Post("apis/HomeData/RemovePersonsAccessRecord", new { Id = -1 }, token).Status);
-            Assert.Equal(HttpStatusCode.Unauthorized, web.Post("apis/HomeData/RemovePersonsPointRecord", new { Id = -1 }, token).Status);
+            foreach (string remove in new[] { "RemovePersonsAccessRecord", "RemovePersonsPointRecord", "RemoveCarAccessRecord", "RemoveEMFactorValueRecord" })
+                Assert.Equal(HttpStatusCode.Unauthorized, web.Post("apis/HomeData/" + remove, new { Id = -1 }, token).Status);
 
             // Change rewrites password and roles, and the token follows the new roles
             Assert.Equal(0, (int)web.Post("apis/UserManagement/Change", UserBody(reader1, "pw2", true, false)).Body["Code"]);

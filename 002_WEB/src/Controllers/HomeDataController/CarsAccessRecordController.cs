@@ -50,7 +50,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         /// <summary>
         /// Removal also admits HistoryRole, which the query and export routes here do not accept.
         /// </summary>
-        [Route("RemoveCarAccessRecord"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole", "HistoryRole" })]
+        [Route("RemoveCarAccessRecord"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "HistoryRole" })]
         public IHttpActionResult RemoveCarAccessRecord([FromBody] GeneralIdDeleteClass RequestObj)
         {
             bool ok = new AccessRecordModel().RemoveCarAccessRecord(RequestObj, out string ErrMessage);

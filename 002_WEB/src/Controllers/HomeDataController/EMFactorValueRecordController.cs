@@ -31,7 +31,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
         /// <summary>
         /// Deleting admits HistoryRole and reading does not, the same as for car records.
         /// </summary>
-        [Route("RemoveEMFactorValueRecord"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "ReadRole", "HistoryRole" })]
+        [Route("RemoveEMFactorValueRecord"), HttpPost, ApiAuthorize(roles = new string[] { "AdminRole", "HistoryRole" })]
         public IHttpActionResult RemoveEMFactorValueRecord([FromBody] GeneralIdDeleteClass RequestObj)
         {
             bool ok = new EMFactorValueRecordModel().RemoveEMFactorValueRecord(RequestObj, out string ErrMessage);
