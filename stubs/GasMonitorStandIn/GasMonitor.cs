@@ -19,6 +19,7 @@ namespace GasMonitorStandIn
         readonly ConcurrentDictionary<int, ushort> registers = new ConcurrentDictionary<int, ushort>();
         readonly TcpListener listener;
         int requests;
+        int open;
 
         public GasMonitor(IPAddress address, int port)
         {
@@ -29,6 +30,12 @@ namespace GasMonitorStandIn
 
         /// <summary>Read requests answered so far.</summary>
         public int Requests => requests;
+
+        /// <summary>Connections open now.</summary>
+        public int Open => open;
+
+        /// <summary>Milliseconds to wait before each answer (a slow device).</summary>
+        public int Delay { get; set; }
 
         public void SetInt16(int address, short value) => registers[address] = (ushort)value;
 
@@ -60,6 +67,7 @@ namespace GasMonitorStandIn
 
         void Serve(System.Net.Sockets.TcpClient client)
         {
+            Interlocked.Increment(ref open);
             using (client)
             {
                 NetworkStream stream = client.GetStream();
@@ -69,8 +77,9 @@ namespace GasMonitorStandIn
                     while (ReadExactly(stream, head))
                     {
                         byte[] pdu = new byte[(head[4] << 8 | head[5]) - 1];
-                        if (!ReadExactly(stream, pdu)) return;
+                        if (!ReadExactly(stream, pdu)) break;
                         byte[] answer = Answer(pdu);
+                        Thread.Sleep(Delay);
                         byte[] frame = new byte[7 + answer.Length];
                         Array.Copy(head, frame, 4);
                         frame[4] = (byte)((answer.Length + 1) >> 8);
@@ -83,6 +92,7 @@ namespace GasMonitorStandIn
                 }
                 catch (IOException) { }
             }
+            Interlocked.Decrement(ref open);
         }
 
         byte[] Answer(byte[] pdu)

@@ -84,6 +84,44 @@ namespace Web.Tests
                 Dictionary<string, float> values = GasValues(name, 2);
                 Assert.Equal(250f, values["甲烷"]);
                 Assert.Equal(20.5f, values["氧气"]);
+
+                // the monitor goes down: no readings are shown for it and it is not connected
+                monitor.Stop();
+                Assert.True(Within(() => !Listed(name)));
+                Assert.False(EMDeviceInit.LC_EMD_LIST.Single(e => e.Ip == "127.0.15.1").ConnectState);
+            }
+            finally
+            {
+                Remove(name);
+                monitor.Stop();
+            }
+        }
+
+        /// <summary>True when GetGasMonitorValue lists the device.</summary>
+        private bool Listed(string device) => JObject.Parse((string)web.Post("apis/HomeData/GetGasMonitorValue").Body["Msg"])[device] != null;
+
+        private static bool Within(Func<bool> condition)
+        {
+            for (int i = 0; i < 80 && !condition(); i++) Thread.Sleep(100);
+            return condition();
+        }
+
+        [Fact]
+        public void SlowMonitorIsReadOverOneConnectionAtATimeAndEachIsClosed()
+        {
+            // each poll takes about 1.4 s, longer than the 1 s Period
+            var monitor = new GasMonitor(IPAddress.Parse("127.0.15.4"), 0) { Delay = 700 };
+            monitor.SetInt16(16390, 250);
+            monitor.SetInt16(16391, 30);
+            monitor.Start();
+            string name = AddDevice("127.0.15.4", monitor.Port, 1, ("甲烷", 2, 1), ("一氧化碳", 3, 1));
+            try
+            {
+                web.Post("apis/EMDeviceManagement/Reload", new { RequestId = 7 });
+                Assert.Equal(250f, GasValues(name, 2)?["甲烷"]);
+                Thread.Sleep(3000);
+                EMDeviceInit.Close();
+                Assert.True(Within(() => monitor.Open == 0));
             }
             finally
             {
@@ -93,7 +131,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void UnreachableMonitorReadsZeroAndPeriodZeroFailsTheReload()
+        public void UnreachableMonitorIsNotConnectedAndPeriodZeroFailsTheReload()
         {
             var listener = new TcpListener(IPAddress.Parse("127.0.15.2"), 0);
             listener.Start();
@@ -105,7 +143,9 @@ namespace Web.Tests
             {
                 JObject reply = web.Post("apis/EMDeviceManagement/Reload", new { RequestId = 6 }).Body;
                 Assert.Equal(1, (int)reply["Code"]);
-                Assert.Equal(0f, GasValues(unreachable, 1)["一氧化碳"]);
+                Thread.Sleep(2500);
+                Assert.False(Listed(unreachable));
+                Assert.False(EMDeviceInit.LC_EMD_LIST.Single(e => e.Ip == "127.0.15.2").ConnectState);
                 Assert.DoesNotContain(EMDeviceInit.LC_EMD_LIST, e => e.Ip == "127.0.15.3");
             }
             finally

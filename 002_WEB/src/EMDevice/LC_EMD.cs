@@ -1,6 +1,7 @@
 using IoTClient.Clients.Modbus;
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using 隧道施工人员安全管理系统_WEB_.Data;
 using 隧道施工人员安全管理系统_WEB_.Statistics;
@@ -20,6 +21,7 @@ namespace 隧道施工人员安全管理系统_WEB_.EMDevice
 
         public bool ConnectState = false;
         private System.Timers.Timer FactorReadTimer;
+        private readonly object ReadLock = new object();
         public int Id { get; set; }
         public string Ip { get; set; }
         public int Port { get; set; }
@@ -57,10 +59,12 @@ namespace 隧道施工人员安全管理系统_WEB_.EMDevice
         private void FactorReadTimerCall(object sender, System.Timers.ElapsedEventArgs e)
         {
             // The read runs off the timer thread, so a slow device does not hold up the timer;
-            // ticks can overlap if a read takes longer than Period.
+            // a tick that comes while the previous read still runs is skipped, so reads never
+            // share the client.
             Task.Run(() =>
             {
-                ReadHold0Registers();
+                if (!Monitor.TryEnter(ReadLock)) return;
+                try { ReadHold0Registers(); } finally { Monitor.Exit(ReadLock); }
             });
         }
 
@@ -107,16 +111,16 @@ namespace 隧道施工人员安全管理系统_WEB_.EMDevice
             }
             catch (Exception ex)
             {
-                // On a communication failure every factor is set to 0, not null, so the
-                // ConnectState check below still reports connected.
+                // On a communication failure every factor is set to null, so the ConnectState
+                // check below reports the device not connected, and its readings are withdrawn.
                 foreach (EMFactorDataInfo ii in EMFactorDataInfo)
                 {
-                    ii.Value = 0;
-                    EMStatistics.ReadFactor(EMDeviceDataInfo, ii, 0);
+                    ii.Value = null;
                 }
+                EMStatistics.EMFactorDataValues.TryRemove(EMDeviceDataInfo.Name, out _);
                 LogMessage.Info(EMDeviceDataInfo.Name + "通讯异常：" + ex.Message);
             }
-            // ConnectState is false only when some factor has never had a value set.
+            // ConnectState is false when some factor has no value: never read, or the last poll failed.
             ConnectState = true;
             foreach (EMFactorDataInfo ii in EMFactorDataInfo)
             {
