@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using PositioningStandIn;
@@ -76,6 +77,40 @@ namespace Web.Tests
                 PointingDeviceInit.Close();
                 uwb.Stop(); nrf.Stop(); step.Stop();
             }
+        }
+
+        [Fact]
+        public void DevicesDownAtReloadAreConnectedOnceTheyComeUp()
+        {
+            PositioningDevice step = Down("127.0.15.15"), uwb = Down("127.0.15.16");
+            int stepId = Add("StepDeviceManagement", step, "v1"), uwbId = Add("PointingDeviceManagement", uwb, "UWB");
+            try
+            {
+                Assert.Equal(0, Reload("StepDeviceManagement", stepId));
+                Assert.Equal(0, Reload("PointingDeviceManagement", uwbId));
+                step.Start();
+                uwb.Start();
+                // the step device's heartbeat checks every second, the UWB device's every ten
+                for (int i = 0; i < 130 && !(step.Connections == 1 && uwb.Connections == 1); i++) Thread.Sleep(100);
+                Assert.Equal((1, 1), (step.Connections, uwb.Connections));
+            }
+            finally
+            {
+                web.Post("apis/StepDeviceManagement/Delete", new { RequestId = 3, Id = stepId });
+                web.Post("apis/PointingDeviceManagement/Delete", new { RequestId = 3, Id = uwbId });
+                PointingDeviceInit.Close();
+                step.Stop(); uwb.Stop();
+            }
+        }
+
+        /// <summary>A stand-in at a free port of ip, not yet listening.</summary>
+        private static PositioningDevice Down(string ip)
+        {
+            var probe = new TcpListener(IPAddress.Parse(ip), 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return new PositioningDevice(IPAddress.Parse(ip), port) { Log = s => { } };
         }
 
         [Fact]

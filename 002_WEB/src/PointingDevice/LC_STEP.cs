@@ -69,8 +69,9 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
                 tcpClient.Received = TcpClient_Received;
                 tcpClient.Setup(config);
                 // The connect is attempted before Way is checked, so for "UDP" a TCP connect has
-                // already been tried when the exception is thrown and logged.
-                tcpClient.Connect();
+                // already been tried when the exception is thrown and logged. A failed connect is
+                // logged and the timers below still start, so an unreachable device is retried.
+                try { tcpClient.Connect(); } catch (Exception ex) { LogMessage.Info(StepDeviceDataInfo.Name + "-连接异常：" + ex.Message); }
                 if (StepDeviceDataInfo.Way == "UDP")
                 {
                     throw new Exception("暂不支持UDP通信：" + StepDeviceDataInfo.Way);

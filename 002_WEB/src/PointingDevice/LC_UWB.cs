@@ -85,7 +85,9 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
                 tcpClient.Closed = TcpClient_Closed;
                 tcpClient.Received = TcpClient_Received;
                 tcpClient.Setup(config);
-                tcpClient.Connect();
+                // A failed connect is logged and the timers below still start, so an unreachable
+                // device is retried.
+                try { tcpClient.Connect(); } catch (Exception ex) { LogMessage.Info(PointingDeviceDataInfo.Name + "-连接异常：" + ex.Message); }
                 if (PointingDeviceDataInfo.Way == "UDP")
                 {
                     throw new Exception("暂不支持UDP通信：" + PointingDeviceDataInfo.Way);
