@@ -49,6 +49,11 @@ namespace Web.Tests
                 Assert.Equal(0, (int)web.Post("apis/AccessDeviceManagement/Reload", new { RequestId = 1, Id = 914003 }).Body["Code"]);
                 Assert.True(Within(() => door.Connections == 1 && AccessDeviceInit.IrAccessList.Count == 1));
                 Assert.Empty(AccessDeviceInit.AoPoSdkList);
+
+                // closed, the door is not connected again
+                AccessDeviceInit.Close();
+                Thread.Sleep(1500);
+                Assert.Equal(1, door.Connections);
             }
             finally
             {

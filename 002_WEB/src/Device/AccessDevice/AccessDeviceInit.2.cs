@@ -45,10 +45,13 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice
 
 
         /// <summary>
-        /// Throws NullReferenceException when no connection was ever attempted.
+        /// Throws NullReferenceException when no connection was ever attempted. Stops the reconnect
+        /// timer and closes the connection without the Closed handler connecting it again.
         /// </summary>
         public void Close()
         {
+            this.ConnectTimer.Stop();
+            this.tcpClient.Closed -= TcpClient_Closed;
             this.tcpClient.Close();
 
 
@@ -131,7 +134,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice
         //关闭
         private Task TcpClient_Closed(TouchSocket.Sockets.ITcpClient client, TouchSocket.Sockets.ClosedEventArgs e)
         {
-            // Restarts the 10 s reconnect cycle and makes an immediate attempt.
+            // Restarts the 10 s reconnect cycle and makes an immediate attempt (not after Close).
             StartClientConnect();
             return EasyTask.CompletedTask;
         }
