@@ -40,9 +40,9 @@ namespace Web.Tests
             Assert.Equal(0, (int)web.Post("apis/FaceManagement/Reload", new { RequestId = 2, Id = 0 }).Body["Code"]);
         }
 
-        private void AddPerson(int cardId, string name)
+        private void AddPerson(int cardId, string name, string sex = "男", string position = "", string idCard = "")
         {
-            var person = new { Id = 0, Name = name, Sex = "男", Age = 30, CardId = cardId, Wno = "W" + cardId, Branch = "隧道一队", Position = "", IdCard = "", ContactWay = "", Picture = "", Message = "" };
+            var person = new { Id = 0, Name = name, Sex = sex, Age = 30, CardId = cardId, Wno = "W" + cardId, Branch = "隧道一队", Position = position, IdCard = idCard, ContactWay = "", Picture = "", Message = "" };
             web.Post("apis/PersonsManagement/Add", new { RequestId = 1, Data = person });
             PersonsStatistics.UpdatePersonsList(out _);
         }
@@ -79,6 +79,14 @@ namespace Web.Tests
 
                 var unknownPerson = Issue("PersonsIssue", "QL-930", "W-none");
                 Assert.Equal("未找到人员信息", (string)unknownPerson["Message"]);
+
+                // the terminal gets the person's own data, and nothing the record does not hold
+                AddPerson(930005, "郑五", "女", "钢筋工", "110101199001011234");
+                Assert.Equal(0, (int)Issue("PersonsIssue", "QL-930", "W930005")["Code"]);
+                Assert.True(Within(() => terminal.Persons.ContainsKey("W930005")));
+                JObject sent = JObject.Parse(terminal.Received.Single(m => m.Contains("\"wnum\":\"W930005\"")));
+                Assert.Equal(("郑五", "W930005", "110101199001011234", "钢筋工", "Female"), ((string)sent["name"], (string)sent["jobnum"], (string)sent["infonum"], (string)sent["worktype"], (string)sent["gender"]));
+                Assert.All(new[] { "height", "weight", "checkperiod", "checkresult", "entrytime" }, f => Assert.Equal("", (string)sent[f]));
             }
             // the terminal gone, the device is offline
             Thread.Sleep(300);
