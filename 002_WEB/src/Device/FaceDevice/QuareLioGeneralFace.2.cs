@@ -1,6 +1,7 @@
 using Fleck;
 using Newtonsoft.Json;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -15,15 +16,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
 {
     /// <summary>
     /// Face terminals connect to this class as WebSocket clients on port 81. Sockets are keyed by
-    /// "ip:port". The dictionaries are plain, not thread-safe, and are shared by socket callbacks,
-    /// the timer and callers.
+    /// "ip:port". The socket and heartbeat dictionaries are concurrent, since socket callbacks, the
+    /// timer and callers share them.
     /// </summary>
     public static class QuareLioGeneralFace
     {
 
         public static Dictionary<string, FaceDeviceDataInfo> QuareLioFaceDevice = new Dictionary<string, FaceDeviceDataInfo>();
-        public static Dictionary<string, IWebSocketConnection> dic_Sockets = new Dictionary<string, IWebSocketConnection>();
-        public static Dictionary<string, DateTime> HeartBeatTioeOut = new Dictionary<string, DateTime>();
+        public static ConcurrentDictionary<string, IWebSocketConnection> dic_Sockets = new ConcurrentDictionary<string, IWebSocketConnection>();
+        public static ConcurrentDictionary<string, DateTime> HeartBeatTioeOut = new ConcurrentDictionary<string, DateTime>();
         private static WebSocketServer server;
         public static System.Timers.Timer HeartBeatTimer = new System.Timers.Timer(15000);
 
@@ -65,10 +66,21 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
         };
 
         /// <summary>
-        /// Only writes a log line. It stops neither the server nor the heartbeat timer.
+        /// Stops the heartbeat timer and the server, and writes a log line.
         /// </summary>
         public static void Close()
         {
+            HeartBeatTimer.Stop();
+            if (server != null)
+            {
+                try
+                {
+                    server.Dispose();
+                }
+                catch (Exception e)
+                {
+                }
+            }
             log.Debug($"华安网络通信协议3.2版-人脸识别-初始化完成,成功添加{QuareLioFaceDevice.Count}个设备", System.Reflection.MethodBase.GetCurrentMethod());
 
         }
@@ -99,8 +111,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
 
         public static void StartClientConnect()
         {
-            // Each call adds another Elapsed handler and creates a new server on the same port, so
-            // this must run only once.
+            // Each call creates a new server on the same port, so Close must run before another call.
+            HeartBeatTimer.Elapsed -= HeartBeatCall;
             HeartBeatTimer.Elapsed += HeartBeatCall;
             HeartBeatTimer.Start();
 
@@ -113,12 +125,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                     if (dic_Sockets.ContainsKey(socket.ConnectionInfo.ClientIpAddress + ":" + socket.ConnectionInfo.ClientPort))
                         dic_Sockets[socket.ConnectionInfo.ClientIpAddress + ":" + socket.ConnectionInfo.ClientPort] = socket;                    
                     else
-                        dic_Sockets.Add(socket.ConnectionInfo.ClientIpAddress + ":" + socket.ConnectionInfo.ClientPort, socket);
+                        dic_Sockets.TryAdd(socket.ConnectionInfo.ClientIpAddress + ":" + socket.ConnectionInfo.ClientPort, socket);
                 };
                 socket.OnClose = () =>
                 {
                     if (dic_Sockets.ContainsKey(socket.ConnectionInfo.ClientIpAddress + ":" + socket.ConnectionInfo.ClientPort))
-                        dic_Sockets.Remove(socket.ConnectionInfo.ClientIpAddress + ":" + socket.ConnectionInfo.ClientPort);
+                        dic_Sockets.TryRemove(socket.ConnectionInfo.ClientIpAddress + ":" + socket.ConnectionInfo.ClientPort, out _);
 
                 };
                 socket.OnMessage = message =>
@@ -128,11 +140,23 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                     string ClientKey = socket.ConnectionInfo.ClientIpAddress + ":" + socket.ConnectionInfo.ClientPort;
 
                     // Every message counts as a heartbeat and pushes the deadline 45 s ahead. The
-                    // 15 s timer removes sockets whose deadline has passed.
+                    // 15 s timer removes sockets whose deadline has passed; a message puts the
+                    // socket back.
                     if (HeartBeatTioeOut.ContainsKey(ClientKey))
                         HeartBeatTioeOut[ClientKey] = DateTime.Now.AddSeconds(45);
                     else
-                        HeartBeatTioeOut.Add(ClientKey, DateTime.Now.AddSeconds(45));
+                        HeartBeatTioeOut.TryAdd(ClientKey, DateTime.Now.AddSeconds(45));
+                    dic_Sockets[ClientKey] = socket;
+
+                    // The device's answer to a PushCmd is what SavePersons waits for.
+                    if (string.Equals(JsonConvert.DeserializeObject<QuareLioSendAndRecv>(message)?.service, "PushCmd", StringComparison.OrdinalIgnoreCase))
+                    {
+                        lock (ReceiveMessage)
+                        {
+                            ReceiveMessage.Add(message);
+                            RecvFlag = true;
+                        }
+                    }
 
                     // Every incoming message gets a HeartbeatAck with a fixed sn, whatever the
                     // message was.
@@ -188,17 +212,15 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
 
 
             int Re_trytimes = 0;
-            // Sends queued commands one at a time until the queue is empty or the socket goes. An
-            // empty queue returns false from inside the loop, so the final return true is reached
-            // only after the socket is dropped.
+            // Sends the person with the next queued command, if any, and returns true once the
+            // device answers; no answer, an error or the socket dropped returns false.
             while (dic_Sockets.ContainsKey(fd.Ip + ":" + fd.Port.ToString()))
             {
 
                 try
                 {
-                    if (fd.pushCmd.Count <= 0) return false;
-                    string Cmd = fd.pushCmd[0].Cmd;
-                    fd.pushCmd.RemoveAt(0);
+                    string Cmd = fd.pushCmd.Count > 0 ? fd.pushCmd[0].Cmd : "{}";
+                    if (fd.pushCmd.Count > 0) fd.pushCmd.RemoveAt(0);
 
                     string SendMessage = string.Join(",", Cmd);
                     //开始翻译指定信息
@@ -258,8 +280,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                         socket.Send(SendMessage);
                         DateTime sendTime = DateTime.Now;
                         // Waits for RecvFlag in 100 ms steps and resends every 3 s. After six
-                        // resends it gives up with false. Nothing shown ever sets RecvFlag to
-                        // true.
+                        // resends it gives up with false. OnMessage sets RecvFlag when the device
+                        // answers the PushCmd.
                         while (true) //循环内存二次验证
                         {
                             //查找接收数据内容
@@ -290,7 +312,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                                     // Keeps the queue non-empty by adding a heartbeat command.
                                     fd.pushCmd.Add(new CmdInfo { Cmd = "{msg:\"接收到的心跳信息\",param:{},service:\"HeartbeatAck\",sn:\"1006100301287\",version:\"3.2\"}", LastModTime = DateTime.Now });
                                 }
-                                break;
+                                return true;
                             }
 
                             if ((DateTime.Now - sendTime).TotalMilliseconds > 3000)
@@ -314,6 +336,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                     catch (Exception er)
                     {
                         log.Debug(er.Message.ToString());
+                        return false;
                     }
                     finally
                     {
@@ -334,7 +357,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
 
             }
 
-            return true;
+            ErrMessage = "设备离线";
+            return false;
 
             
         }
@@ -388,8 +412,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
         }
 
         /// <summary>
-        /// Removes the socket but leaves its deadline entry. Other threads changing either
-        /// dictionary during this loop can make it throw.
+        /// Removes the socket but leaves its deadline entry, so the socket's next message puts it
+        /// back.
         /// </summary>
         private static void HeartBeatCall(object source, ElapsedEventArgs e)
         {
@@ -399,7 +423,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                 if (k.Value < NowTime)
                 {
                     //超时
-                    dic_Sockets.Remove(k.Key);
+                    dic_Sockets.TryRemove(k.Key, out _);
                 }
             }
         }

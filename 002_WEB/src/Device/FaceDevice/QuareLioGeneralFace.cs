@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -29,11 +30,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
         /// <summary>
         /// 设备
         /// </summary>
-        public static Dictionary<string, IWebSocketConnection> dic_Sockets = new Dictionary<string, IWebSocketConnection>();
+        public static ConcurrentDictionary<string, IWebSocketConnection> dic_Sockets = new ConcurrentDictionary<string, IWebSocketConnection>();
         /// <summary>
         /// 心跳
         /// </summary>
-        public static Dictionary<string, DateTime> HeartBeatTioeOut = new Dictionary<string, DateTime>();
+        public static ConcurrentDictionary<string, DateTime> HeartBeatTioeOut = new ConcurrentDictionary<string, DateTime>();
         /// <summary>
         /// 心跳定时器
         /// </summary>
@@ -132,10 +133,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
                         if (string.IsNullOrEmpty(id))
                             return;
                         if (dic_Sockets.Keys.Contains(id))
-                            dic_Sockets.Remove(id);
+                            dic_Sockets.TryRemove(id, out _);
 
                         if (HeartBeatTioeOut.ContainsKey(id))
-                            HeartBeatTioeOut.Remove(id);
+                            HeartBeatTioeOut.TryRemove(id, out _);
                         LogHelper.Info("机器掉线");
                     };
                     socket.OnMessage = message =>
@@ -446,7 +447,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
             var keysToRemove = HeartBeatTioeOut.Where(kvp => (currTime - kvp.Value).TotalSeconds > 45).Select(kvp => kvp.Key).ToList();
             foreach (var key in keysToRemove)
             {
-                HeartBeatTioeOut.Remove(key);
+                HeartBeatTioeOut.TryRemove(key, out _);
             }
         }
         #endregion
