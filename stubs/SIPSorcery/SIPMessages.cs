@@ -10,7 +10,7 @@ using System.Text;
 namespace SIPSorcery.SIP
 {
     public enum SIPMethodsEnum { UNKNOWN, REGISTER, INVITE, BYE, ACK, CANCEL, OPTIONS, INFO, NOTIFY, SUBSCRIBE, MESSAGE }
-    public enum SIPResponseStatusCodesEnum { Trying = 100, Ok = 200, BadRequest = 400, Unauthorised = 401, NotFound = 404 }
+    public enum SIPResponseStatusCodesEnum { Trying = 100, Ok = 200, BadRequest = 400, Unauthorised = 401, NotFound = 404, CallLegTransactionDoesNotExist = 481 }
     public enum SIPSchemesEnum { sip, sips, Digest }
     public enum SIPAuthorisationHeadersEnum { Unknown, Authorization, WWWAuthenticate }
     public enum SIPProtocolsEnum { udp, tcp }

@@ -95,15 +95,22 @@ namespace Web.Tests
             Assert.Null((string)reply["Data"]);
         }
 
-        [Fact]
-        public void Gb28181CameraPlayAddressAndTheStreamHookInvitesIt()
+        /// <summary>Adds a SIP account (t_db_security) with this password and returns its user name.</summary>
+        private static string AddSipAccount(string password)
         {
             string user = "340200000013" + new Random().Next(10000000, 99999999);
             using (var con = new MySqlConnection(SystemConfig.Instance().DBCon))
             {
                 con.Open();
-                new MySqlCommand($"INSERT INTO t_db_security (sipUserName) VALUES ('{user}')", con).ExecuteNonQuery();
+                new MySqlCommand($"INSERT INTO t_db_security (sipUserName, sipPassword) VALUES ('{user}', '{password}')", con).ExecuteNonQuery();
             }
+            return user;
+        }
+
+        [Fact]
+        public void Gb28181CameraPlayAddressAndTheStreamHookInvitesIt()
+        {
+            string user = AddSipAccount("12345678");
             // not registered yet: no address, and the hook has nobody to invite
             JObject reply = web.Post($"apis/GB28181VideoDeviceManagement/GetVideoUrl?SipUserName={user}").Body;
             Assert.Equal(1, (int)reply["Code"]);
@@ -112,10 +119,18 @@ namespace Web.Tests
             Assert.Equal(-1, (int)hook["code"]);
 
             var sip = new 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice.GB28181.ConfigItems();
-            using (var camera = new Gb28181CameraStandIn.Camera(new IPEndPoint(IPAddress.Parse(sip.SIPServerIP), sip.SipAgentPort), user))
+            using (var camera = new Gb28181CameraStandIn.Camera(new IPEndPoint(IPAddress.Parse(sip.SIPServerIP), sip.SipAgentPort), user, "12345678"))
             {
+                // the REGISTER without credentials is challenged; the digest of the account's password registers
                 camera.Register();
                 Assert.True(camera.Registered.Wait(5000));
+                Assert.Contains(camera.Received, l => l.StartsWith("SIP/2.0 401"));
+
+                // a keepalive MESSAGE is answered once
+                camera.Keepalive();
+                Assert.True(Eventually(() => camera.MessageAnswers > 0));
+                Thread.Sleep(300);
+                Assert.Equal(1, camera.MessageAnswers);
 
                 reply = web.Post($"apis/GB28181VideoDeviceManagement/GetVideoUrl?SipUserName={user}").Body;
                 Assert.Equal(0, (int)reply["Code"]);
@@ -129,6 +144,29 @@ namespace Web.Tests
                 Assert.True(camera.Streamed.Wait(5000));
                 Assert.Contains("a=rtpmap:96 PS/90000", camera.InviteBody);
                 Assert.True(Eventually(() => servers.Media.Streams.ContainsKey("rtp/" + user)));
+                // the ACK to the camera's 200 is in the INVITE's dialog
+                Assert.True(camera.Acknowledged.Wait(5000));
+
+                // leaving (Expires 0, challenged like registering) ends the stream with a BYE in that
+                // dialog and unbinds the camera
+                camera.Register(0);
+                Assert.True(camera.HungUp.Wait(5000));
+                Assert.Equal("设备未注册!", (string)web.Post($"apis/GB28181VideoDeviceManagement/GetVideoUrl?SipUserName={user}").Body["Message"]);
+            }
+        }
+
+        [Fact]
+        public void Gb28181CameraWithAWrongPasswordIsRefused()
+        {
+            string user = AddSipAccount("12345678");
+            var sip = new 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice.GB28181.ConfigItems();
+            using (var camera = new Gb28181CameraStandIn.Camera(new IPEndPoint(IPAddress.Parse(sip.SIPServerIP), sip.SipAgentPort), user, "87654321"))
+            {
+                // challenged, then refused: the digest of another password binds nothing
+                camera.Register();
+                Assert.True(Eventually(() => camera.Received.Count(l => l.StartsWith("SIP/2.0 401")) == 2));
+                Assert.False(camera.Registered.IsSet);
+                Assert.Equal("设备未注册!", (string)web.Post($"apis/GB28181VideoDeviceManagement/GetVideoUrl?SipUserName={user}").Body["Message"]);
             }
         }
     }

@@ -216,11 +216,20 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
         /// <returns></returns>
         private async Task RegisterHandler(SIPEndPoint localSIPEndPoint, SIPEndPoint remoteEndPoint, SIPRequest sipRequest)
         {
-            string WWWAuthenticate = sipRequest.Header.AuthenticationHeader == null ?
+            string WWWAuthenticate = sipRequest.Header.AuthenticationHeader == null || !DigestVerify(sipRequest) ?
                 SIPAuthenticationHeader.SerialiseChallenge(SIPSchemesEnum.Digest, "3402000000", "stream.example", Guid.NewGuid().ToString().Replace("-", "")) : null;
 
             // 判断是否为空，存在添加认证
             sipRequest.Header.AuthenticationHeader = WWWAuthenticate == null ? new SIPAuthenticationHeader(SIPAuthorisationHeadersEnum.Authorization, sipRequest.Header.AuthenticationHeader) : null;
+
+            // 未带认证或密码不符(注册与退出都是)，发送401，进行登录认证
+            if (WWWAuthenticate != null)
+            {
+                SIPResponse unauthorised = SIPResponse.GetResponse(sipRequest, SIPResponseStatusCodesEnum.Unauthorised, null);
+                unauthorised.Header.WWWAuthenticate = WWWAuthenticate;
+                await SIPTransportRequestSend(localSIPEndPoint, remoteEndPoint, unauthorised);
+                return;
+            }
 
             // 判断Expires是否大于零，为零表示，设备退出
             if (sipRequest.Header.Expires > 0)
@@ -303,31 +312,46 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
         }
 
         /// <summary>
+        /// 摘要认证(RFC 2617)：用 t_db_security 中该账户的密码算出 response，与请求所带的比对
+        /// </summary>
+        private bool DigestVerify(SIPRequest sipRequest)
+        {
+            SIPDigest digest = sipRequest.Header.AuthenticationHeader.SIPDigest;
+            string password = SoftwareDataSource.SQLHelper.ExecuteScalar(SoftwareDataSource.SystemConfig.Instance().DBCon, "select sipPassword from t_db_security where sipUserName=@sipUserName",
+                new MySql.Data.MySqlClient.MySqlParameter("@sipUserName", digest.Username ?? "")) as string;
+            if (password == null)
+            {
+                return false;
+            }
+            Func<string, string> md5 = text => string.Concat(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
+            string ha1 = md5($"{digest.Username}:{digest.Realm}:{password}");
+            string ha2 = md5($"{sipRequest.Method}:{digest.URI}");
+            return md5($"{ha1}:{digest.Nonce}:{ha2}").Equals(digest.Response, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// Message交互
         /// </summary>
         /// <param name="sipRequest"></param>
         /// <returns></returns>
         private async Task MessageHandler(SIPEndPoint localSipEndPoint, SIPEndPoint remoteEndPoint, SIPRequest sipRequest)
         {
-            SipRegistrations.Where(p => p.IsRegistered.Equals(true)).ToList().ForEach(async p =>
+            try
             {
-                try
-                {
-                    string body = sipRequest.Body;//获取返回内容的xml数据，进行处理
-                    GB28181.XmlSerialize xmlSerialize = new GB28181.XmlSerialize();
+                string body = sipRequest.Body;//获取返回内容的xml数据，进行处理
+                GB28181.XmlSerialize xmlSerialize = new GB28181.XmlSerialize();
 
-                    GB28181.CatalogReceiveQuery catalogReceiveQuery = xmlSerialize.XmlDeserializeFromString<GB28181.CatalogReceiveQuery>(body);
-                    GB28181.CatalogReceiveNotify catalogReceiveNotify = xmlSerialize.XmlDeserializeFromString<GB28181.CatalogReceiveNotify>(body);
-                    GB28181.AlarmReceiveNotify alarmReceiveNotify = xmlSerialize.XmlDeserializeFromString<GB28181.AlarmReceiveNotify>(body);
+                GB28181.CatalogReceiveQuery catalogReceiveQuery = xmlSerialize.XmlDeserializeFromString<GB28181.CatalogReceiveQuery>(body);
+                GB28181.CatalogReceiveNotify catalogReceiveNotify = xmlSerialize.XmlDeserializeFromString<GB28181.CatalogReceiveNotify>(body);
+                GB28181.AlarmReceiveNotify alarmReceiveNotify = xmlSerialize.XmlDeserializeFromString<GB28181.AlarmReceiveNotify>(body);
 
-                    // 发送Ok
-                    await this.SendOk(sipRequest);
-                }
-                catch (Exception ex)
-                {
-                    UserApplication.LogHelper.Error(ex.ToString());
-                }
-            });
+                // 发送Ok
+                await this.SendOk(sipRequest);
+            }
+            catch (Exception ex)
+            {
+                UserApplication.LogHelper.Error(ex.ToString());
+            }
         }
 
         /// <summary>
@@ -383,6 +407,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
             sdp += $"y={GetRandomNumber(100000000, 999999999).ToString().PadLeft(10, '0')}\r\n";
             sdp += $"f=v/2/4/1280/25/1.0a/x/384kbps///\r\n\r\n";
 
+            // 会话的To带上设备在200 OK中给的tag
+            SIPAccountBinding.Invite_SIPRequest.Header.To = sipResponse.Header.To;
             await this.SendRequest(SIPAccountBinding, SIPMethodsEnum.ACK, contentType, subject, sdp);
 
             await this.RtpSendPsServer(SIPAccountBinding, 10000);
@@ -532,16 +558,23 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
             invite.Header.From = new SIPFromHeader(null, new SIPURI($"{Configs.SIPServerId}", $"{Configs.SIPServerIP}:{Configs.SipAgentPort}", null), new Random().Next(1, 999999999).ToString().PadLeft(10, '0'));
             invite.Header.To = new SIPToHeader(null, remoteSIP, null);
 
-            if (method == SIPMethodsEnum.ACK)
+            // INVITE建立会话；ACK与BYE在该会话内，沿用其Call-ID、From/To的tag与CSeq
+            if (method != SIPMethodsEnum.INVITE)
             {
-                invite.Header.To.ToTag = new Random().Next(1, 999999999).ToString().PadLeft(10, '0');
+                invite.Header.From = SIPAccountBinding.Invite_SIPRequest.Header.From;
+                invite.Header.To = SIPAccountBinding.Invite_SIPRequest.Header.To;
+                invite.Header.CSeq = SIPAccountBinding.Invite_SIPRequest.Header.CSeq + (method == SIPMethodsEnum.BYE ? 1 : 0);
+            }
+            else
+            {
+                SIPAccountBinding.Invite_SIPRequest = invite;
             }
 
             invite.Body = body;
             invite.Header.ContentLength = invite.Body.Length;
             invite.Header.Subject = subject;
             invite.Header.ContentType = contentType;
-            invite.Header.CallId = Guid.NewGuid().ToString();
+            invite.Header.CallId = method == SIPMethodsEnum.INVITE ? Guid.NewGuid().ToString() : SIPAccountBinding.Invite_SIPRequest.Header.CallId;
 
             invite.Header.Vias = SIPViaSetHeader.ParseSIPViaHeader($"SIP/2.0/{Configs.SIPTransport} 127.0.0.1:{Configs.SipAgentPort};rport;branch=z9hG4bK2071570811.0;received=127.0.0.1");
 
@@ -557,7 +590,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
         /// <returns></returns>
         private async Task SendBye(GB28181.SIPAccountBinding accountBinding)
         {
-            await SIPTransportRequestSend(null, accountBinding.RemoteEndPoint, accountBinding.Invite_SIPRequest);
+            if (accountBinding.Invite_SIPRequest != null)
+            {
+                await SendRequest(accountBinding, SIPMethodsEnum.BYE, null, null, "");
+            }
         }
 
         /// <summary>
