@@ -3,6 +3,8 @@
 // the server keeps the table of streams the calls create and answers from it:
 //   /index/api/addStreamProxy  ?secret&vhost&app&stream&url   adds stream app/stream (from url)
 //   /index/api/getMediaList    ?secret[&app][&stream]          lists matching streams
+//   /index/api/delStreamProxy  ?secret&key                     removes the stream whose vhost/app/stream
+//                              is key (the key addStreamProxy answered); flag says whether one was removed
 //   /index/api/openRtpServer   ?secret&port&tcp_mode&stream_id opens a TCP (tcp_mode 1/2) or UDP
 //                              port on 127.0.0.1; the first bytes received on it add rtp/stream_id
 //   /index/api/closeRtpServer  ?secret&stream_id               closes that port
@@ -120,6 +122,9 @@ namespace ZLMediaKitStandIn
                     if (!Streams.TryAdd(q["app"] + "/" + q["stream"], new Stream { vhost = q["vhost"], app = q["app"], stream = q["stream"], schema = q["schema"] ?? "rtsp", originUrl = q["url"] }))
                         return new JObject { ["code"] = -1, ["msg"] = "This stream already exists" };
                     return new JObject { ["code"] = 0, ["data"] = new JObject { ["key"] = key } };
+                case "delStreamProxy":
+                    var proxy = Streams.FirstOrDefault(s => $"{s.Value.vhost}/{s.Value.app}/{s.Value.stream}" == q["key"]);
+                    return new JObject { ["code"] = 0, ["data"] = new JObject { ["flag"] = proxy.Key != null && Streams.TryRemove(proxy.Key, out _) } };
                 case "openRtpServer":
                     string id = q["stream_id"];
                     if (string.IsNullOrEmpty(id)) return new JObject { ["code"] = -300, ["msg"] = "缺少必要参数:stream_id" };

@@ -73,6 +73,16 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void RtspCameraCloseDeletesItsStreamProxy()
+        {
+            int id = AddVideoDevice(8556);
+            Assert.Equal(0, (int)web.Post($"apis/VideoDeviceManagement/GetVideoUrl?Id={id}").Body["Code"]);
+            Assert.True(Eventually(() => servers.Media.Streams.ContainsKey($"live/{id}")));
+            new RtspVideo(VideoDeviceInit.VideoDeviceDataInfo.First(e => e.Id == id)).Close();
+            Assert.True(Eventually(() => !servers.Media.Streams.ContainsKey($"live/{id}")));
+        }
+
+        [Fact]
         public void RtspPlayAddressIsRefusedForAnUnknownIdOrAnUnreachableMediaServer()
         {
             JObject reply = web.Post("apis/VideoDeviceManagement/GetVideoUrl?Id=-5").Body;

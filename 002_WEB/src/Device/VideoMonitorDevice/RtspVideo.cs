@@ -86,7 +86,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
                     Status = await httpClient.GetStringAsync(GetMediaList);
                     if (Status.Contains(Id.ToString()))
                     {
-                        await httpClient.GetStringAsync(AddStreamProxyUrl);
+                        await httpClient.GetStringAsync("http://" + VideoDeviceInit.PublicParameters.Ip + ":" + VideoDeviceInit.PublicParameters.Port
+                            + "/index/api/delStreamProxy?secret=" + VideoDeviceInit.PublicParameters.secret + "&key=" + Vhost + "/live/" + Id);
                     }
 
                 }
