@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice;
 using 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice.SIPSorcery;
+using 隧道施工人员安全管理系统_WEB_.DevicesStatus.FreeSWITCH;
 using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 
 namespace Web.Tests
@@ -178,6 +179,24 @@ namespace Web.Tests
                 Assert.False(camera.Registered.IsSet);
                 Assert.Equal("设备未注册!", (string)web.Post($"apis/GB28181VideoDeviceManagement/GetVideoUrl?SipUserName={user}").Body["Message"]);
             }
+        }
+
+        [Fact]
+        public void Gb28181DeviceChangeKeepsTheStoredDomainAddressAndFlagInMemory()
+        {
+            const string p = "apis/GB28181VideoDeviceManagement";
+            string name = "cam" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Assert.Equal(0, (int)web.Post(p + "/Add", new { RequestId = 1, Data = new { DevUsername = name, LocalDomainID = "3402000000", ForeignDomainID = "3402000001", ForeignIP = "127.0.0.1", Port = 5060 } }).Body["Code"]);
+            int id = (int)((JArray)web.Post(p + "/Query").Body["Data"]).First(e => (string)e["DevUsername"] == name)["Id"];
+
+            Assert.Equal(0, (int)web.Post(p + "/Change", new { RequestId = 2, Data = new { Id = id, DevUsername = name, LocalDomainID = "4400000000", ForeignDomainID = "4400000001", ForeignIP = "127.0.0.2", Port = 5070, Flag = "0" } }).Body["Code"]);
+            JToken stored = ((JArray)web.Post(p + "/Query").Body["Data"]).First(e => (int)e["Id"] == id);
+            var held = SDSGB28181VideosState.Devices[id];
+            Assert.Equal(5070, held.Port);
+            Assert.Equal((string)stored["LocalDomainID"], held.LocalDomainID);
+            Assert.Equal((string)stored["ForeignDomainID"], held.ForeignDomainID);
+            Assert.Equal((string)stored["ForeignIP"], held.ForeignIP);
+            Assert.Equal((string)stored["Flag"], held.Flag);
         }
     }
 }

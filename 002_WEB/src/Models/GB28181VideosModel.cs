@@ -125,8 +125,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 return false;
             }
             // The in-memory state's message comes back in ErrMessage while the method still
-            // returns true. Flag becomes "1" only for exactly "1"; null, "" or anything else gives
-            // "0".
+            // returns true. LocalDomainID, ForeignDomainID, ForeignIP and Flag stay as held, as the
+            // UPDATE leaves them; a device not held yet takes them from the request, Flag "1" only
+            // for exactly "1".
+            SDSGB28181VideosState.Devices.TryGetValue(RequestObj.Data.Id, out GB28181VideoDeviceDataInfo Held);
             ErrMessage = SDSGB28181VideosState.Change(new GB28181VideoDeviceDataInfo()
             {
                 Id = RequestObj.Data.Id,
@@ -134,12 +136,12 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 DepartmentName = RequestObj.Data.DepartmentName,
                 DevUsername = RequestObj.Data.DevUsername,
                 DevPassword = RequestObj.Data.DevPassword,
-                LocalDomainID = RequestObj.Data.LocalDomainID,
-                ForeignDomainID = RequestObj.Data.ForeignDomainID,
-                ForeignIP = RequestObj.Data.ForeignIP,
+                LocalDomainID = Held != null ? Held.LocalDomainID : RequestObj.Data.LocalDomainID,
+                ForeignDomainID = Held != null ? Held.ForeignDomainID : RequestObj.Data.ForeignDomainID,
+                ForeignIP = Held != null ? Held.ForeignIP : RequestObj.Data.ForeignIP,
                 Port = RequestObj.Data.Port,
                 OutputURI = RequestObj.Data.OutputURI,
-                Flag=!string.IsNullOrEmpty(RequestObj.Data.Flag) && RequestObj.Data.Flag=="1"?"1":"0",
+                Flag = Held != null ? Held.Flag : (!string.IsNullOrEmpty(RequestObj.Data.Flag) && RequestObj.Data.Flag=="1"?"1":"0"),
             });
             return true;
         }
