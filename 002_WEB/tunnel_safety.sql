@@ -439,9 +439,10 @@ CREATE TABLE IF NOT EXISTS `gb28181videodevice` (
   `Flag` INT NOT NULL DEFAULT 1
 ) DEFAULT CHARSET=utf8mb4;
 
--- GB28181 SIP accounts (SIPSorceryGb28181.RegisterHandler: a camera's REGISTER is answered only when its SIP user name is here)
+-- GB28181 SIP accounts (SIPSorceryGb28181.RegisterHandler: a camera's REGISTER is accepted only when its SIP user name is here and its digest matches sipPassword)
 CREATE TABLE IF NOT EXISTS `t_db_security` (
   `sipUserName` VARCHAR(64) NOT NULL PRIMARY KEY,
+  `sipPassword` VARCHAR(64) NULL,
   `IsNat` VARCHAR(8) NOT NULL DEFAULT '0',
   `isOnline` INT NOT NULL DEFAULT 0
 ) DEFAULT CHARSET=utf8mb4;
