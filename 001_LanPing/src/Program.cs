@@ -457,7 +457,7 @@ namespace LanPing
                             Application.DoEvents();
                             Thread.Sleep(50);
                         }
-                        Progress("4 等待完成, 引擎运行中=" + _engineRunningProbe(form));
+                        Progress("4 等待完成, 引擎运行中=" + EngineRunningProbe(form));
                         // Forces the table to be refreshed from the engine before the counts are
                         // compared.
                         InvokeRefresh(form);
@@ -681,7 +681,7 @@ namespace LanPing
             _progressRunning = false;
         }
 
-        private static string _engineRunningProbe(MainForm form)
+        private static string EngineRunningProbe(MainForm form)
         {
             PingEngine engine = GetField<PingEngine>(form, "_engine");
             if (engine == null)
