@@ -326,7 +326,7 @@ namespace LanPing
             {
                 return -1;
             }
-            return ((long)b[0] << 24) | ((long)b[1] << 16) | ((long)b[2] << 8) | (long)b[3];
+            return ((long)b[0] << 24) | ((long)b[1] << 16) | ((long)b[2] << 8) | b[3];
         }
 
         private static IPAddress LongToIp(long value)
