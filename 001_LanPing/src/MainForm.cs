@@ -242,7 +242,7 @@ namespace LanPing
         {
             Button b = new Button();
             b.Text = text;
-            b.Font = MakeFont(11.0f, FontStyle.Bold);
+            b.Font = FontToolButton;
             b.BackColor = back;
             b.ForeColor = ColorText;
             b.FlatStyle = FlatStyle.Flat;
@@ -294,8 +294,7 @@ namespace LanPing
             _layoutingButtons = true;
             try
             {
-                Size clientSize = _actionRow.ClientSize;
-                int cw = clientSize.Width;
+                int cw = _actionRow.ClientSize.Width;
                 int rowH = _actionRow.ClientSize.Height;
                 // Below 60 × 40 the computed button height would be too small or negative, so the
                 // current bounds are kept.
