@@ -72,7 +72,7 @@ namespace 基站配置工具
                 {
                     // This is a plain 32-bit sum of the bytes. Only its low 16 bits are shown and
                     // sent.
-                    file_crc += (int)fw_update_file[i];
+                    file_crc += fw_update_file[i];
                 }
                 textBox1.AppendText("固件大小：" + fw_update_file.Length.ToString() + "Bytes\r\n");
                 textBox1.AppendText("CRC校验：" + (file_crc & 0xffff).ToString() + "\r\n");
@@ -96,7 +96,6 @@ namespace 基站配置工具
             {
                 //终端上报数据
                 var data = e.ByteBlock.Span;
-                int len = e.ByteBlock.Span.Length;
                 
                 // Reply frames carry 0x7A, the command, the sequence number and a status byte,
                 // where 1 means success. An 0xA4 frame marks an error whatever its status byte.
@@ -230,7 +229,7 @@ namespace 基站配置工具
                 }
                 if ((UpdateBytesCnt / 1024) % progressStep == 0)
                 {
-                    this.Invoke(new Action(() => { textBox1.AppendText("更新进度：" + (((double)UpdateBytesCnt / (double)fw_update_file.Length) * 100).ToString("f1") + "%" + "\r\n"); }));
+                    this.Invoke(new Action(() => { textBox1.AppendText("更新进度：" + (((double)UpdateBytesCnt / fw_update_file.Length) * 100).ToString("f1") + "%" + "\r\n"); }));
                 }
                 
                 if (UpdateBytesCnt + 1024 >= fw_update_file.Length)
