@@ -308,7 +308,7 @@ ALTER TABLE `Personnel`
   ADD COLUMN IF NOT EXISTS `SignIn` TINYINT(1) NOT NULL DEFAULT 0,
   ADD COLUMN IF NOT EXISTS `Message` VARCHAR(255) NOT NULL DEFAULT '';
 
--- records, warnings and the operation log (issue 11) --------------------------------------------
+-- records, warnings and the operation log --------------------------------------------
 -- (person and car access records: tables `personsaccessrecords` + view `PersonsAccessRecord`, and
 -- `CarsAccessRecord`, in the on-site block above)
 
