@@ -1,7 +1,7 @@
 namespace 隧道施工人员安全管理系统_WEB_.Codes
 {
     /// <summary>
-    /// Fixed reply texts, written from their callers (CarStatistics.Init).
+    /// Fixed reply texts (CarStatistics.Init).
     /// </summary>
     public static class ConfigHelper
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace 隧道施工人员安全管理系统_WEB_.FixedAddress
 {
     /// <summary>
-    /// Alarm lists that LC_KeyAlarm.SendParse reads (written from that caller): the alarms waiting to
+    /// Alarm lists that LC_KeyAlarm.SendParse reads: the alarms waiting to
     /// be shown and those already shown.
     /// </summary>
     public class FixedAddressController
