@@ -153,7 +153,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             }
         }
         /// <summary>
-        /// 初始化在线人员列表，人员限制统计，人员签到数量 R3
+        /// 初始化在线人员列表，人员限制统计，人员签到数量
         /// </summary>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -900,7 +900,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             OnlinePeople.AddOrUpdate(CardId, OP, (key, oldValue) => { oldValue.Entrance = !Export; return oldValue; });
         }
         /// <summary>
-        /// 记录最近人员 R4 Y
+        /// 记录最近人员
         /// </summary>
         /// <param name="CardId">卡片编号</param>
         /// <param name="area">设备区域</param>
