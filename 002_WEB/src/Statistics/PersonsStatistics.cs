@@ -229,17 +229,17 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                     op.OnlineState = 3;
                     // When called from Init, op is the stored object itself, so the lambda copies
                     // the state onto the same instance.
-                    OnlinePeople.AddOrUpdate((int)op.CardId, op, (key, oldValue) =>
+                    OnlinePeople.AddOrUpdate(op.CardId, op, (key, oldValue) =>
                     {
                         oldValue.OnlineState = op.OnlineState;
                         return oldValue;
                     });
                     // A record is written when the stored state changes; LastState is the one stored
                     // before (0 for a card not seen yet).
-                    LowPowerWarningData.TryGetValue((int)op.CardId, out byte LastState);
-                    if (LowPowerWarningData.AddOrUpdate((int)op.CardId, (byte)op.OnlineState, (key, oldValue) => (byte)op.OnlineState) != LastState)
+                    LowPowerWarningData.TryGetValue(op.CardId, out byte LastState);
+                    if (LowPowerWarningData.AddOrUpdate(op.CardId, (byte)op.OnlineState, (key, oldValue) => (byte)op.OnlineState) != LastState)
                     {
-                        PersonsRecord((int)op.CardId, op.Name, op.DriftDistance, op.Area, op.Subdomain, op.DeviceName, op.State, op.PictureUuid);
+                        PersonsRecord(op.CardId, op.Name, op.DriftDistance, op.Area, op.Subdomain, op.DeviceName, op.State, op.PictureUuid);
                     }
                 }
             }
@@ -373,7 +373,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 if (interval_time > 4 * OP.OnlineCycle)
                 {
                     // A difference under 0.1 counts as no movement and clears the collected drift.
-                    if (OP.LocationTime == null || 官方方法.getfabsf((float)(OP.DriftDistance - OP.LocationDeviation)) < 0.1)
+                    if (OP.LocationTime == null || 官方方法.getfabsf(OP.DriftDistance - OP.LocationDeviation) < 0.1)
                     {
                         OP.Change = 0;
                         OP.LocationTime = new_utc;
@@ -431,10 +431,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                     if (!item.Value.IsTimeOut)
                     {
                         item.Value.IsTimeOut = true;
-                        OnlinePeople.AddOrUpdate((int)item.Value.CardId, item.Value, (key, oldValue) => { oldValue.IsTimeOut = item.Value.IsTimeOut; return oldValue; });
+                        OnlinePeople.AddOrUpdate(item.Value.CardId, item.Value, (key, oldValue) => { oldValue.IsTimeOut = item.Value.IsTimeOut; return oldValue; });
                         // Raises a warning exit at the stored area and distance. It passes the
                         // picture id that PersonsRecord compares against before attaching a photo.
-                        PersonEntrance(item.Key, OnlinePeople[(int)item.Value.CardId].Area, OnlinePeople[(int)item.Value.CardId].DeviceName, OnlinePeople[(int)item.Value.CardId].DriftDistance, OnlinePeople[(int)item.Value.CardId].Power, true, "00000000000000000000000000000000", false, false);
+                        PersonEntrance(item.Key, OnlinePeople[item.Value.CardId].Area, OnlinePeople[item.Value.CardId].DeviceName, OnlinePeople[item.Value.CardId].DriftDistance, OnlinePeople[item.Value.CardId].Power, true, "00000000000000000000000000000000", false, false);
                     }
                 }
             }
@@ -688,7 +688,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                     {
                         // StrangerData is new_b itself, so the extra 500 ms also changes the
                         // record already in PersonsRecordData.
-                        var StrangerData = new_b as PersonsRecordData;
+                        var StrangerData = new_b;
                         StrangerData.PicturesBase64 = StrangerPhoto.Base64;
                         new_b.PicturesBase64 = StrangerPhoto.Base64;
                         new_b.StrangerFaceRecordPictrueApiData = StrangerFaceRecordPictrueApiDatas;
@@ -790,7 +790,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                     {
                         if (PhotoContainer.GetPhotoByUuid(PictureUuid) is PhotoData BigPhoto)
                         {
-                            var bigData = new_b as PersonsRecordData;
+                            var bigData = new_b;
                             bigData.PicturesBase64 = BigPhoto.Base64;
                             new_b.PicturesBase64 = BigPhoto.Base64;
                             new_b.FaceRecordPictrueApiData = FaceRecordPictrueApiDatas;
@@ -841,7 +841,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 mylog.Info($"人员超龄 name {OnlinePeopleInfo.Name} CardId:{CardId}");
                 OnlinePeopleInfo.StaffClassType = 0;
                 OnlinePeopleInfo.IsTimeOut = false;
-                OnlinePeople.AddOrUpdate((int)OnlinePeopleInfo.CardId, OnlinePeopleInfo, (key, oldValue) =>
+                OnlinePeople.AddOrUpdate(OnlinePeopleInfo.CardId, OnlinePeopleInfo, (key, oldValue) =>
                 {
                     oldValue.StaffClassType = OnlinePeopleInfo.StaffClassType;
                     oldValue.IsTimeOut = OnlinePeopleInfo.IsTimeOut;
