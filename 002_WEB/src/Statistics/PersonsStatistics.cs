@@ -648,9 +648,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
         private static void PersonsRecord(int CardId, string Name, float Distance, string Area, string Subdomain, string DeviceName, string Direction, string PictureUuid)
         {
             // The record goes into PersonsRecordData before its type and photo are set. Later
-            // changes to new_b still show there, because the bag holds the same object.
+            // changes to accessRecord still show there, because the bag holds the same object.
             DateTime Time = DateTime.Now;
-            PersonsRecordData new_b = new PersonsRecordData
+            PersonsRecordData accessRecord = new PersonsRecordData
             {
                 CardId = CardId,
                 Name = Name,
@@ -662,7 +662,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 Picture = PictureUuid,
                 Time = Time
             };
-            PersonsRecordData.Add(new_b);
+            PersonsRecordData.Add(accessRecord);
             // Strangers are matched by name and never reach the meal-card, platform-list or
             // point-record steps.
             if (Name == "陌生人")
@@ -678,20 +678,20 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
 
                 if (SafeDistanceStatistics.VirtualStepDeviceDataInfoList.FirstOrDefault(e => e.Area == Area) is VirtualStepDeviceDataInfo virtualstepData)
                 {
-                    new_b.Subtunnel = virtualstepData.Subtunnel;
-                    new_b.Type = ExeDapper.PersonsRecord_StrangerAlarm_WORK_TYPE;
-                    new_b.AlarmDistance = virtualstepData.AlarmDistance;
+                    accessRecord.Subtunnel = virtualstepData.Subtunnel;
+                    accessRecord.Type = ExeDapper.PersonsRecord_StrangerAlarm_WORK_TYPE;
+                    accessRecord.AlarmDistance = virtualstepData.AlarmDistance;
                     // MinDistance is stored relative to the area's minimum, so distance 35 with
                     // MinDistance 20 gives 15.
-                    new_b.MinDistance = (Distance - virtualstepData.MinDistance);
+                    accessRecord.MinDistance = (Distance - virtualstepData.MinDistance);
                     if (PhotoContainer.GetPhotoByUuid(PictureUuid) is PhotoData StrangerPhoto)
                     {
-                        // StrangerData is new_b itself, so the extra 500 ms also changes the
+                        // StrangerData is accessRecord itself, so the extra 500 ms also changes the
                         // record already in PersonsRecordData.
-                        var StrangerData = new_b;
+                        var StrangerData = accessRecord;
                         StrangerData.PicturesBase64 = StrangerPhoto.Base64;
-                        new_b.PicturesBase64 = StrangerPhoto.Base64;
-                        new_b.StrangerFaceRecordPictrueApiData = StrangerFaceRecordPictrueApiDatas;
+                        accessRecord.PicturesBase64 = StrangerPhoto.Base64;
+                        accessRecord.StrangerFaceRecordPictrueApiData = StrangerFaceRecordPictrueApiDatas;
                         StrangerData.Time = Time.AddMilliseconds(500);
                         PersonsRecordData5.Enqueue(StrangerData);
                     }
@@ -702,11 +702,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 }
                 else
                 {
-                    new_b.Type = ExeDapper.PersonsRecord_StrangerNoAlarm_WORK_TYPE;
-                    new_b.MinDistance = Distance;
+                    accessRecord.Type = ExeDapper.PersonsRecord_StrangerNoAlarm_WORK_TYPE;
+                    accessRecord.MinDistance = Distance;
                     if (PhotoContainer.GetPhotoByUuid(PictureUuid) is PhotoData StrangerPhoto)
                     {
-                        new_b.PicturesBase64 = StrangerPhoto.Base64;
+                        accessRecord.PicturesBase64 = StrangerPhoto.Base64;
                     }
                     else
                     {
@@ -731,8 +731,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             {
                 // Type briefly holds the helmet code and is mapped below. A code outside 0 to 2 is
                 // left as it is.
-                new_b.Type = OnlinePeopleInfo.SafeCasqueCode;
-                new_b.ConnectTime = OnlinePeopleInfo.ConnectTime;
+                accessRecord.Type = OnlinePeopleInfo.SafeCasqueCode;
+                accessRecord.ConnectTime = OnlinePeopleInfo.ConnectTime;
             }
             else
             {
@@ -743,39 +743,39 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             //正常记录
             if (SafeDistanceStatistics.VirtualStepDeviceDataInfoList.FirstOrDefault(e => e.Area == Area) is VirtualStepDeviceDataInfo vsdData)
             {
-                new_b.Subtunnel = vsdData.Subtunnel;
+                accessRecord.Subtunnel = vsdData.Subtunnel;
                 // Inside a configured area, code 1 maps to the alarm type. Outside one, it maps to
                 // the no-alarm type, the same as code 2.
-                switch (new_b.Type)
+                switch (accessRecord.Type)
                 {
                     case 0:
-                        new_b.Type = ExeDapper.PersonsRecord_NoSafeCasque_WORK_TYPE;
+                        accessRecord.Type = ExeDapper.PersonsRecord_NoSafeCasque_WORK_TYPE;
                         break;
                     case 1:
-                        new_b.Type = ExeDapper.PersonsRecord_SafeAlarm_WORK_TYPE;
+                        accessRecord.Type = ExeDapper.PersonsRecord_SafeAlarm_WORK_TYPE;
                         break;
                     case 2:
-                        new_b.Type = ExeDapper.PersonsRecord_SafeNoAlarm_WORK_TYPE;
+                        accessRecord.Type = ExeDapper.PersonsRecord_SafeNoAlarm_WORK_TYPE;
                         break;
                 }
-                new_b.AlarmDistance = vsdData.AlarmDistance;
-                new_b.MinDistance = (Distance - vsdData.MinDistance);
+                accessRecord.AlarmDistance = vsdData.AlarmDistance;
+                accessRecord.MinDistance = (Distance - vsdData.MinDistance);
             }
             else
             {
-                switch (new_b.Type)
+                switch (accessRecord.Type)
                 {
                     case 0:
-                        new_b.Type = ExeDapper.PersonsRecord_NoSafeCasque_WORK_TYPE;
+                        accessRecord.Type = ExeDapper.PersonsRecord_NoSafeCasque_WORK_TYPE;
                         break;
                     case 1:
-                        new_b.Type = ExeDapper.PersonsRecord_SafeNoAlarm_WORK_TYPE;
+                        accessRecord.Type = ExeDapper.PersonsRecord_SafeNoAlarm_WORK_TYPE;
                         break;
                     case 2:
-                        new_b.Type = ExeDapper.PersonsRecord_SafeNoAlarm_WORK_TYPE;
+                        accessRecord.Type = ExeDapper.PersonsRecord_SafeNoAlarm_WORK_TYPE;
                         break;
                 }
-                new_b.MinDistance = Distance;
+                accessRecord.MinDistance = Distance;
             }
             // Past three online cycles, the record continues only when the picture id is not the
             // 32-zero id and matches FaceRecordPictrueApiDatas.Uuid. Otherwise it stops here and
@@ -790,11 +790,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                     {
                         if (PhotoContainer.GetPhotoByUuid(PictureUuid) is PhotoData BigPhoto)
                         {
-                            var bigData = new_b;
+                            var bigData = accessRecord;
                             bigData.PicturesBase64 = BigPhoto.Base64;
-                            new_b.PicturesBase64 = BigPhoto.Base64;
-                            new_b.FaceRecordPictrueApiData = FaceRecordPictrueApiDatas;
-                            // As with strangers, bigData is new_b, so the time shift applies to
+                            accessRecord.PicturesBase64 = BigPhoto.Base64;
+                            accessRecord.FaceRecordPictrueApiData = FaceRecordPictrueApiDatas;
+                            // As with strangers, bigData is accessRecord, so the time shift applies to
                             // every list that holds the record.
                             bigData.Time = Time.AddMilliseconds(500);
                             PersonsRecordData5.Enqueue(bigData);
@@ -820,7 +820,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             }
 
             //餐卡消费
-            if (new_b.Type != ExeDapper.PersonsRecord_StrangerAlarm_WORK_TYPE & persons_item.Wno != null)
+            if (accessRecord.Type != ExeDapper.PersonsRecord_StrangerAlarm_WORK_TYPE & persons_item.Wno != null)
             {
                 int PersonDataType = 0;
                 if (!满卡机.Recharge(persons_item.Wno, PersonDataType))
@@ -833,7 +833,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 }
             }
 
-            PlatfromPersonsRecordData.Add(new_b);
+            PlatfromPersonsRecordData.Add(accessRecord);
             // Once the class time passes, the person is reset to class type 0, which also stops
             // UpdateOnlinePersonsStayTime from flagging a time-out again.
             if (OnlinePeopleInfo.StaffClassType != 0 && DateTime.Now >= OnlinePeopleInfo.LastClassTime)
@@ -860,10 +860,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
            
             // Only helmet-alarm and no-helmet records raise a point record, timed 1 s after the
             // entry record.
-            if (new_b.Type != ExeDapper.PersonsRecord_SafeAlarm_WORK_TYPE & new_b.Type != ExeDapper.PersonsRecord_NoSafeCasque_WORK_TYPE)
+            if (accessRecord.Type != ExeDapper.PersonsRecord_SafeAlarm_WORK_TYPE & accessRecord.Type != ExeDapper.PersonsRecord_NoSafeCasque_WORK_TYPE)
                 return;
 
-            var PointData = new PersonsPonitRecordData(new_b);
+            var PointData = new PersonsPonitRecordData(accessRecord);
             PointData.Time = Time.AddSeconds(1);
             PersonsPonitRecordData.Add(PointData);
             return;
