@@ -262,14 +262,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 PersonsRepeatEntranceTime.AddOrUpdate(CardId, DateTime.Now, (key, oldValue) => DateTime.Now);
                 return true;
             }
-            else if (!PersonsRepeatEntranceTime.TryGetValue(CardId, out DateTime LatAccessTime))
+            else if (!PersonsRepeatEntranceTime.TryGetValue(CardId, out DateTime LastAccessTime))
             {
                 PersonsRepeatEntranceTime.AddOrUpdate(CardId, DateTime.Now, (key, oldValue) => DateTime.Now);
                 return true;
             }
             else
             {
-                if (DateTime.Now > LatAccessTime.AddSeconds(基础数据.PersonsEnterIntervalTime))
+                if (DateTime.Now > LastAccessTime.AddSeconds(基础数据.PersonsEnterIntervalTime))
                 {
                     PersonsRepeatEntranceTime.AddOrUpdate(CardId, DateTime.Now, (key, oldValue) => DateTime.Now);
                     return true;
