@@ -55,10 +55,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             data.CreateSendData[(int)ProtocolFormat.DataIndex.CmdType + 2] = data.AlarmCount;
             data.CreateSendData[(int)ProtocolFormat.DataIndex.CmdType + 3] = 13;
             // Characters outside ASCII become '?'. A null text sends no text bytes.
-            byte[] tt = System.Text.Encoding.ASCII.GetBytes(data.Text ?? string.Empty);
+            byte[] textBytes = System.Text.Encoding.ASCII.GetBytes(data.Text ?? string.Empty);
             // The text occupies bytes 12 to 20. Math.Min keeps at most 9 bytes, so 12 + 9 ends
             // exactly at the frame length of 21. A shorter text leaves the remaining bytes zero.
-            Buffer.BlockCopy(tt, 0, data.CreateSendData, 12, Math.Min(tt.Length, 9));
+            Buffer.BlockCopy(textBytes, 0, data.CreateSendData, 12, Math.Min(textBytes.Length, 9));
             LC_KeyAlarm.SendGroup(data.GroupNumber, data.CreateSendData);
             return true;
         }
