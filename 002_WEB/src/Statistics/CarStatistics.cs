@@ -43,9 +43,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
                 return;
             }
             LPRWhiteList.Clear();
-            foreach (LPRWhiteListDataInfo ii in List)
+            foreach (LPRWhiteListDataInfo item in List)
             {
-                LPRWhiteList[ii.PlateNumber] = ii;
+                LPRWhiteList[item.PlateNumber] = item;
             }
         }
         #endregion
