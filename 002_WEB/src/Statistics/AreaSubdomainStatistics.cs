@@ -48,9 +48,9 @@ namespace 隧道施工人员安全管理系统_WEB_.Statistics
             {
                 item.PersonsCount = PersonsStatistics.GetAreaSubdomainPersonsCount(item.SuperiorArea, item.subdomain);
             }
-            SubdomainList = SubdomainDataInfo.Values.Select((item, index) => item.subdomain).ToArray();
-            PersonsSubdomainCount = SubdomainDataInfo.Values.Select((item, index) => item.PersonsCount).ToArray();
-            CarsSubdomainCount = SubdomainDataInfo.Values.Select((item, index) => item.CarCount).ToArray();
+            SubdomainList = SubdomainDataInfo.Values.Select(item => item.subdomain).ToArray();
+            PersonsSubdomainCount = SubdomainDataInfo.Values.Select(item => item.PersonsCount).ToArray();
+            CarsSubdomainCount = SubdomainDataInfo.Values.Select(item => item.CarCount).ToArray();
             PersonsMax = [];
             CarMax = [];
             return true;
