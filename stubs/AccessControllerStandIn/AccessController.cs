@@ -46,7 +46,7 @@ namespace AccessControllerStandIn
         {
             while (true)
             {
-                System.Net.Sockets.TcpClient client;
+                TcpClient client;
                 try { client = listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
                 Interlocked.Increment(ref connections);
@@ -55,7 +55,7 @@ namespace AccessControllerStandIn
             }
         }
 
-        void Serve(System.Net.Sockets.TcpClient client)
+        void Serve(TcpClient client)
         {
             using (client)
             {

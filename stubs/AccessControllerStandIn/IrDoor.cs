@@ -41,7 +41,7 @@ namespace AccessControllerStandIn
         {
             while (true)
             {
-                System.Net.Sockets.TcpClient client;
+                TcpClient client;
                 try { client = listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
                 Interlocked.Increment(ref connections);
@@ -50,7 +50,7 @@ namespace AccessControllerStandIn
             }
         }
 
-        void Beat(System.Net.Sockets.TcpClient client)
+        void Beat(TcpClient client)
         {
             using (client)
             {

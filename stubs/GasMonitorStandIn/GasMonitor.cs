@@ -58,14 +58,14 @@ namespace GasMonitorStandIn
         {
             while (true)
             {
-                System.Net.Sockets.TcpClient client;
+                TcpClient client;
                 try { client = listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
                 new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 
-        void Serve(System.Net.Sockets.TcpClient client)
+        void Serve(TcpClient client)
         {
             Interlocked.Increment(ref open);
             using (client)

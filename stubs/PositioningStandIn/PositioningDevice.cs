@@ -51,7 +51,7 @@ namespace PositioningStandIn
         {
             while (true)
             {
-                System.Net.Sockets.TcpClient client;
+                TcpClient client;
                 try { client = listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
                 Interlocked.Increment(ref connections);
@@ -60,7 +60,7 @@ namespace PositioningStandIn
             }
         }
 
-        void Serve(System.Net.Sockets.TcpClient client)
+        void Serve(TcpClient client)
         {
             using (client)
             {
