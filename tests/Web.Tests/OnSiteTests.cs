@@ -11,7 +11,7 @@ using 隧道施工人员安全管理系统_WEB_.UserApplication;
 namespace Web.Tests
 {
     /// <summary>
-    /// Persons and cars on site (issue 10): manual entrance and exit, online lists, counts, the
+    /// Persons and cars on site: manual entrance and exit, online lists, counts, the
     /// access records that SysInit.HistorySync writes, and the start-up load.
     /// </summary>
     [Collection("Web")]
