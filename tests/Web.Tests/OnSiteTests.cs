@@ -184,8 +184,8 @@ namespace Web.Tests
         [Fact]
         public void PlateCaptureFailsWhenTheFrameCannotBeCopied()
         {
-            Assert.False(PlateNumberCapture.Save(IntPtr.Zero, "渝A12345", out _, out string ErrMessage));
-            Assert.StartsWith("保存文件出错", ErrMessage);
+            Assert.False(PlateNumberCapture.Save(IntPtr.Zero, "渝A12345", out _, out string errMessage));
+            Assert.StartsWith("保存文件出错", errMessage);
         }
     }
 }
