@@ -35,7 +35,7 @@ namespace Web.Tests
 
         private JArray Query(string query)
         {
-            var (status, body) = web.Post("apis/PersonsManagement/Query?" + query);
+            var (_, body) = web.Post("apis/PersonsManagement/Query?" + query);
             Assert.Equal(0, (int)body["Code"]);
             return (JArray)body["Data"];
         }
