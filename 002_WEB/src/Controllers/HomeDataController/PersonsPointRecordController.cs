@@ -50,12 +50,11 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
                         mysql.CreateCommandWhitSqlstring("select LAST_INSERT_ID() as Id");
                         mysql.ExecuteNonQueryAsync();
 
-                        IHttpActionResult JRes = Json(new ApiErrorClass
+                        return Json(new ApiErrorClass
                         {
                             ErrCode = ParameterErrEnum.ERRNONE,
                             Msg = HomeDataExtralClass.SqldataToJsonString(mysql.Data)
                         });
-                        return JRes;
 
                 }
                 catch (Exception ex)
