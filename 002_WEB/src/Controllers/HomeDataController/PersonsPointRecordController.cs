@@ -105,8 +105,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
 
                 var fname = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
 
-                string path2 = ConfigurationManager.AppSettings.Get("MariaDBbin");
-                MySqlBackup mb = new MySqlBackup($@"{path2}\mysqldump.exe", connectstr)
+                MySqlBackup mb = new MySqlBackup($@"{ConfigurationManager.AppSettings.Get("MariaDBbin")}\mysqldump.exe", connectstr)
                 {
                     BasePath = path,
                     FileName = $"{fname}.sql",
