@@ -35,7 +35,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers.HomeDataControll
     }
 
     /// <summary>
-    /// Helpers of the apis/HomeData actions (written from their calls).
+    /// Helpers of the apis/HomeData actions.
     /// </summary>
     public static class HomeDataExtralClass
     {
