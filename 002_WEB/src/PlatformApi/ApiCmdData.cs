@@ -28,10 +28,9 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
                     };
 
                 case "GetAllHistoricalData":
-                    var personsIndoorRecord = GetPersonsRecord();
                     return new
                     {
-                        PersonsRecord = personsIndoorRecord,
+                        PersonsRecord = GetPersonsRecord(),
                     };
                 default:
                     return null;
