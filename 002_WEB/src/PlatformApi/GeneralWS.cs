@@ -431,7 +431,6 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
                 int id = generalWsResponseData.Id;
                 string type = generalWsResponseData.Type;
                 string msg = generalWsResponseData.Msg;
-                var data = generalWsResponseData.Data;
                 if (type == "connectResult")
                 {
                     if (msg == "SUCCESS")
