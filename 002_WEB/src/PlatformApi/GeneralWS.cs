@@ -48,7 +48,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
 
         public string[] ActivePushData;
 
-        private static long NowTimestamp = 0;
+        private static long PushTickCount = 0;
 
         public static bool ConnectFlag = false;
 
@@ -269,10 +269,10 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
                 CreateData(); // 打包数据
             }
 
-                if (NowTimestamp >= 1000)
-                    NowTimestamp = 0;
+                if (PushTickCount >= 1000)
+                    PushTickCount = 0;
                 else
-                    NowTimestamp = NowTimestamp + 1;
+                    PushTickCount = PushTickCount + 1;
 
 
             PushTimer.Enabled = true;
@@ -384,12 +384,12 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
 
 
             if (generalSafaDistanceData.StationaryDistance > 1 && generalSafaDistanceData.StationaryDuration > 5000
-                && NowTimestamp % 10 == 0)
+                && PushTickCount % 10 == 0)
                 GeneralSafaDistanceList.Add(generalSafaDistanceData);
         }
         private void EMSDataCall(EMFactorDataValue data)
         {
-            if (NowTimestamp % 10 == 0)
+            if (PushTickCount % 10 == 0)
                 EnvironmentMonitorList.Add(data);
         }
         private void PersonsAccessCall(PersonsRecordData data)
@@ -398,7 +398,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
         }
         private void PersonsPointCall(OnlinePeopleInfo data)
         {
-            if (NowTimestamp % 10 == 0)
+            if (PushTickCount % 10 == 0)
 
                 PersnsLocationList.Add(data);
         }
