@@ -157,7 +157,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
             try
             {
                 // Http-PQ规范接口
-                var result = await z1_HttpClient.httpPost("/api/middle/" + type + "/saveByPlatform", data);
+                await z1_HttpClient.httpPost("/api/middle/" + type + "/saveByPlatform", data);
             }
             catch (Exception ex)
             {

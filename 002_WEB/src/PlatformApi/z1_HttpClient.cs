@@ -69,7 +69,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi
 
             // Any non-success HTTP status throws from Flurl. The response body is read but never
             // returned or checked.
-            string result=await (await url.WithHeader("appKey", AppKey).WithHeader("nonceStr", NonceStr).WithHeader("timestamp",Timestamp)
+            await (await url.WithHeader("appKey", AppKey).WithHeader("nonceStr", NonceStr).WithHeader("timestamp",Timestamp)
                 .WithHeader("signature", sign).WithHeader("Accept", "application/json").PostJsonAsync(paramData)).GetStringAsync();
         }
 
