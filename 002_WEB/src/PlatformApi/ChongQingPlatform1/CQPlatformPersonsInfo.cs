@@ -90,8 +90,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
             };
             string url = this.PlatformConfig.UploadUrl + "/api" + requestURI;
 
-            string jsonContent = post_data;
-            string retStr = await Socket9120WebSocketServer.SendHttpRequest(headers, "application/json", url, method, jsonContent);
+            string retStr = await Socket9120WebSocketServer.SendHttpRequest(headers, "application/json", url, method, post_data);
             if (!string.IsNullOrEmpty(retStr))
             {
                 return false;
