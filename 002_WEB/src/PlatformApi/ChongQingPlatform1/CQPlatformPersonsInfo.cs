@@ -63,7 +63,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
          {
             this.PersonsInfoData = new ConcurrentQueue<PersonsInfo>();
 
-            if (this.CreatePersonsInfoata(out JObject json_object)==false) {
+            if (this.CreatePersonsInfoData(out JObject json_object)==false) {
                 return false;
             }
             string post_data = JsonConvert.SerializeObject(json_object);
@@ -98,7 +98,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
 
             return true;
         }
-        private bool CreatePersonsInfoata(out JObject Ret) {
+        private bool CreatePersonsInfoData(out JObject Ret) {
             Ret = null;
 
          // 人员位置实时数据
