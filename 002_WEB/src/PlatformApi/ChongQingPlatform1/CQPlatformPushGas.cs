@@ -156,9 +156,8 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
                         {
                             // The procedure returns its result only through @AveVal, which is read
                             // after Execute returns. A null average becomes 0.
-                            var reader = conn.Execute("pr_getCalcYearAveToRange", param, commandType: CommandType.StoredProcedure);
-                            var yearVals = param.Get<double?>("@AveVal");
-                            yearVal = yearVals ?? 0;
+                            conn.Execute("pr_getCalcYearAveToRange", param, commandType: CommandType.StoredProcedure);
+                            yearVal = param.Get<double?>("@AveVal") ?? 0;
                         }
                     }
                     var dequeue = new JObject
