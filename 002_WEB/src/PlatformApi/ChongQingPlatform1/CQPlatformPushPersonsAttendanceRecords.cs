@@ -236,7 +236,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
                 // A non-success status throws, which stops SendMessageAsync before the record is
                 // posted.
                 response.EnsureSuccessStatusCode();
-                var uploadResult = JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync());
+                JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync());
             }
         }
 
