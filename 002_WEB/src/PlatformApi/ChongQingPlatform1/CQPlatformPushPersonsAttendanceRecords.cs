@@ -76,7 +76,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
             }
             // The photo upload runs before the record post and reuses its dataId. If the upload
             // throws, the record is never posted.
-            await this.TestUploadStreamAsync(file_name, json_object["data"]["dataId"].ToString());
+            await this.UploadStreamAsync(file_name, json_object["data"]["dataId"].ToString());
             string post_data = JsonConvert.SerializeObject(json_object);
 
             string method = "POST";
@@ -208,7 +208,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
         /// Posts the photo in form field "file" to UploadUrl + "/" + ImageUploadUrl + dataId. No
         /// signing headers are added to this request.
         /// </summary>
-        public async Task TestUploadStreamAsync(string FileName, string dataId)
+        public async Task UploadStreamAsync(string FileName, string dataId)
         {
             using (var httpClient = new HttpClient())
             using (var fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
