@@ -300,7 +300,7 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
                 // b.jpg" becomes "a%20b.jpg". A null filename throws inside the try and yields
                 // null.
                 var encodedFilename = Uri.EscapeDataString(filename);
-                var result = await UploadFileInternalAsync(
+                return await UploadFileInternalAsync(
                     uri: uri,
                     dataId: dataId,
                     encodedFilename: encodedFilename,
@@ -309,8 +309,6 @@ namespace 隧道施工人员安全管理系统_WEB_.PlatformApi.ChongQingPlatfor
                     headers: headers,
                     timeoutSeconds: timeoutSeconds,
                     cancellationToken: breakerCts.Token);
-
-                return result;
             }
             catch
             {
