@@ -34,7 +34,7 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
             PictureUuid = Guid.NewGuid().ToString("N");
 
             string path = @$"PlateNumberCapture/{DateTime.Now:yy-MM-dd}";
-            string _site = @$"{path}/{PictureUuid}.jpg";
+            string filePath = @$"{path}/{PictureUuid}.jpg";
             if (!Directory.Exists(path))
             {
                 DirectoryInfo d = Directory.CreateDirectory(path);
@@ -46,7 +46,7 @@ namespace 隧道施工人员安全管理系统_WEB_.UserApplication
             }
 
             ErrMessage = string.Empty;
-            PictureUuid = _site;
+            PictureUuid = filePath;
             return true;
         }
 
