@@ -3,7 +3,7 @@ using System;
 namespace 隧道施工人员安全管理系统_WEB_.UserApplication
 {
     /// <summary>
-    /// Log calls of the device classes (LC_EMD, LC_UWB, LC_STEP), written from their calls; they go
+    /// Log calls of the device classes (LC_EMD, LC_UWB, LC_STEP); they go
     /// to LogHelper's Info and Error logs.
     /// </summary>
     public static class LogMessage
