@@ -52,7 +52,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Controllers
         [HttpPost]
         public IHttpActionResult Change([FromBody] EMFactorData RequestObj)
         {
-            bool Result = new EMFactorModel().EMDeviceChange(RequestObj, out string ErrMessage);
+            bool Result = new EMFactorModel().EMFactorChange(RequestObj, out string ErrMessage);
             return Json(new ResponsesData { RequestId = RequestObj.RequestId, Code = Result ? 0 : 1, Message = ErrMessage });
         }
     }

@@ -72,10 +72,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             return true;
         }
 
-        /// <summary>
-        /// Named EMDeviceChange but takes EMFactorData; callers must pass a factor record.
-        /// </summary>
-        public bool EMDeviceChange(EMFactorData RequestObj, out string ErrMessage)
+        public bool EMFactorChange(EMFactorData RequestObj, out string ErrMessage)
         {
             ErrMessage = "";
             MySqlCommand command = new MySqlCommand("UPDATE `emfactor` SET `Ip` = @Ip, `Name` = @Name, `Address` = @Address, `Length` = @Length, `Color` = @Color WHERE `Id` = @Id;");
