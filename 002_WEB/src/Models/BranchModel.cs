@@ -42,10 +42,10 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 command = new MySqlCommand("SELECT `Name` FROM `branch` WHERE `Id` = @Id;");
                 command.Parameters.Add("@Id", MySqlDbType.Int32).Value = RequestObj.Id;
                 // The name is read before anything is deleted, since members are matched by name.
-                string name1 = SQLHelper.ExecuteScalar(SystemConfig.Instance().DBCon, command.CommandText, command.Parameters.ToArray()).ToString();
+                string OldName = SQLHelper.ExecuteScalar(SystemConfig.Instance().DBCon, command.CommandText, command.Parameters.ToArray()).ToString();
                 //person
                 command = new MySqlCommand("SELECT `Name` FROM `work` WHERE `Branch` = @Name;");
-                command.Parameters.Add("@Name", MySqlDbType.VarString).Value = name1;
+                command.Parameters.Add("@Name", MySqlDbType.VarString).Value = OldName;
                 DataTable Result1;
                 if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out Result1, command.Parameters.ToArray()))
                 {
@@ -54,7 +54,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 }
                 //corps
                 command = new MySqlCommand("SELECT `Name` FROM `Personnel` WHERE `Branch` = @Name;");
-                command.Parameters.Add("@Name", MySqlDbType.VarString).Value = name1;
+                command.Parameters.Add("@Name", MySqlDbType.VarString).Value = OldName;
                 DataTable Result2;
                 if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out Result2, command.Parameters.ToArray()))
                 {
@@ -72,7 +72,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                         return false;
                     }
                     command = new MySqlCommand("UPDATE `work` SET `Branch` = @Name WHERE `Branch` = @OldName;");
-                    command.Parameters.Add("@OldName", MySqlDbType.VarString).Value = name1;
+                    command.Parameters.Add("@OldName", MySqlDbType.VarString).Value = OldName;
                     command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Description;
                     if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
                                     command.Parameters.ToArray()) <= 0)
@@ -93,7 +93,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                         return false;
                     }
                     command = new MySqlCommand("UPDATE `Personnel` SET `Branch` = @Name WHERE `Branch` = @OldName;");
-                    command.Parameters.Add("@OldName", MySqlDbType.VarString).Value = name1;
+                    command.Parameters.Add("@OldName", MySqlDbType.VarString).Value = OldName;
                     command.Parameters.Add("@Name", MySqlDbType.VarString).Value = RequestObj.Description;
                     if (SQLHelper.ExecuteNonQuery(SystemConfig.Instance().DBCon, command.CommandText,
                                     command.Parameters.ToArray()) <= 0)
