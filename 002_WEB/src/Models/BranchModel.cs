@@ -46,8 +46,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 //person
                 command = new MySqlCommand("SELECT `Name` FROM `work` WHERE `Branch` = @Name;");
                 command.Parameters.Add("@Name", MySqlDbType.VarString).Value = OldName;
-                DataTable Result1;
-                if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out Result1, command.Parameters.ToArray()))
+                DataTable WorkResult;
+                if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out WorkResult, command.Parameters.ToArray()))
                 {
                     ErrMessage = $"数据库错误!";
                     return false;
@@ -55,8 +55,8 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 //corps
                 command = new MySqlCommand("SELECT `Name` FROM `Personnel` WHERE `Branch` = @Name;");
                 command.Parameters.Add("@Name", MySqlDbType.VarString).Value = OldName;
-                DataTable Result2;
-                if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out Result2, command.Parameters.ToArray()))
+                DataTable PersonnelResult;
+                if (!SQLHelper.ExecuteDataTable($"{SystemConfig.Instance().DBCon}", command.CommandText, out PersonnelResult, command.Parameters.ToArray()))
                 {
                     ErrMessage = $"数据库错误!";
                     return false;
@@ -64,7 +64,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                 // Both checks apply the same Description test, so a refusal always comes before
                 // any member is moved. With Description set, members move to the branch named by
                 // Description before the delete.
-                if (Result1.Rows.Count > 0)
+                if (WorkResult.Rows.Count > 0)
                 {
                     if (string.IsNullOrEmpty(RequestObj.Description))
                     {
@@ -85,7 +85,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
                     }
                 }
                 
-                if (Result2.Rows.Count > 0)
+                if (PersonnelResult.Rows.Count > 0)
                 {
                     if (string.IsNullOrEmpty(RequestObj.Description))
                     {
