@@ -220,7 +220,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
             return true;
         }
 
-        public bool ClearFistoryData(out string ErrMessage)
+        public bool ClearHistoryData(out string ErrMessage)
         {
             ErrMessage = "";
             return true;
