@@ -59,7 +59,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Models
         /// 查询尚未处理附近sos的报警信息
         /// </summary>
         /// <returns>返回操作结果</returns>
-        public int QueryWarnungNoticePersonsSos()
+        public int QueryWarningNoticePersonsSos()
         {
             // The return type is an int, not a bool, so this result is a value rather than a
             // success flag.
