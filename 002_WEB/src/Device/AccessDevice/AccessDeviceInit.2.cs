@@ -117,14 +117,14 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice
             byte[] RecData;
             while (index < e.ByteBlock.Total)
             {
-                byte[] _receivedBuffer02 = e.ByteBlock.Span.Slice(index, e.ByteBlock.Total - index).ToArray();
-                if (_receivedBuffer02.Length < 4) break;
+                byte[] Remaining = e.ByteBlock.Span.Slice(index, e.ByteBlock.Total - index).ToArray();
+                if (Remaining.Length < 4) break;
                 // The frame length is a big-endian 16-bit value in bytes 2–3. Example: 0x00 0x10
                 // gives 16. A zero length or a frame longer than the data left ends parsing.
-                int Len = BitConverter.ToInt16(new byte[] { (byte)_receivedBuffer02[3], (byte)_receivedBuffer02[2] }, 0);
-                if (Len <= 0 || Len > _receivedBuffer02.Length) break;
+                int Len = BitConverter.ToInt16(new byte[] { Remaining[3], Remaining[2] }, 0);
+                if (Len <= 0 || Len > Remaining.Length) break;
                 RecData = new byte[Len];
-                Array.Copy(_receivedBuffer02, 0, RecData, 0, Len);
+                Array.Copy(Remaining, 0, RecData, 0, Len);
 
                 index = index + Len;
             }
