@@ -97,7 +97,7 @@ namespace 隧道施工人员安全管理系统_WEB_.EMDevice
                     // Factors with no Length configured are skipped, and they keep their previous
                     // Value.
                     if (ii.Length == null) { continue; }
-                    if (ReadType((int)ii.Length, (int)(H0RegistersStart + ii.Address), out float Value, out string ErrMessage))
+                    if (ReadType((int)ii.Length, H0RegistersStart + ii.Address, out float Value, out string ErrMessage))
                     {
                         ii.Value = Value;
                         EMStatistics.ReadFactor(EMDeviceDataInfo, ii, Value);
