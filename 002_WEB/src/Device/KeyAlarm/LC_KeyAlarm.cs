@@ -242,7 +242,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
             byte[] ErrorCode = { 0x00 };
             byte[] FrameLength = { 0x00 };
             byte[] AlarmCount = { alarm_count };
-            var buffer_02 = Encoding.UTF8.GetBytes("0001" + text);
+            var TextBytes = Encoding.UTF8.GetBytes("0001" + text);
             byte[] AlarmInfo = new byte[40];
             byte[] SendIndex = { 0 };
             byte[] ETX = { 0x03 };
@@ -254,7 +254,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.KeyAlarm
             // 49 - 43 = 6 bytes go to offsets 2–7. Offsets 8–10 stay zero until the text
             // overwrites them from offset 11.
             Array.Copy(SendData, 0, SendDatas, 2, SendData.Length-43);
-            Array.Copy(buffer_02, 0, SendDatas, 2+9, buffer_02.Length);
+            Array.Copy(TextBytes, 0, SendDatas, 2+9, TextBytes.Length);
             // The index byte and ETX go to offsets 255–256.
             Array.Copy(SendData, SendData.Length-2, SendDatas, 255, 2);
 
