@@ -39,7 +39,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
         private string AddStreamProxyUrl { get; set; }
         private string AddStreamPusherProxyUrl { get; set; }
         private string FlvUrl { get; set; }
-        private string GetMediaList { get; set; }
+        private string GetMediaListUrl { get; set; }
 
         #endregion
 
@@ -64,7 +64,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
                 + "/index/api/addStreamProxy?secret=" + VideoDeviceInit.PublicParameters.secret + "&schema=rtmp&vhost=" + Vhost +
                  "&app=live&enable_hls=1&enable_mp4=1&stream=" + Id;
             FlvUrl = VideoDeviceInit.PublicParameters.Ip + ":" + VideoDeviceInit.PublicParameters.Port + "/live/" + Id + ".live.flv";
-            GetMediaList = "http://" + VideoDeviceInit.PublicParameters.Ip + ":" + VideoDeviceInit.PublicParameters.Port
+            GetMediaListUrl = "http://" + VideoDeviceInit.PublicParameters.Ip + ":" + VideoDeviceInit.PublicParameters.Port
                 + "/index/api/getMediaList?secret=" + VideoDeviceInit.PublicParameters.secret + "&app=live&schema=rtsp&vhost=" + Vhost + "&stream=" + Id;
             Ip = VideoDeviceDataInfo.Ip;
             Port = VideoDeviceDataInfo.Port;
@@ -83,7 +83,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
             {
                 try
                 {
-                    Status = await httpClient.GetStringAsync(GetMediaList);
+                    Status = await httpClient.GetStringAsync(GetMediaListUrl);
                     if (Status.Contains(Id.ToString()))
                     {
                         await httpClient.GetStringAsync("http://" + VideoDeviceInit.PublicParameters.Ip + ":" + VideoDeviceInit.PublicParameters.Port
@@ -123,7 +123,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
                 using (var httpClient = new System.Net.Http.HttpClient())
                 {
                     // .Result blocks the timer's thread-pool thread until the server answers.
-                    Responses = httpClient.GetStringAsync(GetMediaList).Result;
+                    Responses = httpClient.GetStringAsync(GetMediaListUrl).Result;
                     GetMediaListInfo R = Newtonsoft.Json.JsonConvert.DeserializeObject<GetMediaListInfo>(Responses);
                     // Only the first data entry is read. When code is nonzero or the list is
                     // empty, the earlier counts are kept.
@@ -156,7 +156,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.VideoMonitorDevice
                     // The camera credentials go both inside the RTSP url and as rtsp_user/rtsp_pwd
                     // parameters.
                     string Url = AddStreamProxyUrl + "&url=" + "rtsp://" + VideoDeviceInit.PublicParameters.Username + ":" + VideoDeviceInit.PublicParameters.Password + "@" + Ip + ":" + Port + " " + "&rtsp_user=" + VideoDeviceInit.PublicParameters.Username + "&rtsp_pwd=" + VideoDeviceInit.PublicParameters.Password;
-                    string Status = await httpClient.GetStringAsync(GetMediaList);
+                    string Status = await httpClient.GetStringAsync(GetMediaListUrl);
                     GetMediaListInfo R = Newtonsoft.Json.JsonConvert.DeserializeObject<GetMediaListInfo>(Status);
                     // The stream is not yet on the server when getMediaList lists nothing, so the
                     // proxy is added.
