@@ -63,13 +63,13 @@ namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
                     socket.OnOpen = () =>
                     {
                         LogMessage.Debug(socket.ConnectionInfo.Id + "m连接成功" + socket.ConnectionInfo.Host.ToString() + ":" + socket.ConnectionInfo.ClientPort);
-                        ClientConnectInfo a = new ClientConnectInfo() { Socket = socket, Time = DateTime.Now, Connected = true };
+                        ClientConnectInfo Client = new ClientConnectInfo() { Socket = socket, Time = DateTime.Now, Connected = true };
                         // The table is locked because Fleck callbacks and the timer thread touch
                         // it at once; indexer assignment replaces an entry with the same Id
                         // instead of throwing.
                         lock (ClientConnectInfo)
                         {
-                            ClientConnectInfo[socket.ConnectionInfo.Id.ToString()] = a;
+                            ClientConnectInfo[socket.ConnectionInfo.Id.ToString()] = Client;
                         }
                     };
                     socket.OnClose = () =>
