@@ -21,8 +21,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AoaDevice
             {
                 TagData.TryRemove(id, out value);
             }
-            bool re = TryCalculatePosition(value, out PositionResult result);
-            if (re)
+            if (TryCalculatePosition(value, out PositionResult result))
             {
                 LogHelper.Info($"标识卡ID：{id}标识卡按照坐标序列依次出现在基站{baseId}的距离：{distance},角度：{angle},时间：{value.Last().Time},fom:{fom},场强：{rssi},解算坐标：x:{result.X} Y：{result.Y}");
                  
@@ -57,7 +56,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.AoaDevice
 
             // 3. 执行位置解算
             var (x, y) = PositionSolver.CalculatePosition(
-                infos.Select(info => (double)info.Distance / 100.0).ToList(),
+                infos.Select(info => info.Distance / 100.0).ToList(),
                 infos.Select(info => (double)info.Angle).ToList(),
                 baseCoordinates,
                 quality,
