@@ -8,8 +8,8 @@ namespace 隧道施工人员安全管理系统_WEB_.PointingDevice
 {
     /// <summary>
     /// Clients of the positioning devices (table pointingdevice: LC_NRF24 when the record's Version
-    /// names NRF24, else LC_UWB) and of the step devices (table stepdevice: LC_STEP), written from
-    /// the reload actions and ConsoleStatistics. Lists are replaced, never changed in place.
+    /// names NRF24, else LC_UWB) and of the step devices (table stepdevice: LC_STEP).
+    /// Lists are replaced, never changed in place.
     /// </summary>
     public static class PointingDeviceInit
     {

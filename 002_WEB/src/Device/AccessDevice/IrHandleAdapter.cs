@@ -3,7 +3,7 @@ using TouchSocket.Sockets;
 namespace 隧道施工人员安全管理系统_WEB_.Device.AccessDevice
 {
     /// <summary>
-    /// Stream adapter that IrAccess hands to its client (written from that caller): received data
+    /// Stream adapter that IrAccess hands to its client: received data
     /// pass through as they come; IrAccess splits the frames itself.
     /// </summary>
     public class IrHandleAdapter : SingleStreamDataHandlingAdapter

@@ -5,7 +5,7 @@ using 隧道施工人员安全管理系统_WEB_.SoftwareDataSource;
 namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
 {
     /// <summary>
-    /// Person pushed to a QuareLio face terminal (written from QuareLioGeneralFace.SavePersons).
+    /// Person pushed to a QuareLio face terminal.
     /// </summary>
     public class UpdateUserJson
     {
@@ -26,7 +26,7 @@ namespace 隧道施工人员安全管理系统_WEB_.Device.FaceDevice
 
     /// <summary>
     /// Removal of one person (type "1", numb = work number) or of all (type "0") on a QuareLio face
-    /// terminal (written from QuareLioGeneralFace.RemovePersons / RemoveAllPersons).
+    /// terminal.
     /// </summary>
     public class DelUserJson
     {
@@ -59,7 +59,7 @@ namespace 隧道施工人员安全管理系统_WEB_.MySqlManager
 namespace 隧道施工人员安全管理系统_WEB_.FaceDevice
 {
     /// <summary>
-    /// Reply to a RuiYing face terminal (written from RuiYingGeneralFace).
+    /// Reply to a RuiYing face terminal.
     /// </summary>
     public class RequestInfo
     {
